@@ -1,0 +1,30 @@
+namespace Utl
+{
+    public enum ExDataKey
+    {
+        File,
+        Sheet,
+        Row,
+        Column,
+        ProcessUnit,
+        Model,
+        ParentProcessUnit,
+        PropertyName,
+        PropertyValue,
+        PropertyPart,
+        Symbol,
+        Code,
+        CodeAlternative,
+        Items,
+        Count,
+        CurrentPrefix,
+        Block,
+        Section,
+        ExceptionMessage,
+        PlantInstance,
+        /// <summary>
+        /// Marks the end of the keys.
+        /// </summary>
+        Max
+    }
+}

@@ -1,0 +1,45 @@
+namespace Sumo.GUI.Basic.DecimalControls
+{
+    partial class DecimalControl
+    {
+        /// <summary>
+        /// Required designer variable.
+        /// </summary>
+        private System.ComponentModel.IContainer components = null;
+
+        /// <summary>
+        /// Clean up any resources being used.
+        /// </summary>
+        /// <param name="disposing">true if managed resources should be disposed; otherwise, false.</param>
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && (components != null))
+            {
+                components.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+
+        #region Component Designer generated code
+
+        /// <summary>
+        /// Required method for Designer support.
+        /// </summary>
+        private void InitializeComponent()
+        {
+            this.SuspendLayout();
+            // 
+            // DecimalControl
+            // 
+            this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
+            this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
+            this.Name = "DecimalControl";
+            this.Size = new System.Drawing.Size(40, 20);
+            this.Paint += new System.Windows.Forms.PaintEventHandler(this.DecimalControl_Paint);
+            this.MouseClick += new System.Windows.Forms.MouseEventHandler(this.DecimalControl_MouseClick);
+            this.ResumeLayout(false);
+        }
+
+        #endregion
+    }
+}
