@@ -22,6 +22,9 @@ namespace Utl
         Section,
         ExceptionMessage,
         PlantInstance,
+        NotWorkingUnits,
+        FILE,
+        ProProUnitTemplate,
         /// <summary>
         /// Marks the end of the keys.
         /// </summary>

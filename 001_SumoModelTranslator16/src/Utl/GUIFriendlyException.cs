@@ -37,12 +37,12 @@ namespace Utl
 
         /// <summary>
         /// Slot i holds the value of the ExDataKey whose numeric value is i, for keys from File up
-        /// to 19. Absent values read "[N/A]", and slots below File stay null.
+        /// to the last key before Max. Absent values read "[N/A]", and slots below File stay null.
         /// </summary>
         public string[] GetLangParams()
         {
-            string[] retval = new string[20];
-            for (ExDataKey i = ExDataKey.File; (int)i < 20; i++)
+            string[] retval = new string[(int)ExDataKey.Max];
+            for (ExDataKey i = ExDataKey.File; i < ExDataKey.Max; i++)
                 retval[(int)i] = GetData(i);
 
             return retval;

@@ -5,7 +5,9 @@ namespace Utl {
     public enum ExceptionSource {
         ProcessCode,
         Sumo,
-        External // - another 3rd party in the flow
+        External, // - another 3rd party in the flow
+        Core,
+        FILE
     }
 
     /// <summary>

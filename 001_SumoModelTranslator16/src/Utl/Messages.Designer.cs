@@ -48,12 +48,39 @@ namespace Utl {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Duplicate table names on the sheet..
+        /// </summary>
+        internal static string DuplicateTableHeaderError {
+            get {
+                return ResourceManager.GetString("DuplicateTableHeaderError", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to SMT.exe mymodel.excelwb.zip output.sumo
         ///        .
         /// </summary>
         internal static string Example {
             get {
                 return ResourceManager.GetString("Example", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Table header is not defined: a table has no name..
+        /// </summary>
+        internal static string InvalidTableHeader {
+            get {
+                return ResourceManager.GetString("InvalidTableHeader", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Table name is missing: the title row has no cell above the name column..
+        /// </summary>
+        internal static string NameError {
+            get {
+                return ResourceManager.GetString("NameError", resourceCulture);
             }
         }
         
