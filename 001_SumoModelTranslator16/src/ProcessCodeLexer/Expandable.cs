@@ -58,7 +58,7 @@ namespace ProcessCodeLexer
             return Regex.Match(source, modelPattern).Success;
         }
 
-        public static string ExtractShorthand(string source)
+        public static string ExtractShorthand(this string source)
         {
             if (string.IsNullOrEmpty(source))
             {
@@ -75,7 +75,7 @@ namespace ProcessCodeLexer
             return null;
         }
 
-        public static string ShorthandToSheetName(string source)
+        public static string ShorthandToSheetName(this string source)
         {
             string sheetName = null;
             if (shorthandSheetNames.TryGetValue(source, out sheetName))

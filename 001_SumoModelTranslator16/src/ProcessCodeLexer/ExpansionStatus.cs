@@ -7,6 +7,14 @@ namespace ProcessCodeLexer
     {
         NotNeeded,
         Successful,
-        Failed
+        Failed,
+        /// <summary>
+        /// The line is kept as it is: another name for NotNeeded.
+        /// </summary>
+        Unchanged = NotNeeded,
+        /// <summary>
+        /// The symbol names nothing to expand: another name for NotNeeded.
+        /// </summary>
+        NotPresent = NotNeeded
     }
 }

@@ -190,7 +190,7 @@ namespace ProcessCodeLexer
         }
         #endregion
 
-        public static string ExtractIndexSymbol(SumoCode arrayBlock)
+        public static string ExtractIndexSymbol(this SumoCode arrayBlock)
         {
             string dummy = "";
             return ExtractIndexSymbol(arrayBlock,out dummy);

@@ -21,7 +21,7 @@ namespace ProcessCodeLexer
 
         readonly HashSet<string> markedToDelete = new HashSet<string>();
 
-        public Rule(string source, IList<SumoCode> attributes, GroupedList<SumoCode> handlings) : base(source)
+        public Rule(string source, IList<SumoCode> attributes = null, GroupedList<SumoCode> handlings = null) : base(source)
         {
             this.attributes = attributes;
             this.handlings = handlings;
