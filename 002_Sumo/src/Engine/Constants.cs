@@ -48,6 +48,7 @@ namespace Sumo.Engine
     {
         NotLoaded,
         Loaded,
+        ModelLoadCompleted,
         Initialized
     }
 

@@ -5,10 +5,8 @@ using Sumo.Logic.Projects;
 using Sumo.Support;
 using Sumo.Support.Conversion;
 using Sumo.Support.DataManipulation;
-using Sumo.Support.DataManipulation.Constants;
 using Sumo.Support.EventArguments;
 using Sumo.Support.Initialization;
-using Sumo.Support.Intl;
 using Sumo.Support.Logging;
 
 namespace Sumo.Engine

@@ -201,6 +201,13 @@ namespace Sumo.Engine
 
         #region State info
 
+        /// <summary>
+        /// Named steps of ModelLoaded to compare it with.
+        /// </summary>
+        public static class Loadprogress
+        {
+            public const ModelLoadedStatus Configured = ModelLoadedStatus.ModelLoadCompleted;
+        }
 
         public ModelLoadedStatus ModelLoaded { get; set; }
 

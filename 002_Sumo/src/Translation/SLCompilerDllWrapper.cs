@@ -180,7 +180,7 @@ namespace Sumo.Translation
                 {
                     return CompilationResult.Aborted;
                 }
-                return result == 0 ? CompilationResult.Success : CompilationResult.Error;
+                return result == 0 ? CompilationResult.Succeed : CompilationResult.Failed;
             }
 
         }

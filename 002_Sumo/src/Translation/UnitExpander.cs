@@ -7,6 +7,7 @@ using Sumo.Support.Conversion;
 using Sumo.Support.DataManipulation;
 using Sumo.Support.Initialization;
 using Sumo.Support.Logging;
+using Sumo.Support;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;

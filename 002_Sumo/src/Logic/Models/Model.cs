@@ -4,6 +4,7 @@ using System.Linq;
 using System.Windows.Forms;
 using Sumo.Logic.Plants;
 using Sumo.Logic.Projects;
+using Sumo.Logic.Projects.Interfaces;
 using Sumo.Support.Conversion;
 using Sumo.Support.DataManipulation;
 using Sumo.Support.Initialization;

@@ -6,6 +6,7 @@ using Sumo.Logic.Projects;
 using Sumo.Support.Conversion;
 using Sumo.Support.DataManipulation;
 using Sumo.Support.Logging;
+using Sumo.Support;
 
 namespace Sumo.Logic.Models
 {

@@ -7,6 +7,7 @@ using Sumo.Support.Logging;
 using Sumo.Logic.Projects;
 using Sumo.Support.Initialization;
 using ProcessCodeReader;
+using Sumo.Support;
 
 
 namespace Sumo.Logic.Models

@@ -12,7 +12,6 @@ using Sumo.Logic.Projects;
 using Sumo.Logic.Projects.V1;
 using ProcessCodeReader;
 using Sumo.Logic.SystemCodes.Commands;
-using Sumo.Logic.Projects.Commands;
 using Sumo.Logic.Plants;
 
 namespace Sumo.Logic.SystemCodes {

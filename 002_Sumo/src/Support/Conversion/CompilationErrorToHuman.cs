@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using Sumo.Support.Conversion;
 using Sumo.Support.Logging;
-using Sumo.Support.DataManipulation.Dynamic;
 using System.IO;
 using Sumo.Logic.Plants;
 

@@ -1,7 +1,7 @@
 using System.Globalization;
 using System;
 using Sumo.Support.Initialization;
-using Sumo.Support.DataManipulation.Constants;
+using static Sumo.Support.DataManipulation.Constants;
 
 namespace Sumo.Support.Conversion
 {

@@ -1,6 +1,6 @@
 using System;
 using System.Globalization;
-using Sumo.Support.DataManipulation.Constants;
+using static Sumo.Support.DataManipulation.Constants;
 
 namespace Sumo.Support.Conversion
 {

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Text;
 
-using Sumo.Support.DataManipulation.Constants;
+using static Sumo.Support.DataManipulation.Constants;
 
 namespace Sumo.Support.Conversion
 {

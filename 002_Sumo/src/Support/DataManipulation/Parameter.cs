@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using Sumo.Support.Conversion;
-using Sumo.Support.DataManipulation.Constants;
+using static Sumo.Support.DataManipulation.Constants;
 using Sumo.Support.Logging;
 using Sumo.GUI.Basic.TableViews;
 using System.Linq;

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Sumo.Logic.Projects;
+using Sumo.Logic.Projects.Interfaces;
 using System.Xml;
 using Sumo.Support.Conversion;
 

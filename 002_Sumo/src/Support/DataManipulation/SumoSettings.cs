@@ -1,8 +1,6 @@
 using System.Windows.Forms;
-using Sumo.Support.Pickers;
 using Sumo.Support.Conversion;
 using System.Drawing;
-using Sumo.Support.Serialization;
 
 namespace Sumo.Support.DataManipulation
 {

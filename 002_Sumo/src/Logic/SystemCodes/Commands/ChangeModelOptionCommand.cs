@@ -7,7 +7,6 @@ using Sumo.Logic.Plants;
 using Sumo.Logic.Projects.V1;
 using Sumo.Support.Conversion;
 using System.Windows.Forms;
-using Sumo.Logic.PROMISCuit.Solvers.SMT;
 
 namespace Sumo.Logic.SystemCodes.Commands {
     class ChangeModelOptionCommand : PlantModifyingCommand {
