@@ -4,7 +4,7 @@ using System.Windows.Forms;
 using Sumo.GUI.Basic.ScrollBars;
 using Sumo.Support.Logging;
 
-namespace Sumo.GUI.Basic
+namespace Sumo.GUI.Basic.Panels
 {
   partial class DyPanel : Panel
   {

@@ -2,7 +2,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using Sumo.GUI.Basic.ScrollBars;
 
-namespace Sumo.GUI.Basic
+namespace Sumo.GUI.Basic.Panels
 {
   partial class DyPanel
   {

@@ -6,7 +6,6 @@ using System.Drawing;
 using System.Windows.Forms;
 
 using Sumo.Logic.Plants;
-using Sumo.Logic.Controllers;
 using Sumo.Support.Undomanager;
 using Sumo.Support.Conversion;
 using Sumo.Support.DataManipulation;

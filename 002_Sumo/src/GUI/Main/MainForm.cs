@@ -327,7 +327,7 @@ namespace Sumo.GUI.Main
         {
             // The popup is hidden before the undo runs.
             pn_popupundo.Hide();
-            UndoManager.Instance.Undo();
+            UndoManager.Instance.Undo(null);
         }
 
         #region Event Handlers

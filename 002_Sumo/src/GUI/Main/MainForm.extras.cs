@@ -93,7 +93,7 @@ namespace Sumo.GUI.Main
             // The command goes through the undo manager and is dropped right after, so the switch
             // does not appear as an undo step.
             UndoManager.Instance.Execute(new EmptyNameChange(_table));
-            UndoManager.Instance.DropUndoCommand();
+            UndoManager.Instance.DropUndoCommand(null);
             Refresh();
 
         }
@@ -113,7 +113,7 @@ namespace Sumo.GUI.Main
             mi_switchtoGUInames.Checked = false;
             mi_switchtoSUMOnames.Checked = true;
             UndoManager.Instance.Execute(new EmptyNameChange(_table));
-            UndoManager.Instance.DropUndoCommand();
+            UndoManager.Instance.DropUndoCommand(null);
             Refresh();
         }
 
@@ -228,21 +228,21 @@ namespace Sumo.GUI.Main
 
         private void mi_undo_Click(object sender, EventArgs e)
         {
-            UndoManager.Instance.Undo();
+            UndoManager.Instance.Undo(null);
             Refresh();
         }
 
         private void mi_redo_Click(object sender, EventArgs e)
         {
-            UndoManager.Instance.Redo();
+            UndoManager.Instance.Redo(null);
             Refresh();
         }
 
         private void mi_edit_DropDownOpening(object sender, EventArgs e)
         {
             // The undo and redo labels are rebuilt each time the menu opens, naming the next step.
-            mi_undo.Text = LanguageSupport.Instance().Translate("@TR_GUI_LABEL_MENUITEM_UNDO", UndoManager.Instance.GetUndoString());
-            mi_redo.Text = LanguageSupport.Instance().Translate("@TR_GUI_LABEL_MENUITEM_REDO", UndoManager.Instance.GetRedoString());
+            mi_undo.Text = LanguageSupport.Instance().Translate("@TR_GUI_LABEL_MENUITEM_UNDO", UndoManager.Instance.GetUndoString(null));
+            mi_redo.Text = LanguageSupport.Instance().Translate("@TR_GUI_LABEL_MENUITEM_REDO", UndoManager.Instance.GetRedoString(null));
         }
 
         /// <summary>

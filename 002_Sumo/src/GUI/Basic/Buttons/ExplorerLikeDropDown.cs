@@ -5,8 +5,6 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using Sumo.Support.DataManipulation;
-using Sumo.Support.DataManipulation.Constants;
-using Sumo.Support.DataManipulation.Images;
 
 namespace Sumo.GUI.Basic.Buttons
 {

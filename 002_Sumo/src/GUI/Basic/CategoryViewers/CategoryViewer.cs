@@ -7,7 +7,6 @@ using Sumo.GUI.Basic.ToolTips;
 using System.Drawing;
 using System.ComponentModel;
 using Sumo.Logic.Models;
-using Sumo.Support.DataManipulation.Images;
 
 namespace Sumo.GUI.Basic.CategoryViewers
 {

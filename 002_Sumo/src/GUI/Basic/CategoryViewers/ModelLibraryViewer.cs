@@ -7,9 +7,7 @@ using Sumo.Support.Conversion;
 using Sumo.GUI.Basic.ToolTips;
 using System.ComponentModel;
 using System.Drawing;
-using Sumo.Support.DataManipulation.Images;
 using Sumo.Support.Logging;
-using Sumo.Support.DataManipulation.Constants;
 using Sumo.Logic.Models;
 
 namespace Sumo.GUI.Basic.CategoryViewers

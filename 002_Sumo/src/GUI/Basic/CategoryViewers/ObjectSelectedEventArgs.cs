@@ -1,9 +1,6 @@
 using System;
-using Sumo.Logic.Users;
-using Sumo.Logic.Users.Permissions;
 using System.Drawing;
 using Sumo.Support.Conversion;
-using Sumo.Support.Enumerators;
 
 namespace Sumo.GUI.Basic.CategoryViewers
 {

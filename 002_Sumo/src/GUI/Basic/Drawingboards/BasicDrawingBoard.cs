@@ -17,7 +17,6 @@ using Sumo.GUI.Basic.InputFields;
 using Sumo.Support.Conversion;
 using Sumo.Support.DataManipulation;
 using Sumo.Support.EventArguments;
-using Sumo.Support.CommonTypes;
 using Sumo.Logic.Plants;
 using Sumo.Logic.Plants.Commands;
 using Sumo.Support.Initialization;

@@ -579,7 +579,7 @@ namespace Sumo.GUI.Basic.Drawingboards
                     pu.Name = HumanToAsciiConversion.Translate(pu.Shared.CompName, "");
                     // If not immediately allowed, try to add numbers.
                     AllowedNameResult alwd = _table.AllowedName(origName, pu);
-                    if (alwd != AllowedNameResult.Allowed
+                    if (alwd != AllowedNameResult.Valid
                         && alwd != AllowedNameResult.SameAsPrev
                         && alwd != AllowedNameResult.ProcUnitName
                         && alwd != AllowedNameResult.PipeName)
@@ -589,7 +589,7 @@ namespace Sumo.GUI.Basic.Drawingboards
                     // A numeric suffix is always added, and the first free one from _1 upward is
                     // taken. For example, if "Tank_1" is taken the unit becomes "Tank_2". The loop
                     // has no upper bound.
-                    while(_table.AllowedName(origName + "_" + c, pu) != AllowedNameResult.Allowed)
+                    while(_table.AllowedName(origName + "_" + c, pu) != AllowedNameResult.Valid)
                         c++;
                     pu.Name = origName + "_" + c;
                     pu.Left += _pasteDiff;
@@ -609,12 +609,12 @@ namespace Sumo.GUI.Basic.Drawingboards
                                 pip.Name = "pipe";
                                 // Try first gain with the same name, since this might be allowed as well
                                 alwd = _table.AllowedName(origName, pip);
-                                if (alwd != AllowedNameResult.Allowed
+                                if (alwd != AllowedNameResult.Valid
                                     && alwd != AllowedNameResult.SameAsPrev
                                     && alwd != AllowedNameResult.ProcUnitName
                                     && alwd != AllowedNameResult.PipeName)
                                     origName = pip.Name;
-                                while (_table.AllowedName(origName + "_" + c, pip) != AllowedNameResult.Allowed)
+                                while (_table.AllowedName(origName + "_" + c, pip) != AllowedNameResult.Valid)
                                     c++;
                                 pip.Name = origName + "_" + c;
                             }

@@ -1,7 +1,6 @@
 using System;
 using System.Drawing.Drawing2D;
 using System.Drawing;
-using Sumo.Support.DataManipulation.Constants;
 
 namespace Sumo.GUI.Basic.Panels
 {

@@ -7,8 +7,6 @@ using System.Media;
 using System.Windows.Forms;
 using Sumo.Support.Conversion;
 using Sumo.Support.DataManipulation;
-using Sumo.Support.ExceptionTypes;
-using Sumo.Support.Geometry;
 using Sumo.Support.Initialization;
 using Sumo.Support.Logging;
 

@@ -1,8 +1,6 @@
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Windows.Forms;
-using Sumo.GUI.Basic.Containers;
-using Sumo.Support.DataManipulation.Constants;
 
 namespace Sumo.GUI.Basic.Panels
 {

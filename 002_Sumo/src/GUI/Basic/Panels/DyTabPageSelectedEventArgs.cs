@@ -1,6 +1,5 @@
 using System;
 using System.Drawing;
-using Sumo.Support.DataManipulation.Constants;
 
 namespace Sumo.GUI.Basic.Panels
 {
@@ -55,7 +54,7 @@ namespace Sumo.GUI.Basic.Panels
         /// <param name="index">Index of the selected TabPage</param>
         /// <param name="oldindex">Index of the previously selected TabPage</param>
         /// <param name="topButtonSelected">Whether a Close-Button was pressed</param>
-        public DyTabPageSelectedEventArgs(Point pos, int index, int oldindex, bool topButtonSelected)
+        public DyTabPageSelectedEventArgs(Point pos, int index, int oldindex, bool topButtonSelected = false)
         {
             // Values are stored exactly as passed, with no range check, so Index may equal
             // OldIndex.

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Sumo.Support.DataManipulation.Constants;
 using System.Windows.Forms;
 
 namespace Sumo.GUI.Basic.Panels

@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Windows.Forms;
 using Sumo.Support.Logging;
-using Sumo.Support.DataManipulation.Constants;
 
 namespace Sumo.GUI.Basic.Panels
 {

@@ -9,7 +9,6 @@ using Label = System.Windows.Forms.Label;
 using GUISettings = Sumo.Support.DataManipulation.SumoSettings.GUISettings;
 using Sumo.Support.Conversion;
 using Sumo.Support.DataManipulation;
-using Sumo.Support.DataManipulation.Constants;
 using Sumo.Support.Logging;
 
 namespace Sumo.GUI.Basic.Panels

@@ -3,14 +3,10 @@
 using System.Windows.Forms;
 using Sumo.Support.Conversion;
 using Sumo.Engine;
-using Sumo.Probe;
 
 using Sumo.GUI.Basic.ToolTips;
 using Sumo.GUI.Basic.TableViews.OutputDescriptors;
 using Sumo.Support;
-using Sumo.Support.Tables;
-using Sumo.ISO14040;
-using Sumo.GUI.Basic.Dialogs;
 using Sumo.GUI.Basic.TableViews.ArrayDescriptors;
 
 #endregion

@@ -2,16 +2,13 @@
 
 using System.Windows.Forms;
 using Sumo.Support.Conversion;
-using Sumo.Probe;
 
 using Sumo.GUI.Basic.ToolTips;
 using Sumo.GUI.Basic.TableViews.OutputDescriptors;
 using Sumo.GUI.Basic.TableViews.Interfaces;
 using Sumo.Support;
-using Sumo.Support.Tables;
 using Sumo.GUI.Basic.TableViews.MatrixView;
 using Sumo.Engine;
-using Sumo.GUI.Basic.Dialogs;
 
 #endregion
 

@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Forms;
 using Sumo.Support.Conversion;
-using Sumo.Probe;
 
 using Sumo.GUI.Basic.ToolTips;
 using Sumo.Support;
@@ -9,7 +8,6 @@ using Sumo.Support.Undomanager;
 using Sumo.GUI.Panels.ModelConfiguration.Commands;
 using Sumo.GUI.Basic.TableViews.StateVariableDescriptors;
 using Sumo.Engine;
-using Sumo.GUI.Basic.Dialogs;
 
 namespace Sumo.GUI.Basic.TableViews
 {

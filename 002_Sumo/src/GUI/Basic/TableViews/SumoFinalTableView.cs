@@ -2,13 +2,11 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 using Sumo.Support.Conversion;
-using Sumo.Probe;
 
 using Sumo.GUI.Basic.ToolTips;
 using Sumo.GUI.Basic.TableViews.OutputDescriptors;
 using Sumo.GUI.Basic.TableViews.Interfaces;
 using Sumo.Support;
-using Sumo.GUI.Basic.Dialogs;
 using Sumo.Engine;
 
 namespace Sumo.GUI.Basic.TableViews

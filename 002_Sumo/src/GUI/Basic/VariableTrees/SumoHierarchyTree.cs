@@ -5,7 +5,6 @@ using System.Linq;
 using System.Windows.Forms;
 
 using Sumo.Engine;
-using Sumo.Support.Tables;
 using Sumo.GUI.Basic.ToolTips;
 using System.Xml.Serialization;
 using Sumo.Support.Conversion;

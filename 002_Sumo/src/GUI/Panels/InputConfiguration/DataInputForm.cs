@@ -93,7 +93,7 @@ namespace Sumo.GUI.Panels.InputConfiguration
             this.cb_interpolation.Items.Clear();
             // The combo box index equals the InterpolationType value, so items must be added in
             // enum order from None up to but not including Last.
-            for (InterpolationType i = InterpolationType.None; i < InterpolationType.Last; i++)
+            for (InterpolationType i = InterpolationType.None; i < InterpolationType.MaxIT; i++)
             {
                 cb_interpolation.Items.Add(LanguageSupport.Instance().Translate("@TR_DATAINPUT_INTERPOLATION_" + i.ToString().ToUpperInvariant()));
             }
@@ -278,9 +278,9 @@ namespace Sumo.GUI.Panels.InputConfiguration
             {
                 return;
             }
-            if (cb_interpolation.SelectedIndex >= 0 && cb_interpolation.SelectedIndex < (int)InterpolationType.Last)
+            if (cb_interpolation.SelectedIndex >= 0 && cb_interpolation.SelectedIndex < (int)InterpolationType.MaxIT)
             {
-                if (cb_interpolation.SelectedIndex >= 0 && cb_interpolation.SelectedIndex < (int)InterpolationType.Last && cb_interpolation.SelectedIndex != (int)InputData.Interpolation)
+                if (cb_interpolation.SelectedIndex >= 0 && cb_interpolation.SelectedIndex < (int)InterpolationType.MaxIT && cb_interpolation.SelectedIndex != (int)InputData.Interpolation)
                 {
                     UndoManager.Instance.Execute(new ChangeInputInterpolationCommand(InputData, (InterpolationType)cb_interpolation.SelectedIndex, this.Engine, this.WorkingTable.Project));
                 }

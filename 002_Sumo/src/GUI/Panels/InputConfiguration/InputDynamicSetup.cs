@@ -66,6 +66,9 @@ namespace Sumo.GUI.Panels.InputConfiguration
 
         #region CREATEPARAMS
 
+        private const int WS_CLIPCHILDREN = 0x02000000;
+        private const int WS_EX_COMPOSITED = 0x02000000;
+
         /// <summary>
         /// Changes the window parameters of this panel.
         /// </summary>
@@ -408,8 +411,8 @@ namespace Sumo.GUI.Panels.InputConfiguration
                     // The left half is constants and the right half is dynamics. The inactive half
                     // is drawn hovered only while the pointer is over this tab in its own half.
                     // With a height of 40 and Y equal to 20, neither half is hovered.
-                    DySelected leftsel = !Dynamics ? DySelected.Selected : (tc.HoveredTabIndex == e.Index && tc.HoverPoint.Y < e.ButtonPos.Height / 2 ? DySelected.Hovered : DySelected.None);
-                    DySelected rightsel = !Dynamics ? (tc.HoveredTabIndex == e.Index && tc.HoverPoint.Y > e.ButtonPos.Height / 2 ? DySelected.Hovered : DySelected.None) : DySelected.Selected;
+                    DySelected leftsel = !Dynamics ? DySelected.Selected : (tc.HoveredTabIndex == e.Index && tc.HoverPoint.Y < e.ButtonPos.Height / 2 ? DySelected.Hovered : DySelected.Normal);
+                    DySelected rightsel = !Dynamics ? (tc.HoveredTabIndex == e.Index && tc.HoverPoint.Y > e.ButtonPos.Height / 2 ? DySelected.Hovered : DySelected.Normal) : DySelected.Selected;
 
                     d.DrawDoubleButton(leftText, rightText, leftsel, rightsel, e);
                     // Marks this title as drawn here.
@@ -501,7 +504,7 @@ namespace Sumo.GUI.Panels.InputConfiguration
         private void pn_MouseClick(object sender, MouseEventArgs e)
         {
             // Clicks are handled only in these drag states.
-            if (pn.DraggingState == DragEnum.Selecting || pn.DraggingState == DragEnum.PrepareUnitMove || pn.DraggingState == DragEnum.UnitMove)
+            if (pn.DraggingState == DragEnum.None || pn.DraggingState == DragEnum.PrepareUnitMove || pn.DraggingState == DragEnum.UnitMove)
             {
                 PointF loc = pn.PlantView.TableCoords(e.X, e.Y);
                 // The unit under the click becomes the only selected unit. Clicking empty space

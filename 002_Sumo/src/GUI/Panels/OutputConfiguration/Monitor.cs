@@ -554,12 +554,12 @@ namespace Sumo.GUI.Panels.OutputConfiguration
                                 }
 
                                 // Cells is indexed [header, symbol]. A NaN cell is marked
-                                // Undefined and any other value Calculated, so gaps in the
+                                // NumOfTypes (empty) and any other value REAL, so gaps in the
                                 // measured file stay blank.
                                 for (int j = 0; j < columns.Length; j++)
                                 {
                                     row.Cells[columns[j]].Value = idt.Cells[j, i];
-                                    row.Cells[columns[j]].Type = Double.IsNaN(idt.Cells[j, i]) ? CType_e.Undefined : CType_e.Calculated;
+                                    row.Cells[columns[j]].Type = Double.IsNaN(idt.Cells[j, i]) ? CType_e.NumOfTypes : CType_e.REAL;
                                 }
                             }
                             activetab.Chart.RefreshColumns();

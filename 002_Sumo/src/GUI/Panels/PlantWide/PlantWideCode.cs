@@ -197,7 +197,7 @@ namespace Sumo.GUI.Panels.PlantWide
         {
             // Drags start only from the idle or pending-move state, so other board interactions
             // such as rectangle selection are not interrupted.
-            if (pn.DraggingState != DragEnum.SelectionIdle &&
+            if (pn.DraggingState != DragEnum.None &&
                 pn.DraggingState != DragEnum.PrepareUnitMove)
                 return;
 

@@ -291,7 +291,7 @@ namespace Sumo.GUI.Panels.Simulation
                     // A command is recorded only while the undo manager reports NONE, so changes
                     // made in any other undo state are not recorded again. The old values are
                     // still the _last fields at this point, which the command needs.
-                    if (UndoManager.Instance.State == UndoState.NONE && Project != null)
+                    if (UndoManager.Instance.State == UndoState.Inactive && Project != null)
                     {
                         UndoManager.Instance.Execute(new CommandChangeStopTime(Project, this._lastStopTime, this._lastStopUnit, Txt_StopTime.Text, cb_stunit.SelectedIndex, Txt_StopTime, cb_stunit, "@TR_SIMULATE_LABEL_CHANGE_STOP_TIME_COMMAND"));
                     }
@@ -325,7 +325,7 @@ namespace Sumo.GUI.Panels.Simulation
             {
                 try
                 {
-                    if (UndoManager.Instance.State == UndoState.NONE && Project != null)
+                    if (UndoManager.Instance.State == UndoState.Inactive && Project != null)
                     {
                         UndoManager.Instance.Execute(new CommandChangeStopTime(Project, this._lastDataComm, this._lastDataUnit, Txt_DataComm.Text, cb_dcunit.SelectedIndex, Txt_DataComm, cb_dcunit, "@TR_SIMULATE_LABEL_CHANGE_DATA_COMM_COMMAND"));
                     }

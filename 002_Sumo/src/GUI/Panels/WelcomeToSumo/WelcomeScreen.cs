@@ -6,7 +6,6 @@ using Sumo.Support.Conversion;
 using Sumo.Support.DataManipulation;
 using Sumo.Support.EventArguments;
 using System.Drawing;
-using Sumo.GUI.Basic.Labels;
 using Sumo.Logic.Projects;
 using System.IO;
 using Sumo.Support.Logging;

@@ -70,12 +70,12 @@ namespace Sumo.Logic.Projects.V1
 		public string ModelXmlPath { get { return Path.Combine(this.ProjectDataPath, "sumoproject.xml"); } }
 		public string ModelDllPath { get { return Path.Combine(this.ProjectDataPath, "sumoproject.dll"); } }
 
-		public string GetPlantWideCodeFilePath(bool autosave)
+		public string GetPlantWideCodeFilePath(bool autosave = false)
 		{
 			return Path.Combine(autosave ? this.AutoSaveProjectDataPath : this.ProjectDataPath, "plantwide.xlsx");
 		}
 
-		public string GetSystemStatesPath(bool autosave)
+		public string GetSystemStatesPath(bool autosave = false)
 		{
 			return Path.Combine(autosave ? this.AutoSaveProjectDataPath : this.ProjectDataPath, "systemstate.xml");
 		}

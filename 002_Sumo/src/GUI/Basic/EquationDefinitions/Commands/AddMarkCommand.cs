@@ -5,7 +5,6 @@ using Sumo.Support.Conversion;
 using Sumo.Logic.Projects.V1;
 using Sumo.Support.DataManipulation;
 using Sumo.Logic.Plants;
-using Sumo.Logic.Editing;
 using Sumo.Support.Logging;
 
 namespace Sumo.GUI.Basic.EquationDefinitions.Commands

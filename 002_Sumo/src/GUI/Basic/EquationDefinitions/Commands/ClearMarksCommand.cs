@@ -6,7 +6,6 @@ using Sumo.Logic.Projects.V1;
 using Sumo.Support.DataManipulation;
 using Sumo.Support.Logging;
 using Sumo.Logic.Plants;
-using Sumo.Logic.Editing;
 
 namespace Sumo.GUI.Basic.EquationDefinitions.Commands
 {

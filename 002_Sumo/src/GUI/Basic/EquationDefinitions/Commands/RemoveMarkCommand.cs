@@ -1,4 +1,3 @@
-using Sumo.Logic.Editing;
 using Sumo.Logic.Plants;
 using Sumo.Logic.Projects;
 using Sumo.Logic.Projects.V1;

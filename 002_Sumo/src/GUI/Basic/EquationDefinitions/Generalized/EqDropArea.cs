@@ -6,7 +6,6 @@ using Sumo.Logic.Plants;
 using Sumo.Support.EventArguments;
 using Sumo.SumoExport;
 using Sumo.GUI.Basic.EquationDefinitions.Commands;
-using Sumo.Logic.Topologies;
 using System.Xml;
 using Sumo.Support.DataManipulation;
 using Sumo.Support.Conversion;

@@ -2,7 +2,6 @@ using Sumo.Support.Undomanager;
 using System;
 using System.Linq;
 using System.Windows.Forms;
-using Sumo.GUI.Components;
 using System.Xml;
 using Sumo.Support.DataManipulation;
 using Sumo.Support.Conversion;

@@ -2,13 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
-using Sumo.Logic.Editing;
 using Sumo.Support.DataManipulation;
 using ProcessCodeReader;
 using Sumo.Support.Conversion;
 using Sumo.Support.Logging;
 using Sumo.Logic.Plants;
-using Sumo.Support.Resources;
 
 namespace Sumo.GUI.Basic.EquationDefinitions.Generalized
 {

@@ -1,18 +1,12 @@
 using Sumo.Support.DataManipulation;
 using Sumo.Logic.Projects.V1;
 using System.Windows.Forms;
-using Sumo.GUI.Components;
-using Sumo.GUI.Plants;
 using Sumo.Support.Conversion;
 using Sumo.Support.Undomanager;
 using Sumo.Logic.Plants;
-using Sumo.Logic.Editing;
 using Sumo.GUI.Basic.EquationDefinitions.Commands;
 using ProcessCodeReader;
-using Sumo.Support.Cppsumo;
 using Sumo.Logic.Projects;
-using Sumo.GUI.Engine;
-using Sumo.Support.Resources;
 
 namespace Sumo.GUI.Basic.EquationDefinitions.Generalized
 {

@@ -1,12 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using Sumo.Logic.Editing;
 using Sumo.Support.DataManipulation;
 using ProcessCodeReader;
 using Sumo.Support.Conversion;
 using Sumo.Logic.Plants;
-using Sumo.Support.Resources;
 using Sumo.Support.Undomanager;
 
 namespace Sumo.GUI.Basic.EquationDefinitions.Generalized

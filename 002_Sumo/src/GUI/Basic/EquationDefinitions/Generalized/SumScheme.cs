@@ -1,14 +1,8 @@
 using System.Windows.Forms;
-using Sumo.GUI.Components;
-using Sumo.GUI.Plants;
 using Sumo.Support.DataManipulation;
 using Sumo.Support.Conversion;
-using Sumo.Interop.Loader;
-using Sumo.Support.Cppsumo;
 using Sumo.Support.Undomanager;
-using Sumo.Logic.Editing;
 using ProcessCodeReader;
-using Sumo.Support.Resources;
 
 namespace Sumo.GUI.Basic.EquationDefinitions.Generalized
 {

@@ -27,7 +27,7 @@ namespace Sumo.GUI.Basic.TableViews.OutputDescriptors
             {
                 switch (SumoSettings.GUISettings.VariableIdentifier)
                 {
-                    case VariableIdentifier_e.Symbol:
+                    case SumoSettings.VarIdentifier_e.Symbol:
                         // These keys have no leading "@", unlike the other descriptors' titles.
                         return "TR_TABLEVIEW_HEADER_SYMBOL";
                     default:

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Windows;
 using Sumo.Support.Conversion;
-using Sumo.Support.DataManipulation.Constants;
 using Sumo.Logic.Projects;
 using Sumo.GUI.Basic.TableViews.Interfaces;
 using Sumo.Logic.Plants;

@@ -1,6 +1,5 @@
 using System.Text;
 using Sumo.Support.Conversion;
-using Sumo.Support.Languages;
 using Sumo.GUI.Basic.TableViews.Interfaces;
 namespace Sumo.GUI.Basic.TableViews.ParameterDescriptors
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Text;
 using Sumo.Support.Conversion;
-using Sumo.Support.Languages;
 using Sumo.GUI.Basic.TableViews.Interfaces;
 
 namespace Sumo.GUI.Basic.TableViews.ParameterDescriptors

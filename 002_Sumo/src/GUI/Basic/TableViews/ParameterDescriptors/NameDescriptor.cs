@@ -1,6 +1,5 @@
 using System;
 using Sumo.Support.Conversion;
-using Sumo.Support.DataManipulation.Constants;
 using Sumo.Support.DataManipulation;
 using Sumo.GUI.Basic.TableViews.Interfaces;
 
@@ -24,7 +23,7 @@ namespace Sumo.GUI.Basic.TableViews.ParameterDescriptors
             {
                 switch (SumoSettings.GUISettings.VariableIdentifier)
                 {
-                    case VariableIdentifier_e.Symbol:
+                    case SumoSettings.VarIdentifier_e.Symbol:
                         return "@TR_TABLEVIEW_HEADER_SYMBOL";
                     default:
                         return "@TR_TABLEVIEW_HEADER_NAME";
@@ -36,7 +35,7 @@ namespace Sumo.GUI.Basic.TableViews.ParameterDescriptors
         {
             switch (SumoSettings.GUISettings.VariableIdentifier)
             {
-                case VariableIdentifier_e.Symbol:
+                case SumoSettings.VarIdentifier_e.Symbol:
                     return parameter.Symbol;
                 default:
                     return parameter.Name;
@@ -47,7 +46,7 @@ namespace Sumo.GUI.Basic.TableViews.ParameterDescriptors
         {
             switch (SumoSettings.GUISettings.VariableIdentifier)
             {
-                case VariableIdentifier_e.Symbol:
+                case SumoSettings.VarIdentifier_e.Symbol:
                     return parameter.Name;
                 default:
                     return parameter.Symbol;

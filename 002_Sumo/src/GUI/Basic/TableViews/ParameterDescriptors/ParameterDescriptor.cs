@@ -1,6 +1,5 @@
 using Sumo.GUI.Basic.TableViews.Interfaces;
 using Sumo.Support.Conversion;
-using Sumo.Support.Languages;
 
 namespace Sumo.GUI.Basic.TableViews.ParameterDescriptors
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using Sumo.Logic.Plants;
 using Sumo.Logic.Projects.V1;
-using Sumo.Logic.Basic;
 using Sumo.Logic.Projects;
 using Sumo.Support.Conversion;
 using Sumo.Logic.Models;

@@ -1,4 +1,3 @@
-using Sumo.Logic.Projects.Undo;
 using Sumo.GUI.Charts;
 using Sumo.Logic.Projects.V1;
 using Sumo.GUI.Basic.Panels;

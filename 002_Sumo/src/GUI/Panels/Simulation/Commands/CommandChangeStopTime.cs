@@ -2,9 +2,7 @@ using Sumo.Logic.Projects;
 using Sumo.Logic.Projects.V1;
 using Sumo.Support.Conversion;
 using Sumo.Support.DataManipulation;
-using Sumo.Logic.Plants.SumoCore;
 using System.Windows.Forms;
-using Sumo.GUI.Panels.Simulation.ContentDelivery;
 
 namespace Sumo.GUI.Panels.Simulation.Commands
 {
