@@ -1,7 +1,38 @@
 using System;
+using System.Collections.Generic;
+using Sumo.Logic.Projects;
 
 namespace Sumo.SumoExport
 {
+    /// <summary>
+    /// What Sumo offers a plugin: its events, the general functions, the plant and the command
+    /// manager.
+    /// </summary>
+    public class SumoAPI
+    {
+        internal BasicEnvironment Environment { get; private set; }
+
+        /// <summary>
+        /// The loaded plugins with where each was loaded from.
+        /// </summary>
+        internal Dictionary<ILoadableSumoPlugin, PluginInfo> Plugins { get; private set; }
+
+        public Events Events { get; private set; }
+        public General General { get; private set; }
+        public Plant Plant { get; private set; }
+        public CommandManager CommandManager { get; private set; }
+
+        internal SumoAPI(BasicEnvironment environment)
+        {
+            this.Environment = environment;
+            this.Plugins = new Dictionary<ILoadableSumoPlugin, PluginInfo>();
+            this.Events = new Events(this);
+            this.General = new General(this);
+            this.Plant = new Plant(this);
+            this.CommandManager = new CommandManager(this);
+        }
+    }
+
     /// <summary>
     /// Minimal interface for a software to use and control Sumo
     /// </summary>
@@ -46,6 +77,7 @@ namespace Sumo.SumoExport
     /// <summary>
     /// Detail is the leafs in command tree.
     /// The rest are the branches, which shows message level in status bar in that order. 
+    /// Global commands go to the undo manager as they are.
     /// </summary>
-    public enum CommandLevel { Detail, ProjectModifying, PlantModifying, ModelModifying };
+    public enum CommandLevel { Detail, ProjectModifying, PlantModifying, ModelModifying, Global };
 }

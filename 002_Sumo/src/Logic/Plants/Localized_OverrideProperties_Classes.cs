@@ -472,6 +472,14 @@ namespace Sumo.Logic.Plants
         // the keys of GUIGroups in the evaluation order
         public List<String> OrderedGroupKeys { get; private set; }
 
+        // the units whose attributes a unit of this type takes on, from the most particular to
+        //	the most general: the chosen instance, its model, its type variation (may be null)
+        //	and its model group
+        public ProcUnit Instance { get; set; }
+        public ProcUnit Model { get; set; }
+        public ProcUnit TypeVariation { get; set; }
+        public ProcUnit ModelGroup { get; set; }
+
         public ModelBasedProcUnit(MultiProcessUnit owner)
         {
             this.Owner = owner;

@@ -7,6 +7,7 @@ using Sumo.Support.DataManipulation.BinaryLogic;
 using Sumo.Support.Conversion;
 using Sumo.Support.Initialization;
 using Sumo.Support.Logging;
+using Sumo.Support;
 
 namespace Sumo.Logic.Plants {
     /// <summary>

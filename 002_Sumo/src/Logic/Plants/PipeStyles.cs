@@ -4,9 +4,6 @@ using Sumo.Support.Conversion;
 using Sumo.Engine.Interfaces;
 using Sumo.Logic;
 using System;
-using Sumo.Hfp.Elements;
-using Sumo.Display;
-using Sumo.Support.Solve;
 
 namespace Sumo.Logic.Plants
 {

@@ -87,6 +87,29 @@ namespace Sumo.Logic.Plants
             foreach (var kvp in AttributeGroups)
                 pa.AttributeGroups.Add(kvp.Key, kvp.Value.Clone());
         }
+
+        /// <summary>
+        /// Adds copies of the attributes of pa that this one does not hold yet, so the attributes
+        /// already here take precedence.
+        /// </summary>
+        /// <param name="pa">Attributes to add</param>
+        /// <returns>This instance</returns>
+        public ProcUnitAttributes Merge(ProcUnitAttributes pa)
+        {
+            foreach (var kvp in pa.CustomSVHandling)
+                if (!CustomSVHandling.ContainsKey(kvp.Key))
+                    CustomSVHandling.Add(kvp.Key, kvp.Value.Clone());
+
+            foreach (var kvp in pa.PULevelAttributes)
+                if (!PULevelAttributes.ContainsKey(kvp.Key))
+                    PULevelAttributes.Add(kvp.Key, kvp.Value.Clone());
+
+            foreach (var kvp in pa.AttributeGroups)
+                if (!AttributeGroups.ContainsKey(kvp.Key))
+                    AttributeGroups.Add(kvp.Key, kvp.Value.Clone());
+
+            return this;
+        }
     }
 
     /// <summary>

@@ -4,7 +4,6 @@ using System.IO;
 
 using Ionic.Zip;
 using Sumo.Support.DataManipulation;
-using Sumo.Support.Mathematics.SteamTables;
 using Sumo.Support.Initialization;
 using Sumo.Support.Logging;
 using Sumo.Support.Conversion;
@@ -157,6 +156,16 @@ namespace Sumo.Logic.Plants {
         public string LanguagePrefix { get; set; }
 
         /// <summary>
+        /// Attributes every unit of this component has.
+        /// </summary>
+        public ProcUnitAttributes CompAttributes { get; private set; }
+
+        /// <summary>
+        /// Attributes every process unit has, below those of the component.
+        /// </summary>
+        public ProcUnitAttributes BaseAttributes { get; private set; }
+
+        /// <summary>
         /// Initializes a new instance of the <see cref="SharedPUData" /> class.
         /// </summary>
         public SharedPUData() {
@@ -164,6 +173,8 @@ namespace Sumo.Logic.Plants {
             Images = new List<PUImageEntry>();
             ValidModels = new List<string>();
             InvalidModels = new List<string>();
+            CompAttributes = new ProcUnitAttributes();
+            BaseAttributes = new ProcUnitAttributes();
         }
     }
 }

@@ -9,14 +9,15 @@ using Sumo.Support.Undomanager;
 using Sumo.Logic.Models;
 using Sumo.Support.Initialization;
 using Sumo.Support.Logging;
+using Sumo.Support;
 using Sumo.Support.DataManipulation;
 using Sumo.Support.EventArguments;
 using Sumo.Engine;
 using System.Threading;
 using Sumo.GUI.Panels.PlantConfiguration.Commands;
-using Sumo.Support.Conversion.TSVconversion;
 using Sumo.SumoExport;
 using System.Linq;
+using V1 = Sumo.Logic.Projects.V1;
 
 namespace Sumo.Logic.Plants
 {

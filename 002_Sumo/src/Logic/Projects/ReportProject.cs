@@ -13,7 +13,6 @@ using Sumo.GUI.Charts.Barcharts;
 using Sumo.Support.DataManipulation;
 using Sumo.Logic.Projects.V1;
 using Sumo.GUI.Charts.Piecharts;
-using Sumo.Support.Drawing;
 using Sumo.Support.Initialization;
 using Sumo.GUI.Charts.SankeyCharts;
 using System.Drawing;

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using Sumo.Logic.Projects;
 using Sumo.Support.Conversion;
 using Sumo.Logic.Models;
+using V1 = Sumo.Logic.Projects.V1;
 
 namespace Sumo.Logic.Plants.Commands
 {

@@ -3,6 +3,7 @@ using System.Drawing;
 using Sumo.Logic.Projects;
 using Sumo.Support.Conversion;
 using Sumo.SumoExport;
+using V1 = Sumo.Logic.Projects.V1;
 
 
 namespace Sumo.Logic.Plants.Commands

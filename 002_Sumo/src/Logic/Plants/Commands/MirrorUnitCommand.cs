@@ -1,5 +1,6 @@
 using Sumo.Logic.Projects;
 using Sumo.Support.Conversion;
+using V1 = Sumo.Logic.Projects.V1;
 
 namespace Sumo.Logic.Plants.Commands
 {

@@ -1,6 +1,7 @@
 using Sumo.Logic.Projects;
 using Sumo.Support.Conversion;
 using Sumo.Logic.Plants;
+using V1 = Sumo.Logic.Projects.V1;
 
 namespace Sumo.Logic.Plants.Commands
 {

@@ -8,7 +8,7 @@ namespace Sumo.Logic.Projects.Interfaces
     interface BasicProjectErrorManager
     {
         List<BasicError> ErrorsList { get;  }      
-        void AddError(BasicErrorTypes type, string error, string suggestion, int priority);
+        void AddError(BasicErrorTypes type, string error, string suggestion, int priority = 0);
         
         // Needed by ErrorManager
         void Clear();

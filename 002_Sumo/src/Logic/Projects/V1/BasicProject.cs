@@ -22,6 +22,7 @@ using ProgressEventArgs = Sumo.Support.EventArguments.ProgressEventArgs;
 using SaveEventArgs = Sumo.Support.EventArguments.SaveEventArgs;
 using ModelOptionChange = Sumo.Logic.SystemCodes.Commands.ChangeModelOptionCommand;
 using ModelOption = Sumo.Logic.SystemCodes.ModelOptionTable;
+using BasicProjectErrorManager = Sumo.Logic.Projects.Interfaces.BasicProjectErrorManager;
 
 namespace Sumo.Logic.Projects.V1
 {
