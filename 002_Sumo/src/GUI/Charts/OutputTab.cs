@@ -3,7 +3,6 @@ using System.Windows.Forms;
 using System.Xml;
 using Sumo.Engine;
 using Sumo.Engine.Interfaces;
-using Sumo.Engine.Interfaces.VariableStorage;
 using Sumo.Logic.Projects.V1;
 using Sumo.GUI.Charts.Interfaces;
 using Sumo.GUI.Charts.Styles;

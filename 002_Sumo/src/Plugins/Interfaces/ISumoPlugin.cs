@@ -5,7 +5,6 @@ using Sumo.Support.Initialization;
 
 namespace Sumo.Plugins.Interfaces
 {
-    using Sumo.Support.Security;
     using Sumo.GUI.Main;
 
     /// <summary>

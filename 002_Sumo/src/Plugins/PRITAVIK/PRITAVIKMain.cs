@@ -10,18 +10,15 @@ using Sumo.Support.Conversion;
 using Sumo.GUI.Charts.Tables;
 using Sumo.GUI.Basic.TableViews.OutputDescriptors;
 using Sumo.GUI.Charts.Barcharts;
-using Sumo.GUI.Charts.Charts;
 using Sumo.Support.DataManipulation;
 using Sumo.Logic.Plants;
 using System.Text.RegularExpressions;
 using Sumo.Support.Undomanager;
-using Sumo.Support.Processes;
 using Sumo.Support.Initialization;
 using Sumo.GUI.Charts.Timecharts;
 using Sumo.GUI.Charts;
 using Sumo.GUI.Charts.Timecharts.CustomCharts;
 using Sumo.GUI.Charts.Barcharts.CustomCharts;
-using Sumo.Support.State;
 using System.Xml;
 using Sumo.Logic.Projects;
 

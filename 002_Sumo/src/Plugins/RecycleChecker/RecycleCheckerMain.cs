@@ -72,13 +72,13 @@ namespace Sumo.Plugins.RecycleChecker
                 {
                     metal = true;
                 }
-                if(pu.Attributes.IsAttributePresent("Volumeless"))
+                if(pu.Attributes.IsAttributePresent("Volumeless") != AttributePresent.NotPresent)
                 {
                     volumeless = true;
                 }
                 foreach(Connector conn in pu.Connectors)
                 {
-                    if(conn.CType == ConnectorType.Influent)
+                    if(conn.CType == ConIO.Inp)
                     {
                         inConn++;
                     }
@@ -119,7 +119,7 @@ namespace Sumo.Plugins.RecycleChecker
                 queue.RemoveFirst();
                 foreach(Connector conn in current.Connectors)
                 {
-                    if(conn.CType == ConnectorType.Influent && conn.Pipes.Count > 0)
+                    if(conn.CType == ConIO.Inp && conn.Pipes.Count > 0)
                     {
                         foreach(Pipe pipe in conn.Pipes)
                         {

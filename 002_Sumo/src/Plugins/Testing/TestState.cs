@@ -1,7 +1,5 @@
 namespace Sumo.Plugins.Testing
 {
-    using Sumo.Logic.Projects.EventArguments;    // REMOVABLE
-
     /// <summary>
     /// None comes last, after the waiting states.
     /// </summary>

@@ -18,8 +18,6 @@ using System.Globalization;
 using Sumo.GUI.Basic.Panels;
 using System.Drawing;
 using System.Diagnostics;
-using Sumo.Logic.Plants.ModelLanguage;
-using Sumo.Logic.Plants.Shared.MultiPUObjects;
 
 namespace Sumo.Plugins.Testing
 {

@@ -10,7 +10,6 @@ using Sumo.Logic.Projects.Interfaces;
 using Sumo.Engine.Interfaces;
 using Sumo.Support.Conversion;
 using Sumo.Support.Logging;
-using Sumo.Support.Undomanager.Commands;
 using Sumo.GUI.Charts.Barcharts.CustomCharts;
 
 using Drawing = System.Drawing;
@@ -23,9 +22,7 @@ namespace Sumo.GUI.Charts.Barcharts
     using Barcharts.Commands;
     using Basic;
     using Engine;
-    using Engine.Events;
     using Styles;
-    using Styles.Xml;
     using Support.Undomanager;
     using System.Xml;
 
@@ -594,7 +591,7 @@ namespace Sumo.GUI.Charts.Barcharts
 									if (reference.Type == VariableType.Undefined)
 									{
 										_table.Project.ErrorManager.AddError(
-											BasicErrorTypes.PROJECTISSUE_ERROR,
+											BasicErrorTypes.Error,
 											LanguageSupport.Instance().Translate("@PROJECTISSUES_BARCHARTCOLUMNMISSING",
                                                                                  (node.ParentNode.Attributes["name"] != null) ? node.ParentNode.Attributes["name"].Value : "(null)",
 											                                     pnode.Attributes["name"].Value),

@@ -20,7 +20,6 @@ using Sumo.Support.Conversion;
 using Sumo.Support.DataManipulation;
 using Sumo.Support.Logging;
 using Sumo.Support.Undomanager;
-using Sumo.Support.Undomanager.NonConcreteCommands;
 
 namespace Sumo.GUI.Charts.Piecharts
 {

@@ -1,15 +1,12 @@
 using System.Drawing.Printing;
 using System.Linq;
 using Sumo.Engine;
-using Sumo.GUI.Base;
 using Sumo.GUI.Charts.Piecharts.Commands;
 using Sumo.GUI.Charts.Piecharts.CustomCharts;
-using Sumo.Logic.Jobs;
 using Sumo.Logic.Plants;
 using Sumo.Logic.Plants.Commands;
 using Sumo.Logic.Projects.V1;
 using Sumo.Support.Undomanager;
-using SMT16;
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;

@@ -9,7 +9,6 @@ using Sumo.Logic.Projects.V1;
 using Sumo.Support.Initialization;
 using Sumo.Support.Conversion;
 using Sumo.Logic.Plants;
-using Sumo.GUI.Plants;
 using Sumo.Support.DataManipulation;
 using Sumo.GUI.Basic.Drawingboards;
 using Sumo.Support.EventArguments;
@@ -169,7 +168,7 @@ namespace Sumo.GUI.Charts.SankeyCharts
             }
             string sumoName;
             string name = SankeySymbol;
-            if (SumoSettings.GUISettings.VariableIdentifier == NameIdentifierType.Symbol
+            if (SumoSettings.GUISettings.VariableIdentifier == SumoSettings.VarIdentifier_e.Symbol
                 && _table.Project.Environment.Engine.Core.Variables != null)
             {
                 // When several pipes match, the name from the last one is used.
@@ -466,7 +465,7 @@ namespace Sumo.GUI.Charts.SankeyCharts
             if (_table.Project.Engine.IsModelLoaded && _table.Project.Engine.Core.VariablesBySumoSymbols.ContainsKey(sumoName))
             {
                 Sumo.Engine.Variable var = _table.Project.Engine.Core.VariablesBySumoSymbols[sumoName];
-                if (var.Type == Sumo.Engine.TypeVariable.RealPipe)
+                if (var.Type == Sumo.Engine.CType_e.REAL)
                 {
                     returnValue = _table.Project.Engine.GetCurrentValue(var.FullName);
                     try

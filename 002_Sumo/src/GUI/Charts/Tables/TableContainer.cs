@@ -22,7 +22,6 @@ namespace Sumo.GUI.Charts.Tables
     using Sumo.GUI.Basic.ScrollBars;
     using Sumo.GUI.Charts.Tables.CustomCharts;
     using Sumo.GUI.Charts.Tables.Commands;
-    using Sumo.GUI.Controls;
     using Sumo.GUI.Basic.DecimalControls;
     using Sumo.Logic.Plants;
     using Sumo.Support.Logging;

@@ -10,16 +10,8 @@ using Sumo.Support.Undomanager;
 using Sumo.Support.Conversion;
 using Sumo.Support.DataManipulation;
 using Sumo.Support;
-using Sumo.GUI.Charts.Charting;
-using Sumo.GUI.Charts.Charting.Commands;
 using Sumo.Logic.Plants.Commands;
-using Sumo.GUI.Charts.Charting.Placeholders;
 using Sumo.Logic.Projects;
-using Sumo.Logic.Solvers;
-using Sumo.Basic.Entity;
-using Sumo.GUI.Charts.Charting.EditForms;
-using Sumo.Logic.Plants.Connectors;
-using Sumo.File.FileIO;
 using Sumo.GUI.Basic.TableViews.OutputDescriptors;
 using Sumo.SumoExport;
 

@@ -1,6 +1,5 @@
 namespace Sumo.GUI.Charts.Timecharts
 {
-    using Sumo.GUI.Charts.Timecharts.Serializer;
 
     /// <summary>
     /// Saves or loads a time chart to a file in the context of a project.

@@ -2,11 +2,6 @@ using System.Windows.Forms;
 
 using CodersLab.Windows.Controls;
 
-#if !PLUGINTEST
-using LibPlotWrapper = Sumo.GUI.Charts.Timecharts.LibPlot.LibPlotWrapper;
-using RNetWrapper = Sumo.GUI.Charts.Timecharts.RNet.RNetWrapper;
-#endif
-
 using Sumo.Support.DataManipulation;
 
 namespace Sumo.GUI.Charts.Timecharts
@@ -14,10 +9,7 @@ namespace Sumo.GUI.Charts.Timecharts
     using Sumo.GUI.Basic.Drawingboards;
     using Sumo.GUI.Basic.Panels;
     using Sumo.GUI.Charts.Interfaces;
-    using Sumo.GUI.Charts.Timecharts.CustomCharts.Interfaces;
-    using Sumo.GUI.Charts.Timecharts.Dialogs;
     using Sumo.Logic.Projects.V1;
-    using Sumo.RPlots;
 
     enum InitialPage { General = 0, Axes = 1, Lines = 2, Export = 3 }
 

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Sumo.Logic.Projects;
 using Sumo.Logic.Projects.V1;
 using Sumo.Support.Conversion;
-using Sumo.Support.Conversion.DataStructures;
 using Sumo.Support.EventArguments;
 using Sumo.GUI.Charts.Barcharts.CustomCharts;
 

@@ -5,7 +5,6 @@ using System.Drawing;
 using Sumo.Support.Conversion;
 using Sumo.Support.DataManipulation;
 using Sumo.GUI.Charts.Interfaces;
-using Sumo.GUI.Windowing.GUIItemLists.Chemical;
 
 namespace Sumo.GUI.Charts.Barcharts.CustomCharts
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using System.Drawing;
 using System.Drawing.Drawing2D;
-using Sumo.Support.Description;
 using Sumo.GUI.Basic.TableViews.OutputDescriptors;
 using Sumo.Support.Conversion;
 using Sumo.Logic.Projects.V1;

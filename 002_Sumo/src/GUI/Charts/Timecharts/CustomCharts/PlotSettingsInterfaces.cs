@@ -3,6 +3,6 @@ namespace Sumo.GUI.Charts.Timecharts.CustomCharts
     /// <summary>
     /// Max closes the enum, for looping.
     /// </summary>
-    enum AutoMode { None, Growing, Window }
+    enum AutoMode { Off, Growing, Window, Fixed = Off }
     enum PointStyle { None, Circle, Diamond, Square, Max }
 }

@@ -10,7 +10,6 @@ using System.IO;
 using System.Text;
 using Sumo.Support.Conversion;
 using Sumo.Support.DataManipulation;
-using Sumo.Support.DataManipulation.Constants;
 using Sumo.GUI.Charts.Interfaces;
 
 namespace Sumo.GUI.Charts.Timecharts.CustomCharts

@@ -4,7 +4,6 @@ using System.Drawing.Drawing2D;
 using System.Windows.Forms;
 using Sumo.Engine;
 using Sumo.GUI.Charts.Interfaces;
-using Sumo.GUI.Support.Drawing;
 using Sumo.Logic.Projects;
 using Sumo.Support.Conversion;
 using Sumo.Support.Logging;
