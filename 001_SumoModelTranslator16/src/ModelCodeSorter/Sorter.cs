@@ -5,7 +5,6 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using SumoModelTranslator16;
 using SumoModelTranslator16.Interfaces;
-using SumoModelTranslator16.PrecompiledHeaders;
 using SumoModelTranslator16.Utilities;
 
 namespace ModelCodeSorter

@@ -196,7 +196,7 @@ namespace ProcessCodeLexer
             return ExtractIndexSymbol(arrayBlock,out dummy);
         }
 
-        public static void ExpandCodeLines(this Expander exp, IPreProcess preprocessor, IList<SumoCode> source, string sheetName, List<SumoCode> expandedCodeAccumulator, IList<SumoCode> attributes, GroupedList<SumoCode> handlings)
+        public static void ExpandCodeLines(this Expander exp, IPreProcess preprocessor, IList<SumoCode> source, string sheetName, List<SumoCode> expandedCodeAccumulator, IList<SumoCode> attributes = null, GroupedList<SumoCode> handlings = null)
         {
             var lineCounter = 0;
             var ca = new CompositArray();

@@ -860,7 +860,7 @@ namespace ProcessCodeTranslator
                     Rule rule = new Rule(l.GetProperty("Rule"), null, null);
                     // The array notation characters are trimmed off so the bare dimension name can
                     // be looked up.
-                    string dimensionSymbol = rule.PeekFirstArrayRule().Trim(Constants.Expansion.ArrayNotationChars);
+                    string dimensionSymbol = rule.PeekFirstArrayRule().Trim(ProcessCodeLexer.Constants.Expansion.ArrayNotationChars);
                     if (!dimensionSymbolLookup.Contains(dimensionSymbol))
                     {
                         throw new GUIFriendlyException(Messages.DimensionNotFound, "@ERROR_SMT_DIMENSIONNOTFOUND", ExceptionSource.ProcessCode)

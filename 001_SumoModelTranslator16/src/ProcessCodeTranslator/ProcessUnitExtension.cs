@@ -26,8 +26,8 @@ namespace ProcessCodeTranslator
         public static string Decorate(this ProcessUnit pu, string source, string modelName, out string nameSpace, out string pipeName)
         {
             pipeName = null;
-            Match m = Constants.Expansion.RegexNamespace.Match(source.ToString());
-            string symbol = Constants.Expansion.RegexNamespace.Replace(source.ToString(), "");
+            Match m = ProcessCodeLexer.Constants.Expansion.RegexNamespace.Match(source.ToString());
+            string symbol = ProcessCodeLexer.Constants.Expansion.RegexNamespace.Replace(source.ToString(), "");
 
             if (modelName == null)
             {
@@ -63,7 +63,7 @@ namespace ProcessCodeTranslator
 
             string parentNamespace = pu.ParentNamespace();
 
-            StringBuilder bld = SumoStringBuilderCache.Acquire();
+            StringBuilder bld = SumoStringBuilderCache.Acquire(16);
             // not valid expression
             if (!m.Success)
             {
@@ -157,7 +157,7 @@ namespace ProcessCodeTranslator
                 ? portResult.ProcessUnitName + currentPrefix
                 : portResult.PipeName;
 
-            StringBuilder bld = SumoStringBuilderCache.Acquire();
+            StringBuilder bld = SumoStringBuilderCache.Acquire(16);
             bld.Append("Sumo__");
             bld.Append(portResult.Namespace);
             bld.Append(pipeName); // Argon

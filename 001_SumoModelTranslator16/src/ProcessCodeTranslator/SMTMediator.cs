@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Xml;
-using Decorator;
+using SystemSettings = ProcessCodeTranslator.Decorator.SystemSettings;
 using ModelCodeSorter;
 using ProcessCodeLexer;
 using ProcessCodeReader;

@@ -47,7 +47,7 @@ namespace SMT
 
 					HashSet<string> additionalProcessCodePath = new HashSet<string>(options.AdditionalProcessCodePath.Split(';'));
 
-					ProcessCodeTranslator.Translator trr = ProcessCodeTranslator.Translator.CreateFromExe(options.InstanceFile, additionalProcessCodePath, log, options.NoSort);
+					ProcessCodeTranslator.ITranslateProcessCode trr = ProcessCodeTranslator.Translator.CreateFromExe(options.InstanceFile, additionalProcessCodePath, log, options.NoSort);
 					trr.SerializeToXml(options.OutputFile);
 				}
 				catch (GUIFriendlyException ge)
@@ -84,7 +84,7 @@ namespace SMT
 					// duplicate paths, and an empty string yields a single empty entry.
 					HashSet<string> additionalProcessCodePath = new HashSet<string>(options.AdditionalProcessCodePath.Split(';'));
 
-					ProcessCodeTranslator.Translator trr = ProcessCodeTranslator.Translator.CreateFromExe(options.InstanceFile, additionalProcessCodePath, log, options.NoSort);
+					ProcessCodeTranslator.ITranslateProcessCode trr = ProcessCodeTranslator.Translator.CreateFromExe(options.InstanceFile, additionalProcessCodePath, log, options.NoSort);
 					trr.SerializeToXml(options.OutputFile);
 					translationResult = TranslationSuccess;
 				}

@@ -439,6 +439,16 @@ namespace SumoModelTranslator16
 			return true;
 		}
 
+		public string Indent()
+		{
+			return "";
+		}
+
+		public string IndentBody()
+		{
+			return "";
+		}
+
 		/// <summary>
 		/// Renders the surrounding code around the code exposed by the class implementing the ModelCodeProvider.
 		/// 

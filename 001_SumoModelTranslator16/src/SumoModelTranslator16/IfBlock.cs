@@ -194,6 +194,16 @@ namespace SumoModelTranslator16
 			return true;
 		}
 
+		public string Indent()
+		{
+			return "";
+		}
+
+		public string IndentBody()
+		{
+			return "";
+		}
+
 		/// <summary>
 		/// The markers are plain comment lines; the condition itself is emitted by the surrounded
 		/// code.

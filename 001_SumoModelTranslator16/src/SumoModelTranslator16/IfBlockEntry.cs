@@ -163,6 +163,16 @@ namespace SumoModelTranslator16
 			return Operator != "";
 		}
 
+		public string Indent()
+		{
+			return "";
+		}
+
+		public string IndentBody()
+		{
+			return "";
+		}
+
 		/// <summary>
 		/// Renders the surrounding code around the code exposed by the class implementing the ModelCodeProvider.
 		/// </summary>

@@ -7,8 +7,6 @@ using System.Text;
 using System.Diagnostics;
 using System.Text.RegularExpressions;
 using SumoModelTranslator16.Utilities;
-using Utl = SumoModelTranslator16.Utilities;
-using Common = SumoModelTranslator16.Utilities.Common;
 namespace SumoModelTranslator16
 {
     [System.Runtime.InteropServices.ComVisible(false)]
@@ -153,12 +151,23 @@ namespace SumoModelTranslator16
             return AllFunctionDefs;
         }
 
+        /// <summary>
+        /// True when the name is a C++ function or keyword, or a function the system code or a
+        /// unit defines, by its name or its C++ symbol.
+        /// </summary>
+        public bool IsFunction(string name)
+        {
+            return SystemSettings.CPPFunctions.Any(f => f.CPPName == name)
+                || SystemSettings.FunctionDefinitions.Values.Concat(ProcessUnits.SelectMany(pu => pu.FunctionDefinitions.Values))
+                    .Any(f => f.FunctionName == name || f.CPPSymbol == name);
+        }
+
         private XmlDocument GetModelCodeXML()
         {
-            Utl.ExcelParser.Log("IntegratedModel.GetModelCodeXML() started");
+            ExcelParser.Log("IntegratedModel.GetModelCodeXML() started");
             FillIntegratedModelCode();
             XmlDocument result = this.GenerateXMLDoc();
-            Utl.ExcelParser.Log("IntegratedModel.GetModelCodeXML() ended");
+            ExcelParser.Log("IntegratedModel.GetModelCodeXML() ended");
             return result;
         }
 
@@ -190,7 +199,7 @@ namespace SumoModelTranslator16
 
             Dictionary<string, string> algebraicLoopSections = this.CreateAlgebraicSections(this.ModelCodeContainer);
 
-            Utl.ExcelParser.Log("IntegratedModel.GetModelCodeXML() starting iteration");
+            ExcelParser.Log("IntegratedModel.GetModelCodeXML() starting iteration");
 
             List<Parameter> systemParameters = this.SystemSettings.SystemParameters != null
                 ? this.SystemSettings.SystemParameters.ParameterEntries.SelectMany((ParentedInfoTypeList<Parameter> paramList) => paramList).ToList()
@@ -205,11 +214,11 @@ namespace SumoModelTranslator16
             // whole document is dropped and null is returned.
             foreach (string blockName in this.ModelCodeContainer.ModelCodeCont.Keys)
             {
-                if (Utl.ExcelParser.IsXmlGenerationCanceled)
+                if (ExcelParser.IsXmlGenerationCanceled)
                 {
                     return null;
                 }
-                Utl.ExcelParser.Log("IntegratedModel.GetModelCodeXML() Iterating on block: " + blockName);
+                ExcelParser.Log("IntegratedModel.GetModelCodeXML() Iterating on block: " + blockName);
 
                 XmlNode nodeBlock = xmldoc.CreateElement("block");
                 XmlAttribute blockNameAttr = xmldoc.CreateAttribute("name");
@@ -219,7 +228,7 @@ namespace SumoModelTranslator16
 
                 foreach (string sectionName in this.ModelCodeContainer.ModelCodeCont[blockName].Keys)
                 {
-                    if (Utl.ExcelParser.IsXmlGenerationCanceled)
+                    if (ExcelParser.IsXmlGenerationCanceled)
                     {
                         return null;
                     }
@@ -330,7 +339,7 @@ namespace SumoModelTranslator16
                                 }
                                 else
                                 {
-                                    Utl.ExcelParser.Log("Warning: no solver settings!");
+                                    ExcelParser.Log("Warning: no solver settings!");
                                 }
                             }
 
@@ -374,11 +383,11 @@ namespace SumoModelTranslator16
                 }
             }
 
-            if (Utl.ExcelParser.IsXmlGenerationCanceled)
+            if (ExcelParser.IsXmlGenerationCanceled)
             {
                 return null;
             }
-            Utl.ExcelParser.Log("IntegratedModel.GetModelCodeXML() steady state started.");
+            ExcelParser.Log("IntegratedModel.GetModelCodeXML() steady state started.");
             XmlSteadyStateSolver sss = XmlSteadyStateSolver.Create(xmldoc);
             if (sss != null)
             {
@@ -401,7 +410,7 @@ namespace SumoModelTranslator16
         {
             if (this.SystemSettings.SystemParameters == null)
             {
-                Utl.ExcelParser.Log("Warning: No System parameters!");
+                ExcelParser.Log("Warning: No System parameters!");
                 return;
             }
 
@@ -486,7 +495,7 @@ namespace SumoModelTranslator16
 
         private void CreateFunctionDefinitions(XmlDocument xmldoc, XmlNode codeBlocks)
         {
-            Utl.ExcelParser.Log("IntegratedModel.CreateFunctionDefinitions(...) started");
+            ExcelParser.Log("IntegratedModel.CreateFunctionDefinitions(...) started");
 
             XmlNode nodeBlock = xmldoc.CreateElement("block");
             XmlAttribute blockNameAttr = xmldoc.CreateAttribute("name");
@@ -535,12 +544,12 @@ namespace SumoModelTranslator16
                 nodeBlockSection.AppendChild(nodeBlockCodeSection);
                 nodeBlockCodeSection.AppendChild(block);
             }
-            Utl.ExcelParser.Log("IntegratedModel.CreateFunctionDefinitions(...) end.");
+            ExcelParser.Log("IntegratedModel.CreateFunctionDefinitions(...) end.");
         }
 
         private void CreateVariableDefinitions(ModelCodeContainer codeContainer, XmlDocument xmldoc, XmlNode variabledefinitions)
         {
-            Utl.ExcelParser.Log("IntegratedModel.CreateVariableDefinitions(...) started.");
+            ExcelParser.Log("IntegratedModel.CreateVariableDefinitions(...) started.");
             HashSet<TypedIdentifier> variables = codeContainer.GetAllIdentifiersWithReorderedDimensions();
 
             HashSet<string> distinctVariables = new HashSet<string>();
@@ -593,12 +602,12 @@ namespace SumoModelTranslator16
                     XmlAttribute variableAttrDimensionVariables = xmldoc.CreateAttribute("arrayDimensionVariables");
                     // An explicit Dimension takes precedence over the list of dimension variables.
                     // The same string is then the key into the dimension catalog.
-                    variableAttrDimensionVariables.Value = string.IsNullOrEmpty(id.Dimension) ? Utl.Common.GetCommaSeparatedList(id.ArrayDimensionVariables) : id.Dimension;
+                    variableAttrDimensionVariables.Value = string.IsNullOrEmpty(id.Dimension) ? Common.GetCommaSeparatedList(id.ArrayDimensionVariables) : id.Dimension;
                     XmlAttribute variableAttrDimensions = xmldoc.CreateAttribute("dimensions");
 
                     string dimensions;
                     dimensionCatalog.TryGetValue(variableAttrDimensionVariables.Value, out dimensions);
-                    variableAttrDimensions.Value = string.IsNullOrEmpty(dimensions) ? Utl.Common.GetCommaSeparatedList(id.InitialDimensions) : dimensions;
+                    variableAttrDimensions.Value = string.IsNullOrEmpty(dimensions) ? Common.GetCommaSeparatedList(id.InitialDimensions) : dimensions;
                     nodeVariable.Attributes.Append(variableAttrDimensions);
                     nodeVariable.Attributes.Append(variableAttrDimensionVariables);
                 }
@@ -633,7 +642,7 @@ namespace SumoModelTranslator16
                 }
                 else
                 {
-                    nodeSumoSymbol.InnerText = Utl.Common.CommaToUnderscore(id.SumoSymbol);
+                    nodeSumoSymbol.InnerText = Common.CommaToUnderscore(id.SumoSymbol);
                 }
                 nodeVariable.AppendChild(nodeSumoSymbol);
 
@@ -648,7 +657,7 @@ namespace SumoModelTranslator16
                 variabledefinitions.AppendChild(nodeVariable);
             }
 
-            Utl.ExcelParser.Log("IntegratedModel.CreateVariableDefinitions(...) end.");
+            ExcelParser.Log("IntegratedModel.CreateVariableDefinitions(...) end.");
         }
 
         private void AddParameterInfo(XmlDocument xmldoc, XmlNode variabledefinition, TypedIdentifier identifier, List<Parameter> sysParams)
@@ -755,7 +764,7 @@ namespace SumoModelTranslator16
             {
                 return;
             }
-            Utl.ExcelParser.Log("IntegratedModel.CreateSystemParameters(...) started.");
+            ExcelParser.Log("IntegratedModel.CreateSystemParameters(...) started.");
 
             foreach (ParentedInfoTypeList<Parameter> paramList in this.SystemSettings.SystemParameters.ParameterEntries)
             {
@@ -792,14 +801,14 @@ namespace SumoModelTranslator16
                 }
             }
 
-            Utl.ExcelParser.Log("IntegratedModel.CreateSystemParameters(...) end.");
+            ExcelParser.Log("IntegratedModel.CreateSystemParameters(...) end.");
         }
 
         public void SaveModelCodeXMLToFile(string fileName)
         {
             // The cancel flag is cleared before and after generation, so a cancel request only
             // affects the run in progress.
-            Utl.ExcelParser.IsXmlGenerationCanceled = false;
+            ExcelParser.IsXmlGenerationCanceled = false;
             XmlWriterSettings settings = new XmlWriterSettings();
             settings.Encoding = Encoding.UTF8;
             settings.ConformanceLevel = ConformanceLevel.Document;
@@ -811,12 +820,12 @@ namespace SumoModelTranslator16
 
             XmlDocument xdoc = this.GetModelCodeXML();
 
-            Utl.ExcelParser.IsXmlGenerationCanceled = false;
+            ExcelParser.IsXmlGenerationCanceled = false;
             // A null document means generation was cancelled, and then no file is written.
             if (xdoc == null)
             {
-                Utl.ExcelParser.Log();
-                Utl.ExcelParser.Log("XML generation aborted!");
+                ExcelParser.Log();
+                ExcelParser.Log("XML generation aborted!");
                 return;
             }
 
@@ -831,7 +840,7 @@ namespace SumoModelTranslator16
 
         public void StreamToXml(string fileName)
         {
-            Utl.ExcelParser.IsXmlGenerationCanceled = false;
+            ExcelParser.IsXmlGenerationCanceled = false;
             XmlWriterSettings settings = new XmlWriterSettings();
             settings.Encoding = Encoding.UTF8;
             settings.ConformanceLevel = ConformanceLevel.Document;
@@ -866,7 +875,7 @@ namespace SumoModelTranslator16
             StreamSystemParameters(xml);
             xml.WriteEndElement();
             sw.Stop();
-            Utl.ExcelParser.Log("Xml system parameters created - " + sw.ElapsedMilliseconds + "ms.");
+            ExcelParser.Log("Xml system parameters created - " + sw.ElapsedMilliseconds + "ms.");
         }
 
         private void AddVariables(XmlWriter xml)
@@ -877,7 +886,7 @@ namespace SumoModelTranslator16
             this.StreamVariableDefinitions(ModelCodeContainer, xml);
             xml.WriteEndElement();
             sw.Stop();
-            Utl.ExcelParser.Log("Xml variables created - " + sw.ElapsedMilliseconds + "ms.");
+            ExcelParser.Log("Xml variables created - " + sw.ElapsedMilliseconds + "ms.");
         }
 
         private void AddCodeBlocks(XmlWriter xml)
@@ -889,7 +898,7 @@ namespace SumoModelTranslator16
             this.StreamCodeBlocks(xml);
             xml.WriteEndElement();
             sw.Stop();
-            Utl.ExcelParser.Log("Xml Code blocks created - " + sw.ElapsedMilliseconds + "ms.");
+            ExcelParser.Log("Xml Code blocks created - " + sw.ElapsedMilliseconds + "ms.");
         }
 
         private void StreamSystemParameters(XmlWriter xml)
@@ -1054,7 +1063,7 @@ namespace SumoModelTranslator16
 
             foreach (string blockName in this.ModelCodeContainer.ModelCodeCont.Keys)
             {
-                if (Utl.ExcelParser.IsXmlGenerationCanceled)
+                if (ExcelParser.IsXmlGenerationCanceled)
                 {
                     return;
                 }
@@ -1179,17 +1188,17 @@ namespace SumoModelTranslator16
 
         private void FillIntegratedModelCode()
         {
-            if (Utl.ExcelParser.IsXmlGenerationCanceled)
+            if (ExcelParser.IsXmlGenerationCanceled)
             {
                 return;
             }
             // This is set before any unit code is filled. It is shared state, so only one plant
             // can be translated at a time.
-            Utl.ExcelParser.PlantInstance = this;
+            ExcelParser.PlantInstance = this;
             Handling instanceGasPhaseHandling = Common.GetHandlingFromString(this.GasPhase);
             this.ApplyInstanceLevelSVHandlingRec(this.ProcessUnits, instanceGasPhaseHandling);
             this.IncludePlantWideCode();
-            Utl.ExcelParser.Log("IntegratedModel.FillIntegratedModelCode() started");
+            ExcelParser.Log("IntegratedModel.FillIntegratedModelCode() started");
             ModelCodeContainer modelCodeContainer = new ModelCodeContainer(this);
             this.ModelCodeContainer = modelCodeContainer;
 
@@ -1207,9 +1216,9 @@ namespace SumoModelTranslator16
 
             // Translation to C++ must come before normalization, identity removal and sorting,
             // because all of those work on the translated entries.
-            Utl.ModelCodeHandler.TranslateToCPP(ref modelCodeContainer, this.GetFunctionDefinitions(), this.SystemSettings);
+            ModelCodeHandler.TranslateToCPP(ref modelCodeContainer, this.GetFunctionDefinitions(), this.SystemSettings);
 
-            Utl.ModelCodeHandler.NormalizeCodeEntries(ref modelCodeContainer);
+            ModelCodeHandler.NormalizeCodeEntries(ref modelCodeContainer);
 
             this.ModelCodeContainer = modelCodeContainer;
 
@@ -1229,7 +1238,7 @@ namespace SumoModelTranslator16
 
             this.ModelCodeContainer = modelCodeContainer;
 
-            Utl.ExcelParser.Log("IntegratedModel.FillIntegratedModelCode() ended");
+            ExcelParser.Log("IntegratedModel.FillIntegratedModelCode() ended");
         }
 
         void CheckPortsOfProcessUnits(IEnumerable<ProcessUnit> source) 
@@ -1362,7 +1371,7 @@ namespace SumoModelTranslator16
             try
             {
 
-                CodeContainer commonCode = Utl.ExcelParser.GetCodeFromFile(extraCodeFile);
+                CodeContainer commonCode = ExcelParser.GetCodeFromFile(extraCodeFile);
                 ProcessUnit firstRoot = this.ProcessUnits.First();
                 foreach (AssignmentBlock assignment in firstRoot.ProcessUnitCode.AssignmentBlocks)
                 {
@@ -1375,7 +1384,7 @@ namespace SumoModelTranslator16
                 firstRoot.ProcessUnitCode = commonCode;
 
                 // add the parameters as well
-                firstRoot.Parameters.ParameterEntries.AddRange(Utl.ExcelParser.GetParametersFromFile(extraCodeFile).ParameterEntries);
+                firstRoot.Parameters.ParameterEntries.AddRange(ExcelParser.GetParametersFromFile(extraCodeFile).ParameterEntries);
             }
             catch (Exception ex) 
             {

@@ -306,7 +306,7 @@ namespace SumoModelTranslator16
                 {
                     // To-ports and from-ports walk up the parent units in different ways to find
                     // the outermost connected namespace.
-                    _normalizedNamespace = port.Direction == PortDirection.To ? FindInToConnections(pu, port.InternalName) : FindInFromConnections(pu, port.InternalName);
+                    _normalizedNamespace = port.Direction == ConnectionDirection.Input ? FindInToConnections(pu, port.InternalName) : FindInFromConnections(pu, port.InternalName);
                 } 
             }
             return _normalizedNamespace;

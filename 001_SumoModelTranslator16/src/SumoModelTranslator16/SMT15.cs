@@ -93,8 +93,8 @@ namespace SumoModelTranslator16 {
                 }
             }
 
-            throw new SumoModelTranslator16.Utl.GUIFriendlyException("Cannot find model in process unit", "@ERROR_SMT_CANNOTFINDMODELINPU", SumoModelTranslator16.Utl.ExceptionSource.ProcessCode) {
-                       Data = { [SumoModelTranslator16.Utl.ExDataKey.Model] = modelName, [SumoModelTranslator16.Utl.ExDataKey.ProcessUnit] = Name }
+            throw new global::Utl.GUIFriendlyException("Cannot find model in process unit", "@ERROR_SMT_CANNOTFINDMODELINPU", global::Utl.ExceptionSource.ProcessCode) {
+                       Data = { [global::Utl.ExDataKey.Model] = modelName, [global::Utl.ExDataKey.ProcessUnit] = Name }
                    };
         }
 

@@ -55,7 +55,8 @@ namespace SumoModelTranslator16
         Integrated = 1,
         Set = 2,
         Balancing = 3,
-        Algebraic = 4
+        Algebraic = 4,
+        Dynamic = 5
     }
 
     [ComVisible(false)]

@@ -47,7 +47,7 @@ namespace SumoModelTranslator16.ExcelIntegration
 		/// <summary>
 		/// Builds a name-to-value lookup from the model settings.
 		/// </summary>
-		internal static Dictionary<string, string> ToModelCatalog(IEnumerable<Setting> models)
+		internal static Dictionary<string, string> ToModelCatalog(this IEnumerable<Setting> models)
 		{
 			// ToDictionary throws if two settings share a Name, and also if a Name is null.
 			return models.ToDictionary(m => m.Name, a => a.Value);
@@ -57,7 +57,7 @@ namespace SumoModelTranslator16.ExcelIntegration
 		/// Copies the table row into SumoCode under the column names used by the spreadsheet, such
 		/// as "Unit component" and "Unit name", rather than the field names.
 		/// </summary>
-		internal static ProcessCodeReader.SumoCode ToSumoCode(ProcessUnitTableEntry puEntry)
+		internal static ProcessCodeReader.SumoCode ToSumoCode(this ProcessUnitTableEntry puEntry)
 		{
 			ProcessCodeReader.SumoCode sumoCode = new ProcessCodeReader.SumoCode();
 			sumoCode.SetProperty("Unit component", puEntry.UnitComponent);
@@ -70,7 +70,7 @@ namespace SumoModelTranslator16.ExcelIntegration
 			return sumoCode;
 		}
 
-		internal static ProcessCodeReader.SumoCode ToSumoCode(ConnectionTableEntry connectionEntry)
+		internal static ProcessCodeReader.SumoCode ToSumoCode(this ConnectionTableEntry connectionEntry)
 		{
 			ProcessCodeReader.SumoCode sumoCode = new ProcessCodeReader.SumoCode();
 			sumoCode.SetProperty("Symbol", connectionEntry.Name);
@@ -82,17 +82,17 @@ namespace SumoModelTranslator16.ExcelIntegration
 			return sumoCode;
 		}
 
-		internal static IList<ProcessUnitTableEntry> ConvertProcessUnitTable(object comObject)
+		internal static IList<ProcessUnitTableEntry> ConvertProcessUnitTable(this object comObject)
 		{
 			return ComCollectionToTypedList(comObject, ConvertProcessUnitTableEntry);
 		}
 
-		internal static IList<ConnectionTableEntry> ConvertConnectionTable(object comObject)
+		internal static IList<ConnectionTableEntry> ConvertConnectionTable(this object comObject)
 		{
 			return ComCollectionToTypedList(comObject, ConvertConnectionTableEntry);
 		}
 
-		internal static IList<Setting> ConvertModelList(object comObject)
+		internal static IList<Setting> ConvertModelList(this object comObject)
 		{
 			return ComCollectionToTypedList(comObject, ConvertSetting);
 		}
@@ -112,7 +112,7 @@ namespace SumoModelTranslator16.ExcelIntegration
 			};
 		}
 
-		internal static Utl.GroupedList<ProcessCodeReader.SumoCode> ConvertToHandlings(UnitSetting us)
+		internal static Utl.GroupedList<ProcessCodeReader.SumoCode> ConvertToHandlings(this UnitSetting us)
 		{
 			var handlings = new Utl.GroupedList<ProcessCodeReader.SumoCode>();
 			// Every handling is placed in the single group "Handling".
@@ -121,7 +121,7 @@ namespace SumoModelTranslator16.ExcelIntegration
 			return handlings;
 		}
 
-		internal static IList<ProcessCodeReader.SumoCode> ConvertToAttributes(UnitSetting us)
+		internal static IList<ProcessCodeReader.SumoCode> ConvertToAttributes(this UnitSetting us)
 		{
 			return us.Attributes.Select(a => ToAttribute(a)).ToList();
 		}
