@@ -421,7 +421,7 @@ namespace Sumo.Engine
             {
                 // The integer at StopTimeIndex is divided by DAY_TO_MS to give days. StopTimeIndex
                 // is only set by a successful LoadModel.
-                return (double)Core.CSumo_Var_Get_Int_Pos(StopTimeIndex)/ UnitConversion.DAY_TO_MS;
+                return (double)Core.CSumo_Var_Get_Int_Pos(StopTimeIndex)/ Constants.UnitConversion.DAY_TO_MS;
             }
             return 0;
         }
@@ -571,7 +571,7 @@ namespace Sumo.Engine
         {
             // _stopTime is static, so every instance shares the last stop time set. It is stored
             // divided by DAY_TO_MS, while the command below sends the undivided value.
-            _stopTime = stopTime / UnitConversion.DAY_TO_MS;
+            _stopTime = stopTime / Constants.UnitConversion.DAY_TO_MS;
             // Convert.ToInt64 rounds to the nearest integer, with halves going to the even number.
             // For example, 0.4 becomes 0 and is then raised to 1, and 2.5 becomes 2. A data comm
             // interval below 1 is therefore never sent.

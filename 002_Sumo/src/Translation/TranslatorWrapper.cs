@@ -296,7 +296,7 @@ namespace Sumo.Translation
                         {
                             // Output connectors with no pipe are collected so that a stub input
                             // unit can be attached below.
-                            if(conn.CType == Connector.Type.Output && conn.Pipes.Count == 0)
+                            if(conn.CType == ConIO.Outp && conn.Pipes.Count == 0)
                                 pipelessConnectors.Add(conn);
                         }
                         units.Add(sc);

@@ -13,7 +13,7 @@ namespace Sumo.Support.Conversion
     /// </summary>
     static class ProjectXmlHelper
     {
-        public static void StartXmlTag(IStringBuilder sb, string tag)
+        public static void StartXmlTag(this IStringBuilder sb, string tag)
         {
             sb.Append("<" + tag);
         }
@@ -24,7 +24,7 @@ namespace Sumo.Support.Conversion
             StartXmlTag(sb, tag);
         }
 
-        public static void CloseXmlTag(IStringBuilder sb, string tag)
+        public static void CloseXmlTag(this IStringBuilder sb, string tag)
         {
             sb.Append("</" + tag + ">\n");
         }
@@ -33,7 +33,7 @@ namespace Sumo.Support.Conversion
         /// Writes ' name="value"' with the value escaped for an XML attribute (null is written
         /// as "").
         /// </summary>
-        public static void AddXmlParam(IStringBuilder sb, string name, string value)
+        public static void AddXmlParam(this IStringBuilder sb, string name, string value)
         {
             sb.Append(" " + name + "=\"" + Escape(value) + "\"");
         }
@@ -55,18 +55,18 @@ namespace Sumo.Support.Conversion
             return attr == null ? null : attr.Value;
         }
 
-        public static string ReadParamString(XmlNode node, string name, string defaultValue)
+        public static string ReadParamString(this XmlNode node, string name, string defaultValue)
         {
             return Attribute(node, name) ?? defaultValue;
         }
 
-        public static int ReadParamInt(XmlNode node, string name, int defaultValue)
+        public static int ReadParamInt(this XmlNode node, string name, int defaultValue)
         {
             int result;
             return int.TryParse(Attribute(node, name), NumberStyles.Integer, CultureInfo.InvariantCulture, out result) ? result : defaultValue;
         }
 
-        public static long ReadParamLong(XmlNode node, string name, long defaultValue)
+        public static long ReadParamLong(this XmlNode node, string name, long defaultValue)
         {
             long result;
             return long.TryParse(Attribute(node, name), NumberStyles.Integer, CultureInfo.InvariantCulture, out result) ? result : defaultValue;
@@ -75,7 +75,7 @@ namespace Sumo.Support.Conversion
         /// <summary>
         /// Reads the invariant form that SumoConverter.ToString writes, "nan" included.
         /// </summary>
-        public static double ReadParamDouble(XmlNode node, string name, double defaultValue)
+        public static double ReadParamDouble(this XmlNode node, string name, double defaultValue)
         {
             string value = Attribute(node, name);
             if (value != null && value.Trim().Equals("nan", StringComparison.OrdinalIgnoreCase))
@@ -84,7 +84,7 @@ namespace Sumo.Support.Conversion
             return double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out result) ? result : defaultValue;
         }
 
-        public static bool ReadParamBool(XmlNode node, string name, bool defaultValue)
+        public static bool ReadParamBool(this XmlNode node, string name, bool defaultValue)
         {
             bool result;
             return bool.TryParse(Attribute(node, name), out result) ? result : defaultValue;

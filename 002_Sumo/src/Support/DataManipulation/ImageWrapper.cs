@@ -67,12 +67,12 @@ namespace Sumo.Support.DataManipulation
                 // x and y offset by half the size, so the given x and y are the corner of the
                 // square.
                 float height = _size * _pu.Height / _pu.Width;
-                _pu.PaintRec(gr, x + _size/2, y + _size/2, _size, height, 0, false, true);
+                _pu.PaintRec(gr, x + _size/2, y + _size/2, _size, height, 0, false, true, 1);
             }
             else
             {
                 float width = _size * _pu.Width / _pu.Height;
-                _pu.PaintRec(gr, x + _size / 2, y + _size / 2, width, _size, 0, false, true);
+                _pu.PaintRec(gr, x + _size / 2, y + _size / 2, width, _size, 0, false, true, 1);
             }
             _pu.SpecAngles = oldsa;
         }
