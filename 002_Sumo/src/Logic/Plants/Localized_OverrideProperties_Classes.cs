@@ -532,7 +532,7 @@ namespace Sumo.Logic.Plants
             {
                 // One handling entry may expand to several state-variable symbols. Later
                 // expansions of the same symbol overwrite earlier ones.
-                List<ProcessCodeReader.SumoCode> ll = table.Project.Environment.UnitExpander.ExpandExpression(pair.Value.Symbol, table, gm, pu);
+                IList<ProcessCodeReader.SumoCode> ll = table.Project.Environment.UnitExpander.ExpandExpression(pair.Value.Symbol, table, gm, pu);
                 foreach (ProcessCodeReader.SumoCode sc in ll)
                 {
                     // check for custom equation override tables having change the handling for a StateVariable

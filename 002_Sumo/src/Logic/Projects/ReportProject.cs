@@ -18,6 +18,8 @@ using Sumo.GUI.Charts.SankeyCharts;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Collections.Generic;
+using Color = System.Drawing.Color;
+using Parameter = Sumo.Support.DataManipulation.Parameter;
 using ParameterDescriptors = Sumo.GUI.Basic.TableViews.ParameterDescriptors;
 
 namespace Sumo.Logic.Projects {

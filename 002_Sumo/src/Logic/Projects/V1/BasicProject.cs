@@ -299,7 +299,7 @@ namespace Sumo.Logic.Projects.V1
 			env.Engine.SaveSystemState(this.GetSystemStatesPath(autosave));
 
 			if (savetype != SaveType.Email)
-				Sumo.Logic.Projects.V1.ReportProject.ExportPlantImage(this, Path.Combine(GetDataPath(autosave), "plant.png"), false, 300, false);
+				Sumo.Logic.Projects.ReportProject.ExportPlantImage(this, Path.Combine(GetDataPath(autosave), "plant.png"), false, 300, false);
 
 			this._saver = new BasicProjectSerializer(this, env);
 
