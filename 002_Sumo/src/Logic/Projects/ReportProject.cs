@@ -13,12 +13,13 @@ using Sumo.GUI.Charts.Barcharts;
 using Sumo.Support.DataManipulation;
 using Sumo.Logic.Projects.V1;
 using Sumo.GUI.Charts.Piecharts;
-using Sumo.Support.Drawing;
 using Sumo.Support.Initialization;
 using Sumo.GUI.Charts.SankeyCharts;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Collections.Generic;
+using Color = System.Drawing.Color;
+using Parameter = Sumo.Support.DataManipulation.Parameter;
 using ParameterDescriptors = Sumo.GUI.Basic.TableViews.ParameterDescriptors;
 
 namespace Sumo.Logic.Projects {

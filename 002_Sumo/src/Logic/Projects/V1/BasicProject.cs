@@ -22,6 +22,7 @@ using ProgressEventArgs = Sumo.Support.EventArguments.ProgressEventArgs;
 using SaveEventArgs = Sumo.Support.EventArguments.SaveEventArgs;
 using ModelOptionChange = Sumo.Logic.SystemCodes.Commands.ChangeModelOptionCommand;
 using ModelOption = Sumo.Logic.SystemCodes.ModelOptionTable;
+using BasicProjectErrorManager = Sumo.Logic.Projects.Interfaces.BasicProjectErrorManager;
 
 namespace Sumo.Logic.Projects.V1
 {
@@ -298,7 +299,7 @@ namespace Sumo.Logic.Projects.V1
 			env.Engine.SaveSystemState(this.GetSystemStatesPath(autosave));
 
 			if (savetype != SaveType.Email)
-				Sumo.Logic.Projects.V1.ReportProject.ExportPlantImage(this, Path.Combine(GetDataPath(autosave), "plant.png"), false, 300, false);
+				Sumo.Logic.Projects.ReportProject.ExportPlantImage(this, Path.Combine(GetDataPath(autosave), "plant.png"), false, 300, false);
 
 			this._saver = new BasicProjectSerializer(this, env);
 
