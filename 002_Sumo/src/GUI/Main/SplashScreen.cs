@@ -1,0 +1,27 @@
+using System;
+using System.Windows.Forms;
+
+namespace Sumo.GUI.Main
+{
+    /// <summary>
+    /// Shown while the main window starts up. Once it is on screen it runs
+    /// MainForm.SplashInit, which ends in MainForm_OldShown, and that closes this form.
+    /// </summary>
+    partial class SplashScreen : Form
+    {
+        public MainForm MainForm { private get; set; }
+
+        public SplashScreen()
+        {
+            InitializeComponent();
+        }
+
+        private void SplashScreen_Shown(object sender, EventArgs e)
+        {
+            // Painted first; the start-up runs once the Shown event is over, so that closing this
+            // form from within it does not happen inside its own event.
+            Refresh();
+            BeginInvoke(new MethodInvoker(() => MainForm.SplashInit()));
+        }
+    }
+}
