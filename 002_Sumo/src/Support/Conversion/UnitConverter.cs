@@ -159,9 +159,9 @@ namespace Sumo.Support.Conversion
         /// Gets a conversion object matching the given nativeUnit and targetUnit
         /// </summary>
         /// <param name="nativeunit">The native unit</param>
-        /// <param name="targetunit">The target unit</param>
+        /// <param name="targetunit">The target unit; by default the unit of the current unit system</param>
         /// <returns>The matching conversion, or null</returns>
-        public Conversion GetConversion(string nativeUnit, string targetUnit)
+        public Conversion GetConversion(string nativeUnit, string targetUnit = "!!SystemDefault!!")
         {
             // Identical units and a null native unit both get a fresh identity conversion with
             // Factor 1. A null unit is reported as "?" in both fields.
