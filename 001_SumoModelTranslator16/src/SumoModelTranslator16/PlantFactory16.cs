@@ -18,7 +18,7 @@ namespace SumoModelTranslator16 {
         const string RegistryCurrentUser = @"HKEY_CURRENT_USER\SOFTWARE\Zenlania\Sumo16\";
         const string RegistryLocalMachine = @"HKEY_LOCAL_MACHINE\SOFTWARE\Zenlania\Sumo16\";
 
-        const string ProcessCode = @"Process code\";
+        const string ProcessCode = "Process code";
 
         const string OutputXmlName = "excelPRO2D.xml";
 
