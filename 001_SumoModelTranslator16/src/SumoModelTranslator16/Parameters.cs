@@ -50,9 +50,17 @@ namespace SumoModelTranslator16
             }
         }
 
+        private static readonly Dictionary<ParameterType, string> InheritAttributes = new Dictionary<ParameterType, string>
+        {
+            { ParameterType.Kinetic, "InheritkinPAR" },
+            { ParameterType.Stoichiometric, "InheritstoPAR" },
+            { ParameterType.Equilibrium, "InheritequPAR" }
+        };
+
         /// <summary>
-        /// A unit may switch model parameters on or off per model (its model specific
-        /// attributes): those parameters are set in the load block to 1 or 0.
+        /// Where the unit switches on InheritkinPAR, InheritstoPAR or InheritequPAR for this
+        /// model, the parameters of that type take the values of the parent unit's model:
+        /// "k = Parent..k" in the load block.
         /// </summary>
         public void ApplyModelSpecificAttributeInheritance(ModelCodeContainer codeContainer)
         {
@@ -63,12 +71,19 @@ namespace SumoModelTranslator16
             {
                 return;
             }
-            foreach (var parameter in GetParameters().Where(p => attributes.ContainsKey(p.Symbol)))
+            foreach (var inheritAttribute in InheritAttributes)
             {
-                var inherited = new Parameter(parameter.Symbol, parameter.Name, attributes[parameter.Symbol] ? "1" : "0", parameter.Unit,
-                    parameter.LowLimit, parameter.HighLimit, parameter.Rules) { Parent = this };
-                var modelCode = inherited.ToModelCode(VariableType);
-                codeContainer.Add(modelCode.CodeLocation.CodeBlockName, modelCode.CodeLocation.Section, modelCode);
+                bool inherit;
+                if (!attributes.TryGetValue(inheritAttribute.Value, out inherit) || !inherit)
+                {
+                    continue;
+                }
+                foreach (var parameter in GetParameters(inheritAttribute.Key))
+                {
+                    var lhs = new LeftHandSide(parameter.Symbol, null, new List<string>(parameter.Rules), parameter, VariableType, parameter.Unit);
+                    var modelCode = new ModelCode(lhs, "Parent.." + parameter.Symbol, new CodeLocation("LoadBlock", "setvalues"), parameter);
+                    codeContainer.Add("LoadBlock", "setvalues", modelCode);
+                }
             }
         }
 

@@ -15,11 +15,11 @@ namespace SumoModelTranslator16
         };
 
         /// <summary>
-        /// Names of the on/off model parameters a unit may set per model in its structure row. A
-        /// rule naming one refers to the parameter of the unit's first model ("MODEL_1..name").
-        /// The system code defines none.
+        /// The on/off attributes a unit sets per model: inherit the kinetic, stoichiometric or
+        /// equilibrium parameters of the parent unit's model. A rule naming one refers to the
+        /// unit's first model ("MODEL_1..InheritkinPAR").
         /// </summary>
-        public static readonly IList<string> InheritParams = new List<string>();
+        public static readonly IList<string> InheritParams = new List<string> { "InheritkinPAR", "InheritstoPAR", "InheritequPAR" };
 
         /// <summary>
         /// Loop indexers for the dimensions of an array, outermost first.
