@@ -150,6 +150,23 @@ namespace Sumo.Tests.Translator
         }
 
         [Fact]
+        public void CppCodeIsSortedByTheInputsAndOutputsItDeclares()
+        {
+            var code = new[]
+            {
+                new object[] { "C++ Code", "Doubling", "Codelocation(DataComm,1)" }, new object[] { "Inputs", "Outputs", "Expression", "Unit", "Rule" },
+                new object[] { "Q", "y", "NAMESPACE__y = 2*NAMESPACE__Q;", "m3/d", "" }
+            }.Concat(new object[][] { null }).Concat(TankCode(new object[] { "z", "Uses y", "y+1", "m3/d", "" })).ToArray();
+
+            var model = TranslateTank(TankParameters, code);
+
+            var dataComm = Code(model, "DataComm", "1");
+            var cpp = dataComm.IndexOf(Tank + "y = 2*" + Tank + "Q;");
+            Assert.True(dataComm.IndexOf(Tank + "Q = ") < cpp && cpp < dataComm.IndexOf(Tank + "z = "), dataComm);
+            Assert.Equal("Algebraic", VariableType(model, Tank + "y"));
+        }
+
+        [Fact]
         public void UnitsAndPortsGetTheirNamespaces()
         {
             var model = TranslateTank(TankParameters, TankCode(
