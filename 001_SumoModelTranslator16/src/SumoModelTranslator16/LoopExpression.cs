@@ -3,8 +3,8 @@ using System.Runtime.InteropServices;
 namespace SumoModelTranslator16
 {
     /// <summary>
-    /// One C++ for loop over an array dimension: indexer, first and last value (both inclusive,
-    /// as in the sheets) and step.
+    /// One C++ for loop over an array dimension: indexer, first and last value (both inclusive
+    /// and counted from 1, as in the sheets) and step.
     /// </summary>
     [ComVisible(false)]
     public class LoopExpression
@@ -37,14 +37,23 @@ namespace SumoModelTranslator16
         }
 
         /// <summary>
-        /// For indexer i from 1 to n: "for (int i = 1; i &lt;= n; i += 1)\n{\n".
+        /// The sheets count from 1 and C++ from 0, so the loop runs over the C++ indexes of the
+        /// range: indexer i from 1 to n gives "for (int i = 0; i &lt; n; i += 1)\n{\n". A negative
+        /// step counts down from From - 1 to To - 1.
         /// </summary>
         public string CreateHeader()
         {
             bool down = Step.StartsWith("-");
             string step = Step.TrimStart('+', '-');
-            return string.Format("for (int {0} = {1}; {0} {2} {3}; {0} {4}= {5})\n{{\n",
-                CPPIndexer, Common.StringToCPP(From), down ? ">=" : "<=", Common.StringToCPP(To), down ? "-" : "+", step);
+            string condition = down ? ">= " + ZeroBased(To) : "< " + Common.StringToCPP(To);
+            return string.Format("for (int {0} = {1}; {0} {2}; {0} {3}= {4})\n{{\n",
+                CPPIndexer, ZeroBased(From), condition, down ? "-" : "+", step);
+        }
+
+        private static string ZeroBased(string index)
+        {
+            int number;
+            return int.TryParse(index, out number) ? (number - 1).ToString() : Common.StringToCPP(index) + "-1";
         }
 
         public string CreateTail()

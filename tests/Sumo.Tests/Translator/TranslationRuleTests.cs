@@ -81,7 +81,7 @@ namespace Sumo.Tests.Translator
                 new object[] { "top", "Top layer", "h[1]", "m3", "" }));
 
             var dataComm = Code(model, "DataComm", "1");
-            Assert.Contains("for (int i = 1; i <= " + Tank + "n; i += 1)\n{\n" + Tank + "h(i) = " + Tank + "V/(" + Tank + "n+Sumo__SmallNumber);\n}\n", dataComm);
+            Assert.Contains("for (int i = 0; i < " + Tank + "n; i += 1)\n{\n" + Tank + "h(i) = " + Tank + "V/(" + Tank + "n+Sumo__SmallNumber);\n}\n", dataComm);
             Assert.Contains(Tank + "top = " + Tank + "h(1-1);", dataComm);
             var h = model.Descendants("variable").Single(v => (string)v.Attribute("cname") == Tank + "h");
             Assert.Equal("REALARRAY", (string)h.Attribute("datatype"));
