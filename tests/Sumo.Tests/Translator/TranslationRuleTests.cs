@@ -90,6 +90,24 @@ namespace Sumo.Tests.Translator
         }
 
         [Fact]
+        public void ArrayTableLoopsOverTheRangeOfEachExpressionColumn()
+        {
+            var code = TankCode().Concat(new[]
+            {
+                null,
+                new object[] { "Array", "Profile", "Codelocation(DataComm,1)" },
+                new object[] { "Symbol", "Name", "Expression i(1 to 1)", "Expression i(2 to n)", "Unit", "Rule" },
+                new object[] { "h[]", "Layer volume", "V", "h[i-1]*2", "m3", "[n]" }
+            }).ToArray();
+
+            var model = TranslateTank(TankParameters, code);
+
+            var dataComm = Code(model, "DataComm", "1");
+            Assert.Contains("for (int i = 0; i < 1; i += 1)\n{\n" + Tank + "h(i) = " + Tank + "V;\n}\n", dataComm);
+            Assert.Contains("for (int i = 1; i < " + Tank + "n; i += 1)\n{\n" + Tank + "h(i) = " + Tank + "h(i-1)*2;\n}\n", dataComm);
+        }
+
+        [Fact]
         public void MinAndMaxRulesBoundTheExpression()
         {
             var model = TranslateTank(TankParameters, TankCode(
