@@ -81,12 +81,30 @@ namespace Sumo.Tests.Translator
                 new object[] { "top", "Top layer", "h[1]", "m3", "" }));
 
             var dataComm = Code(model, "DataComm", "1");
-            Assert.Contains("for (int i = 1; i <= " + Tank + "n; i += 1)\n{\n" + Tank + "h(i) = " + Tank + "V/(" + Tank + "n+Sumo__SmallNumber);\n}\n", dataComm);
+            Assert.Contains("for (int i = 0; i < " + Tank + "n; i += 1)\n{\n" + Tank + "h(i) = " + Tank + "V/(" + Tank + "n+Sumo__SmallNumber);\n}\n", dataComm);
             Assert.Contains(Tank + "top = " + Tank + "h(1-1);", dataComm);
             var h = model.Descendants("variable").Single(v => (string)v.Attribute("cname") == Tank + "h");
             Assert.Equal("REALARRAY", (string)h.Attribute("datatype"));
             Assert.Equal("Dimension", VariableType(model, Tank + "n"));
             Assert.Contains(Tank + "n = 3;", Code(model, "LoadBlock", "dimensions"));
+        }
+
+        [Fact]
+        public void ArrayTableLoopsOverTheRangeOfEachExpressionColumn()
+        {
+            var code = TankCode().Concat(new[]
+            {
+                null,
+                new object[] { "Array", "Profile", "Codelocation(DataComm,1)" },
+                new object[] { "Symbol", "Name", "Expression i(1 to 1)", "Expression i(2 to n)", "Unit", "Rule" },
+                new object[] { "h[]", "Layer volume", "V", "h[i-1]*2", "m3", "[n]" }
+            }).ToArray();
+
+            var model = TranslateTank(TankParameters, code);
+
+            var dataComm = Code(model, "DataComm", "1");
+            Assert.Contains("for (int i = 0; i < 1; i += 1)\n{\n" + Tank + "h(i) = " + Tank + "V;\n}\n", dataComm);
+            Assert.Contains("for (int i = 1; i < " + Tank + "n; i += 1)\n{\n" + Tank + "h(i) = " + Tank + "h(i-1)*2;\n}\n", dataComm);
         }
 
         [Fact]
