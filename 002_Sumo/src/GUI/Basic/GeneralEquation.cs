@@ -337,7 +337,7 @@ namespace Sumo.GUI.Basic
                         foreach (var m in rez.Marks) item2 = item2 + ", " + m.Name;
                         item2 = item2.Substring(2);
                     }
-                    ToolTipWindow.ShowToolTip(item1, item2, -5, -5, 5, 5);
+                    ToolTipWindow.ShowToolTip(item1, item2, -5, -5, 5, 5, 0, 0);
                 }
             }
 

@@ -5,6 +5,7 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using Sumo.Support;
 using Sumo.Engine;
 using Sumo.Support.DataManipulation;
 using Sumo.Support.Logging;

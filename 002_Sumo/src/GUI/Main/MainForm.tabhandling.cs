@@ -1,5 +1,6 @@
 using System;
 using System.Windows.Forms;
+using Sumo.Support;
 using Sumo.Engine;
 using Sumo.GUI.Basic.Drawingboards;
 using Sumo.GUI.Basic.Panels;

@@ -55,7 +55,7 @@ namespace Sumo.Support.DataManipulation
                     DisplayTreeNode tn = AddNode(plantwide, DisplayNodeType.Table, pt.TranslatedName);
                     foreach (Parameter p in pt.Table.Values)
                     {
-                        DisplayTreeNode vn = AddNode(tn, DisplayNodeType.Variable, p.TranslatedName);
+                        DisplayTreeNode vn = AddNode(tn, DisplayNodeType.Variable, p.Name);
                         vn.Symbol = p.Symbol;
                         vn.SumoName = HumanToAsciiConversion.Translate("Sumo__Plant__" + (p.SumoSymbol ?? p.Symbol), "_");
                         vn.Decimals = p.Decimals;

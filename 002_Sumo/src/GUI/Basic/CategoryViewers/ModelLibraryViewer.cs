@@ -9,6 +9,7 @@ using System.ComponentModel;
 using System.Drawing;
 using Sumo.Support.Logging;
 using Sumo.Logic.Models;
+using Constants = Sumo.Support.DataManipulation.Constants;
 
 namespace Sumo.GUI.Basic.CategoryViewers
 {
@@ -81,7 +82,7 @@ namespace Sumo.GUI.Basic.CategoryViewers
         private void ModelLibraryViewer_Paint(object sender, PaintEventArgs e)
         {
             float pos = -ScrollUp;
-            float hlpOffset = DPI.DefaultFontHeight;
+            float hlpOffset = Constants.DPI.DefaultFontHeight;
             // The header is indented one default font height and items two. Both scale with the
             // font.
             float x = 2 * hlpOffset;
@@ -91,7 +92,7 @@ namespace Sumo.GUI.Basic.CategoryViewers
             { 
                 _br.Color = ForeColor; 
                 
-                g.DrawString(ObjectSelectedEventArgs.CategoryTranslate(LanguageComponent, _categories[i]), Font, _br, hlpOffset, pos + CategorySpace - DPI.DefaultFontHeight);
+                g.DrawString(ObjectSelectedEventArgs.CategoryTranslate(LanguageComponent, _categories[i]), Font, _br, hlpOffset, pos + CategorySpace - Constants.DPI.DefaultFontHeight);
                 pos += CategorySpace;
                 // Top of the first item row. MouseClick reads it to hit-test.
                 _objs[_categories[i]].YPos = pos;
@@ -118,7 +119,7 @@ namespace Sumo.GUI.Basic.CategoryViewers
                             _br.Color = ForeColor; 
                         }
 
-                        g.DrawString(_objs[_categories[i]].Objects[j].Description, Font, _br, x, pos + (ItemHeight - DPI.DefaultFontHeight) / 2.0f);
+                        g.DrawString(_objs[_categories[i]].Objects[j].Description, Font, _br, x, pos + (ItemHeight - Constants.DPI.DefaultFontHeight) / 2.0f);
                         pos += ItemHeight;
                     }
                 }

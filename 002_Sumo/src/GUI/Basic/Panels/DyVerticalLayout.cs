@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Windows.Forms;
+using Constants = Sumo.Support.DataManipulation.Constants;
 
 namespace Sumo.GUI.Basic.Panels
 {
@@ -36,7 +37,7 @@ namespace Sumo.GUI.Basic.Panels
             {
                 // For example, UnscaledHeight 20 at a scale of 1.5 gives 30 px; the cast truncates
                 // any fraction.
-                int height = (int)(row.UnscaledHeight * DPI.DPIScale);
+                int height = (int)(row.UnscaledHeight * Constants.DPI.DPIScale);
                 if (row.Control != null)
                 {
                     row.Control.Dock = DockStyle.None;

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
+using Sumo.Support;
 using Sumo.GUI.Basic.ToolTips;
 using Sumo.Logic.Plants;
 using Sumo.Logic.Projects;
@@ -116,10 +117,10 @@ namespace Sumo.GUI.Basic.Panels
             
             // Layout is in font-height units. With a 16 px font, headings sit at x=16 and entries
             // at x=32, and rows step by 24 px.
-            int currY = (int)DPI.DefaultFontHeight;
-            int firstX = (int)DPI.DefaultFontHeight;
-            int secondX = 2 * (int)DPI.DefaultFontHeight;
-            int dist = (int)(DPI.DefaultFontHeight * 1.5f);
+            int currY = (int)Constants.DPI.DefaultFontHeight;
+            int firstX = (int)Constants.DPI.DefaultFontHeight;
+            int secondX = 2 * (int)Constants.DPI.DefaultFontHeight;
+            int dist = (int)(Constants.DPI.DefaultFontHeight * 1.5f);
 
             // Set once a group has no selection or several. Every later group is then greyed out
             // and the attribute section is skipped.

@@ -992,12 +992,12 @@ namespace Sumo.GUI.Basic.VariableTrees
             if (pu.Width >= pu.Height)
             {
                 float ns = ItemSize * pu.Height / pu.Width;
-                pu.PaintRec(gr, x + ItemSize / 2, y + ItemSize / 2, ItemSize, ns, 0, false, true);
+                pu.PaintRec(gr, x + ItemSize / 2, y + ItemSize / 2, ItemSize, ns, 0, false, true, 1);
             }
             else
             {
                 float ns = ItemSize * pu.Width / pu.Height;
-                pu.PaintRec(gr, x + ItemSize / 2, y + ItemSize / 2, ns, ItemSize, 0, false, true);
+                pu.PaintRec(gr, x + ItemSize / 2, y + ItemSize / 2, ns, ItemSize, 0, false, true, 1);
             }
             pu.SpecAngles = sa;
         }

@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
+using Sumo.Support;
 using Sumo.Logic.Plants;
 using Sumo.Support.Conversion;
 using Sumo.Support.DataManipulation;

@@ -8,6 +8,7 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using System.Xml;
+using Sumo.Support;
 using Sumo.Engine;
 using Sumo.GUI.Basic.Drawingboards;
 using Sumo.GUI.Basic.TableViews;

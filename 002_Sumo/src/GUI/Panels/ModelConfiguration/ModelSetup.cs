@@ -645,15 +645,15 @@ namespace Sumo.GUI.Panels.ModelConfiguration
                 int ypos = 10;
                 _modeloptions = modeloptions;
                 modeloptions.SpecialValue += modeloptions_SpecialValue;
-                foreach (ModelOptionTable table in modeloptions.List)
+                foreach (ModelOptionTable optiontable in modeloptions.List)
                 {
-                    pn_optionlabels.Controls.Add(table.NameLabel);
-                    table.NameLabel.Top = ypos;
-                    table.NameLabel.Left = 5;
-                    table.NameLabel.AutoSize = true;
+                    pn_optionlabels.Controls.Add(optiontable.NameLabel);
+                    optiontable.NameLabel.Top = ypos;
+                    optiontable.NameLabel.Left = 5;
+                    optiontable.NameLabel.AutoSize = true;
                     ypos += 16;
                     int shown = 0;
-                    foreach (ModelOptionParameter op in table.Rows)
+                    foreach (ModelOptionParameter op in optiontable.Rows)
                     {
                         if (!op.Rule_Hidden)
                         {
@@ -676,7 +676,7 @@ namespace Sumo.GUI.Panels.ModelConfiguration
 
                     // A table with no visible option hides its name and gives back its line, so
                     // only the 10-pixel gap remains.
-                    if (shown == 0) { table.NameLabel.Hide(); ypos -= 16; }
+                    if (shown == 0) { optiontable.NameLabel.Hide(); ypos -= 16; }
                     ypos += 10;
                 }
             }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using System.Globalization;
 
+using Sumo.Support;
 using Sumo.GUI.Basic.Panels;
 using Sumo.GUI.Charts;
 using Sumo.GUI.Charts.Timecharts;

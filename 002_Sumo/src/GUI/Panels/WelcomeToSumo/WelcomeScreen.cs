@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
+using Sumo.Support;
 using Sumo.GUI.Basic.Buttons;
 using Sumo.Support.Conversion;
 using Sumo.Support.DataManipulation;

@@ -2,11 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
+using Sumo.Support;
 using Sumo.Support.DataManipulation;
 using ProcessCodeReader;
 using Sumo.Support.Conversion;
 using Sumo.Support.Logging;
 using Sumo.Logic.Plants;
+using Sumo.Logic.Projects;
 
 namespace Sumo.GUI.Basic.EquationDefinitions.Generalized
 {

@@ -6,6 +6,7 @@ using Sumo.Logic.Projects;
 using Sumo.GUI.Basic.TableViews.Interfaces;
 using Sumo.Logic.Plants;
 using Sumo.Logic.Models;
+using Constants = Sumo.Support.DataManipulation.Constants;
 
 namespace Sumo.GUI.Basic.TableViews.OutputDescriptors
 {
@@ -53,7 +54,7 @@ namespace Sumo.GUI.Basic.TableViews.OutputDescriptors
         {
             // The system default marker is replaced by the converter's current unit for the native
             // unit before it is shown.
-            return UnitConversion.RemoveUnknown(parameter.CurrentUnit == "!!SystemDefault!!" ? conv.GetCurrentUnitForInCodeUnit(parameter.NativeUnit) : parameter.CurrentUnit);
+            return Constants.UnitConversion.RemoveUnknown(parameter.CurrentUnit == "!!SystemDefault!!" ? conv.GetCurrentUnitForInCodeUnit(parameter.NativeUnit) : parameter.CurrentUnit);
         }
 
         public override List<string> GetComboBox(OutputRow parameter, IUnitConverter conv)

@@ -1,4 +1,4 @@
-namespace Sumo.GUI.Main
+namespace Sumo.GUI.Basic.VariableTrees
 {
     partial class InsertSymbolForm
     {

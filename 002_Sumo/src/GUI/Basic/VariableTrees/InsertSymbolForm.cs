@@ -5,7 +5,7 @@ using System.Windows.Forms;
 using Sumo.Logic.SystemCodes;
 using Sumo.Support.EventArguments;
 
-namespace Sumo.GUI.Main
+namespace Sumo.GUI.Basic.VariableTrees
 {
     /// <summary>
     /// Offers the characters of symbols that a keyboard lacks: the human-readable texts of the
