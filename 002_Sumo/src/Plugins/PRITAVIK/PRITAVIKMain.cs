@@ -11,6 +11,7 @@ using Sumo.GUI.Charts.Tables;
 using Sumo.GUI.Basic.TableViews.OutputDescriptors;
 using Sumo.GUI.Charts.Barcharts;
 using Sumo.Support.DataManipulation;
+using Sumo.Support;
 using Sumo.Logic.Plants;
 using System.Text.RegularExpressions;
 using Sumo.Support.Undomanager;

@@ -5,6 +5,7 @@ using Sumo.Logic.Plants;
 using Sumo.Logic.Projects;
 using Sumo.Logic.Projects.V1;
 using Sumo.Support.DataManipulation;
+using Sumo.Support;
 using Sumo.Support.Conversion;
 using Sumo.Support.Logging;
 using System.Windows.Forms;

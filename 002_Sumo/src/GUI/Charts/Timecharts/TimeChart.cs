@@ -6,6 +6,7 @@ using System.Xml;
 using System.IO;
 using Sumo.Support.Logging;
 using Sumo.Support.DataManipulation;
+using Sumo.Support;
 using Sumo.Support.Conversion;
 using System.Drawing;
 using System.Data.OleDb;

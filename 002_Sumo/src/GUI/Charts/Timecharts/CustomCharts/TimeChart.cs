@@ -10,6 +10,7 @@ using System.IO;
 using System.Text;
 using Sumo.Support.Conversion;
 using Sumo.Support.DataManipulation;
+using static Sumo.Support.DataManipulation.Constants;
 using Sumo.GUI.Charts.Interfaces;
 
 namespace Sumo.GUI.Charts.Timecharts.CustomCharts
