@@ -640,7 +640,7 @@ namespace Sumo.Logic.Plants
 		 * @param showname
 		 * @param zoom
 		 */
-		public void PaintRec(Graphics gr, float cx, float cy, float width, float height, int rotates, bool showname, bool nomirror, float zoom = 1)
+		public void PaintRec(Graphics gr, float cx, float cy, float width, float height, int rotates, bool showname, bool nomirror, float zoom)
 		{
 			// Everything up to Restore draws in the unit's own rotated and mirrored frame,
 			// centered on the origin.
