@@ -5,7 +5,7 @@ namespace Sumo.Logic.Projects
     using Sumo.Logic.Projects.Interfaces;
 
     /// <summary>
-    /// Keeps the issues found while a project is created or loaded, in the order they came.
+    /// Keeps a project's issues in the order they were added.
     /// </summary>
     class ErrorManager : BasicProjectErrorManager
     {
