@@ -7,7 +7,6 @@ namespace Sumo.SumoExport
     /// </summary>
     public class ProcessUnit
     {
-        SumoAPI _api;
         WorkingTable _table;
 
         /// <summary>
@@ -17,7 +16,6 @@ namespace Sumo.SumoExport
 
         internal ProcessUnit(SumoAPI api, WorkingTable table, int id)
         {
-            this._api = api;
             this._table = table;
             this.Id = id;
         }
