@@ -2,6 +2,7 @@ using System;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
 using System.Xml;
 using Sumo.Engine;
@@ -53,6 +54,9 @@ namespace Sumo.Tests.Charts
                 File.WriteAllText(model, "SUMOMODEL-STANDIN 1\n" + string.Concat(modelVariables.Select(v => string.Format("Sumo__Plant__{0}\tSumo__Plant__{0}\t0\t1\t\td\t0\n", v))));
                 if (!Environment.Engine.LoadModel(model, Project.PlantSetup.Plant))
                     throw new InvalidOperationException("model not loaded");
+                // The load ends with the core's initial run; its last data-comm comes before this.
+                if (!SpinWait.SpinUntil(() => Environment.Engine.Initialized, 10000))
+                    throw new InvalidOperationException("model not initialized");
             }
         }
 

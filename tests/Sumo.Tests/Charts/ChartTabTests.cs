@@ -18,6 +18,8 @@ using Xunit;
 
 namespace Sumo.Tests.Charts
 {
+    // The program\'s singletons (undo manager, variables pool, palettes) are shared, so these run one at a time.
+    [Collection("Sumo program")]
     public class ChartTabTests
     {
         [Fact]
