@@ -1,11 +1,15 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Sumo.Plugins.XmlDebugger;
 using SumoXMLDebugger;
 using Xunit;
 
 namespace Sumo.Tests.Charts
 {
+    [Collection("Sumo program")]
     public class XmlDebuggerTests : IDisposable
     {
         // A model XML in the translator's layout: one system parameter, three variables and a
@@ -36,6 +40,31 @@ namespace Sumo.Tests.Charts
         public void Dispose()
         {
             File.Delete(_file);
+        }
+
+        private static object Invoke(object target, string method, params object[] args)
+        {
+            return target.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(target, args);
+        }
+
+        [Fact]
+        public void PluginStartsTheDebuggerOnTheProjectWhichLoadsItsModelXmlAndFindsAVariable()
+        {
+            using (ChartProject cp = new ChartProject())
+            {
+                File.Copy(_file, cp.Project.ModelXmlPath);
+                XmlDebuggerPlugin plugin = new XmlDebuggerPlugin();
+                plugin.Init(cp.Project);
+
+                // File > Load Current XML, then a search typed into the variable list and Enter.
+                Invoke(plugin.Form, "mi_loadcurrent_Click", null, EventArgs.Empty);
+                VariableListControl vlc = (VariableListControl)plugin.Form.GetType().GetField("vlc", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(plugin.Form);
+                ComboBox search = (ComboBox)vlc.GetType().GetField("cb_quick", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(vlc);
+                search.Text = "Tank*Q";
+                Invoke(vlc, "cb_quick_KeyPress", search, new KeyPressEventArgs((char)Keys.Enter));
+
+                Assert.Equal(new[] { "Sumo__Tank__Q" }, vlc.VariableList.Items.Cast<SumoVariable>().Select(v => v.FullName).ToArray());
+            }
         }
 
         [Fact]
