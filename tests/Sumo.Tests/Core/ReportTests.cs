@@ -100,5 +100,72 @@ namespace Sumo.Tests.Core
             }
             Directory.Delete(dir, true);
         }
+
+        private static FillingTable ParameterTable(string title, params string[][] rows)
+        {
+            var table = new FillingTable(title);
+            var alternate = new FillingTable(title);
+            table.ChildTables["Alternate"] = alternate;
+            foreach (string key in new[] { "Symbol", "Name", "Value", "Unit", "Comment" })
+            {
+                var column = new FillingColumn(key, key);
+                table.Columns.Add(key, column);
+                alternate.Columns.Add(key, column);
+            }
+            foreach (string[] values in rows)
+            {
+                var row = new FillingRow();
+                row.Cells[table.Columns["Symbol"]] = values[1];
+                row.Cells[table.Columns["Value"]] = values[2];
+                (values[0] == "changed" ? alternate : table).Rows.Add(row);
+            }
+            return table;
+        }
+
+        [Fact]
+        public void ShippedTemplateRepeatsGroupBlocksPerTableWithChildRowsHeadersAndInfo()
+        {
+            string template = Path.Combine(Sumo.Tests.Translator.ProcessCodeTree.ShippedBuildFolder, "Process code", "Templates", "reporttemplate.xlsx");
+            string dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            Directory.CreateDirectory(dir);
+
+            var info = new SheetFillingInfo();
+            info.Labels["Name"] = "ASM1";
+            info.TableGroups["Parameters"] = new System.Collections.Generic.List<string> { "Kinetic", "Settling" };
+            info.Tables["Kinetic"] = ParameterTable("Kinetic", new[] { "default", "mu", "6" }, new[] { "changed", "b", "0.5" });
+            info.Tables["Settling"] = ParameterTable("Settling", new[] { "default", "v0", "250" });
+
+            string written;
+            using (var t = new ExcelTemplate(template))
+            {
+                var maker = new ReportMaker(Path.Combine(dir, "report"), t);
+                maker.AddDataToSheet(maker.CreateSheet("Model"), 1, "model", info);
+                maker.Finish();
+                written = maker.FileName;
+            }
+
+            using (var doc = SpreadsheetDocument.Open(written, false))
+            {
+                var cells = doc.WorkbookPart.WorksheetParts.Single().Worksheet.Descendants<Cell>()
+                    .Where(c => c.CellValue != null || c.InlineString != null)
+                    .ToDictionary(c => c.CellReference.Value, Text);
+                // name label, a blank row, then per table: title, headers, default rows, changed
+                // rows and a blank row
+                Assert.Equal("ASM1", cells["B1"]);
+                Assert.Equal("Kinetic", cells["A3"]);
+                Assert.Equal("Symbol", cells["A4"]);
+                Assert.Equal("Comment", cells["E4"]);
+                Assert.Equal("mu", cells["A5"]);
+                Assert.Equal("6", cells["C5"]);
+                Assert.Equal("b", cells["A6"]);
+                Assert.Equal("0.5", cells["C6"]);
+                Assert.False(cells.ContainsKey("A7"));
+                Assert.Equal("Settling", cells["A8"]);
+                Assert.Equal("v0", cells["A10"]);
+                Assert.Equal(20, cells.Count);
+                Assert.DoesNotContain(cells.Values, v => v.StartsWith("#") || v.Contains("{") || v.Contains("["));
+            }
+            Directory.Delete(dir, true);
+        }
     }
 }
