@@ -18,10 +18,9 @@ namespace Sumo.GUI.Main
 
         private void SplashScreen_Shown(object sender, EventArgs e)
         {
-            // Painted first; the start-up runs once the Shown event is over, so that closing this
-            // form from within it does not happen inside its own event.
+            // Painted first, then the start-up runs; it closes this form at its end.
             Refresh();
-            BeginInvoke(new MethodInvoker(() => MainForm.SplashInit()));
+            MainForm.SplashInit();
         }
     }
 }
