@@ -12,6 +12,7 @@ using Sumo.Logic.Projects.V1;
 using Sumo.Support.Conversion;
 using Sumo.Support.DataManipulation;
 using Sumo.Support.Initialization;
+using Sumo.Translation;
 
 namespace Sumo.Tests.Charts
 {
@@ -41,6 +42,7 @@ namespace Sumo.Tests.Charts
             Environment.Engine = new ProtoEngine(null, core);
             Environment.Engine.BeforeModelLoaded += RunTimeVariablesPool.Instance.OnModelLoaded;
             Environment.WorkingTable = new WorkingTable(Environment.Engine);
+            Environment.UnitExpander = new UnitExpander();
             Project = new BasicProject(Environment);
             Project.Create("charts", Folder, new ErrorManager());
 

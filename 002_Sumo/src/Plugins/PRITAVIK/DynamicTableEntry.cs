@@ -61,7 +61,7 @@ namespace Sumo.Plugins.PRITAVIK
                 DataTable.Columns.Add(idc2);
                 // An identity conversion with factor 1, so the values are stored as given.
                 idc2.UnitConversion = new UnitConverter.Conversion("","","",1);
-                idc2.ParameterSumoSymbol = Columns[i].FullName;
+                idc2.ParseTSVHeader(DataTable.Project.PlantSetup.Plant, null, Columns[i].FullName);
                 for (int j = 0; j < Times.Count; j++)
                 {
                     idc2.Data.Add(Columns[i].Values[j]);
