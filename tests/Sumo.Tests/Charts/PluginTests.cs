@@ -7,8 +7,11 @@ using System.Reflection;
 using Sumo.Logic.Models;
 using Sumo.Logic.Plants;
 using Sumo.Logic.Plants.Commands;
+using Sumo.Plugins;
 using Sumo.Plugins.PUConverter;
 using Sumo.Plugins.RecycleChecker;
+using Sumo.Support.Initialization;
+using Sumo.SumoExport;
 using Xunit;
 
 namespace Sumo.Tests.Charts
@@ -118,6 +121,57 @@ namespace Sumo.Tests.Charts
 
                 Assert.Empty(checker.NoWayOutUnits);
             }
+        }
+
+        [Fact]
+        public void ExternalPluginsOfThePluginDirectoryAreRegisteredAndInitializedOnce()
+        {
+            using (ChartProject cp = new ChartProject())
+            {
+                // A plugin DLL: this test assembly, whose RecordingPlugin is an ILoadableSumoPlugin.
+                string folder = Path.Combine(cp.Folder, "plugins");
+                Directory.CreateDirectory(folder);
+                string dll = Path.Combine(folder, "recording.dll");
+                File.Copy(typeof(RecordingPlugin).Assembly.Location, dll);
+                string before = INIManager.Instance.Value("Plugin_Directory");
+                INIManager.Instance["Plugin_Directory"] = folder;
+                try
+                {
+                    ExternalPlugins loader = new ExternalPlugins();
+                    loader.Init(cp.Project);
+                    loader.Init(cp.Project);
+
+                    SumoAPI api = cp.Environment.API;
+                    ILoadableSumoPlugin plugin = api.Plugins.Keys.Single();
+                    Assert.Equal("RecordingPlugin", plugin.GetType().Name);
+                    Assert.Equal(dll, api.Plugins[plugin].FullPath);
+                    Assert.Equal(1, (int)plugin.GetType().GetField("Initialized").GetValue(plugin));
+                    Assert.Same(api, plugin.GetType().GetField("Api").GetValue(plugin));
+                }
+                finally
+                {
+                    INIManager.Instance["Plugin_Directory"] = before;
+                }
+            }
+        }
+    }
+
+    /// <summary>
+    /// An external plugin as a plugin DLL holds one.
+    /// </summary>
+    public class RecordingPlugin : ILoadableSumoPlugin
+    {
+        public SumoAPI Api;
+        public int Initialized;
+
+        public void Initialize(SumoAPI api)
+        {
+            Api = api;
+            Initialized++;
+        }
+
+        public void UnhandledException(Exception ex)
+        {
         }
     }
 }
