@@ -1,4 +1,5 @@
 using System;
+using System.Drawing;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -7,6 +8,7 @@ using System.Windows.Forms;
 using System.Xml;
 using Sumo.Engine;
 using Sumo.Logic.Plants;
+using Sumo.Logic.Plants.Commands;
 using Sumo.Logic.Projects;
 using Sumo.Logic.Projects.V1;
 using Sumo.Support.Conversion;
@@ -88,6 +90,38 @@ namespace Sumo.Tests.Charts
             XmlDocument doc = new XmlDocument();
             doc.LoadXml("<ResultsData>" + sb.ToString() + "</ResultsData>");
             return doc.DocumentElement.FirstChild;
+        }
+
+        /// <summary>
+        /// A unit of the plant with the given connectors, added as AddUnitCommand adds it.
+        /// </summary>
+        public ProcUnit AddUnit(string name, int inputs, int outputs)
+        {
+            ProcUnit unit = new ProcUnit();
+            unit.Shared.MultiPU = new MultiProcessUnit { CompName = name };
+            unit.Name = name;
+            unit.Identifier = Project.PlantSetup.Plant.NextPID;
+            for (int i = 0; i < inputs; i++)
+                unit.Connectors.Add(new Connector(unit, "in" + i, "L", ConIO.Inp, PointF.Empty));
+            for (int i = 0; i < outputs; i++)
+                unit.Connectors.Add(new Connector(unit, "out" + i, "L", ConIO.Outp, PointF.Empty));
+            new AddUnitCommand(Project, Project.PlantSetup.Plant, unit).Execute();
+            return unit;
+        }
+
+        /// <summary>
+        /// Connects the first free output of one unit to the first free input of another, as
+        /// PipeConnectCommand does.
+        /// </summary>
+        public Pipe Connect(ProcUnit from, ProcUnit to)
+        {
+            Pipe pipe = new Pipe();
+            pipe.Output = from.Connectors.First(c => c.CType == ConIO.Outp && c.Pipes.Count == 0);
+            pipe.Input = to.Connectors.First(c => c.CType == ConIO.Inp && c.Pipes.Count == 0);
+            pipe.Identifier = Project.PlantSetup.Plant.NextPID;
+            pipe.Name = "Pipe" + pipe.Identifier;
+            new PipeConnectCommand(Project, Project.PlantSetup.Plant, pipe).Execute();
+            return pipe;
         }
 
         public void Dispose()

@@ -8,6 +8,8 @@ using Sumo.GUI.Charts.Barcharts;
 using Sumo.GUI.Charts.Barcharts.Commands;
 using Sumo.GUI.Charts.Piecharts;
 using Sumo.GUI.Charts.Piecharts.Commands;
+using Sumo.GUI.Charts.SankeyCharts;
+using Sumo.Logic.Plants;
 using Sumo.GUI.Charts.Tables;
 using Sumo.GUI.Charts.Tables.Commands;
 using Sumo.GUI.Charts.Timecharts;
@@ -123,6 +125,37 @@ namespace Sumo.Tests.Charts
                 Assert.Equal("piecharttab", node.Name);
                 Assert.Equal(new[] { "Sumo__Plant__SRT", "Sumo__Plant__HRT" }, read.Chart.Chart.Data.Select(d => d.Name).ToArray());
                 Assert.Equal(4.5, read.Chart.Chart.Data[1].Value);
+            }
+        }
+
+        [Fact]
+        public void SankeyTabTakesItsSymbolFromTheDroppedVariableDrawsThePipeFlowAndReadsBack()
+        {
+            using (ChartProject cp = new ChartProject("Pipe3__Q"))
+            using (Bitmap image = new Bitmap(300, 300))
+            using (Graphics g = Graphics.FromImage(image))
+            {
+                ProcUnit a = cp.AddUnit("A", 0, 1);
+                ProcUnit b = cp.AddUnit("B", 1, 0);
+                Pipe pipe = cp.Connect(a, b);
+                // The port whose direction the unit's arrow takes, which the palette sets.
+                a.SankeyPort = a.Connectors[0];
+                b.SankeyPort = b.Connectors[0];
+                Assert.Equal("Pipe3", pipe.Name);
+                SankeyTab tab = new SankeyTab(cp.Project);
+                VariableItem flow = VariableItem.Create(cp.Environment.Engine, cp.Project.PlantSetup.Plant, "Sumo__Plant__Pipe3__Q");
+                tab.ExecuteDrop(new DragEventArgs(new DataObject(new VariableItemsArgs(new List<VariableItem> { flow })), 0, 0, 0, DragDropEffects.Move, DragDropEffects.Move));
+                cp.Set("Pipe3__Q", 40);
+
+                tab.Chart.paintUnitsAndPipes(g);
+
+                Assert.Equal(40.0, tab.Chart.PipeData[pipe].NativeValue);
+                XmlNode node = ChartProject.Xml(sb => tab.ObjectXML(sb, ""));
+                SankeyTab read = new SankeyTab(cp.Project);
+                read.FromXML(node);
+                Assert.Equal("sankeytab", node.Name);
+                Assert.Equal("Q", read.Chart.SankeySymbol);
+                Assert.Equal("d", read.Chart.MUnit);
             }
         }
     }

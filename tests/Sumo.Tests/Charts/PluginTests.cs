@@ -47,49 +47,19 @@ namespace Sumo.Tests.Charts
         }
 
         /// <summary>
-        /// A unit of the plant with the given connectors, added as AddUnitCommand adds it.
-        /// </summary>
-        private static ProcUnit AddUnit(ChartProject cp, string name, int inputs, int outputs)
-        {
-            ProcUnit unit = new ProcUnit();
-            unit.Shared.MultiPU = new MultiProcessUnit { CompName = name };
-            unit.Name = name;
-            unit.Identifier = cp.Project.PlantSetup.Plant.NextPID;
-            for (int i = 0; i < inputs; i++)
-                unit.Connectors.Add(new Connector(unit, "in" + i, "L", ConIO.Inp, PointF.Empty));
-            for (int i = 0; i < outputs; i++)
-                unit.Connectors.Add(new Connector(unit, "out" + i, "L", ConIO.Outp, PointF.Empty));
-            new AddUnitCommand(cp.Project, cp.Project.PlantSetup.Plant, unit).Execute();
-            return unit;
-        }
-
-        /// <summary>
-        /// Connects the first free output of one unit to the first free input of another, as
-        /// PipeConnectCommand does.
-        /// </summary>
-        private static void Connect(ChartProject cp, ProcUnit from, ProcUnit to)
-        {
-            Pipe pipe = new Pipe();
-            pipe.Output = from.Connectors.First(c => c.CType == ConIO.Outp && c.Pipes.Count == 0);
-            pipe.Input = to.Connectors.First(c => c.CType == ConIO.Inp && c.Pipes.Count == 0);
-            pipe.Identifier = cp.Project.PlantSetup.Plant.NextPID;
-            new PipeConnectCommand(cp.Project, cp.Project.PlantSetup.Plant, pipe).Execute();
-        }
-
-        /// <summary>
         /// Influent -> Tank -> Effluent, and two units that feed each other in a loop without exit.
         /// </summary>
         private static ProcUnit[] LoopPlant(ChartProject cp, int loopOutputs)
         {
-            ProcUnit influent = AddUnit(cp, "Influent", 0, 1);
-            ProcUnit tank = AddUnit(cp, "Tank", 1, 1);
-            ProcUnit effluent = AddUnit(cp, "Effluent", 1, 0);
-            ProcUnit loop1 = AddUnit(cp, "LoopA", 1, 1);
-            ProcUnit loop2 = AddUnit(cp, "LoopB", 1, loopOutputs);
-            Connect(cp, influent, tank);
-            Connect(cp, tank, effluent);
-            Connect(cp, loop1, loop2);
-            Connect(cp, loop2, loop1);
+            ProcUnit influent = cp.AddUnit("Influent", 0, 1);
+            ProcUnit tank = cp.AddUnit("Tank", 1, 1);
+            ProcUnit effluent = cp.AddUnit("Effluent", 1, 0);
+            ProcUnit loop1 = cp.AddUnit("LoopA", 1, 1);
+            ProcUnit loop2 = cp.AddUnit("LoopB", 1, loopOutputs);
+            cp.Connect(influent, tank);
+            cp.Connect(tank, effluent);
+            cp.Connect(loop1, loop2);
+            cp.Connect(loop2, loop1);
             return new[] { loop1, loop2 };
         }
 
