@@ -6,7 +6,6 @@ using System.Drawing;
 using System.Windows.Forms;
 
 using Sumo.Logic.Plants;
-using Sumo.Logic.Controllers;
 using Sumo.Support.Undomanager;
 using Sumo.Support.Conversion;
 using Sumo.Support.DataManipulation;
@@ -338,7 +337,7 @@ namespace Sumo.GUI.Basic
                         foreach (var m in rez.Marks) item2 = item2 + ", " + m.Name;
                         item2 = item2.Substring(2);
                     }
-                    ToolTipWindow.ShowToolTip(item1, item2, -5, -5, 5, 5);
+                    ToolTipWindow.ShowToolTip(item1, item2, -5, -5, 5, 5, 0, 0);
                 }
             }
 

@@ -1,12 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
+using Sumo.Support;
 using Sumo.GUI.Basic.Buttons;
 using Sumo.Support.Conversion;
 using Sumo.Support.DataManipulation;
 using Sumo.Support.EventArguments;
 using System.Drawing;
-using Sumo.GUI.Basic.Labels;
 using Sumo.Logic.Projects;
 using System.IO;
 using Sumo.Support.Logging;
