@@ -22,6 +22,7 @@ using ProgressEventArgs = Sumo.Support.EventArguments.ProgressEventArgs;
 using SaveEventArgs = Sumo.Support.EventArguments.SaveEventArgs;
 using ModelOptionChange = Sumo.Logic.SystemCodes.Commands.ChangeModelOptionCommand;
 using ModelOption = Sumo.Logic.SystemCodes.ModelOptionTable;
+using BasicProjectErrorManager = Sumo.Logic.Projects.Interfaces.BasicProjectErrorManager;
 
 namespace Sumo.Logic.Projects.V1
 {
@@ -70,12 +71,12 @@ namespace Sumo.Logic.Projects.V1
 		public string ModelXmlPath { get { return Path.Combine(this.ProjectDataPath, "sumoproject.xml"); } }
 		public string ModelDllPath { get { return Path.Combine(this.ProjectDataPath, "sumoproject.dll"); } }
 
-		public string GetPlantWideCodeFilePath(bool autosave)
+		public string GetPlantWideCodeFilePath(bool autosave = false)
 		{
 			return Path.Combine(autosave ? this.AutoSaveProjectDataPath : this.ProjectDataPath, "plantwide.xlsx");
 		}
 
-		public string GetSystemStatesPath(bool autosave)
+		public string GetSystemStatesPath(bool autosave = false)
 		{
 			return Path.Combine(autosave ? this.AutoSaveProjectDataPath : this.ProjectDataPath, "systemstate.xml");
 		}
@@ -298,7 +299,7 @@ namespace Sumo.Logic.Projects.V1
 			env.Engine.SaveSystemState(this.GetSystemStatesPath(autosave));
 
 			if (savetype != SaveType.Email)
-				Sumo.Logic.Projects.V1.ReportProject.ExportPlantImage(this, Path.Combine(GetDataPath(autosave), "plant.png"), false, 300, false);
+				Sumo.Logic.Projects.ReportProject.ExportPlantImage(this, Path.Combine(GetDataPath(autosave), "plant.png"), false, 300, false);
 
 			this._saver = new BasicProjectSerializer(this, env);
 
