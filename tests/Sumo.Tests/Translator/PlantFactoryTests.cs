@@ -84,7 +84,7 @@ namespace Sumo.Tests.Translator
                             new ExcelUnitRow { UnitComponent = "Influent", UnitName = "Inf", Models = "M1" },
                             new ExcelUnitRow { UnitComponent = "Tank", UnitName = "Tank1", Models = "M1" }),
                         new ExcelCollection(new ExcelConnectionRow { Name = "C1", FromPort = "Inf..out", ToPort = "Tank1..in" }),
-                        new ExcelCollection(new ExcelSetting { Name = "M1", Value = "Tank model" }),
+                        new ExcelCollection(new ExcelSetting { Name = "M1", Value = "Sumo1" }),
                         "-nosort",
                         dll,
                         new ExcelUnitSetting { Name = "Excel plant", Attributes = new ExcelCollection(), Handlings = new ExcelCollection() });
@@ -102,7 +102,7 @@ namespace Sumo.Tests.Translator
                 Assert.Contains("Translator settings: sort = False", model.Nodes().OfType<XComment>().Single().Value);
                 Assert.Equal("StateVariable", ProcessCodeTree.VariableType(model, "Sumo__Excel_plant__Tank1__SO"));
                 Assert.Contains("Sumo__Excel_plant__Tank1__Q = Sumo__Excel_plant__C1__Q;", ProcessCodeTree.Code(model, "DataComm", "1"));
-                Assert.Contains("Sumo__Excel_plant__Tank1__Tank_model__muH = 6;", ProcessCodeTree.Code(model, "LoadBlock", "setvalues"));
+                Assert.Contains("Sumo__Excel_plant__Tank1__Sumo1__muH = 6;", ProcessCodeTree.Code(model, "LoadBlock", "setvalues"));
             }
         }
     }

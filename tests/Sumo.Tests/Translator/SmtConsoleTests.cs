@@ -46,8 +46,8 @@ namespace Sumo.Tests.Translator
                 Assert.Equal("Sumo__Plant1__Tank1__dSO_dt", (string)model.Descendants("variable")
                     .Single(v => (string)v.Attribute("cname") == "Sumo__Plant1__Tank1__SO").Attribute("dependsOn"));
                 Assert.Equal("Derivative", ProcessCodeTree.VariableType(model, "Sumo__Plant1__Tank1__dXB_dt"));
-                Assert.Equal("Parameter", ProcessCodeTree.VariableType(model, "Sumo__Plant1__Tank1__Tank_model__muH"));
-                Assert.Contains("Sumo__Plant1__Tank1__Tank_model__muH = 6;", ProcessCodeTree.Code(model, "LoadBlock", "setvalues"));
+                Assert.Equal("Parameter", ProcessCodeTree.VariableType(model, "Sumo__Plant1__Tank1__Sumo1__muH"));
+                Assert.Contains("Sumo__Plant1__Tank1__Sumo1__muH = 6;", ProcessCodeTree.Code(model, "LoadBlock", "setvalues"));
                 Assert.Contains("Sumo__Plant1__Tank1__SS = 50;", ProcessCodeTree.Code(model, "ZeroTime", "1"));
                 Assert.Contains("Sumo__Plant1__Tank1__dSO_dt = Sumo__Plant1__Tank1__Q/(Sumo__Plant1__Tank1__V+Sumo__SmallNumber)*(Sumo__Plant1__C1__SO-Sumo__Plant1__Tank1__SO);",
                     ProcessCodeTree.Code(model, "Integrated", "1"));

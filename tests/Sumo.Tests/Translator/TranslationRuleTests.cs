@@ -68,9 +68,9 @@ namespace Sumo.Tests.Translator
             Assert.Equal("StateVariable", VariableType(model, Tank + "SO"));
             Assert.Equal("SystemState", VariableType(model, Tank + "XB"));
             var setValues = Code(model, "LoadBlock", "setvalues");
-            Assert.Contains(Tank + "Tank_model__muH = 6;", setValues);
-            Assert.Contains(Tank + "Tank_model__KS = 20;", setValues);
-            Assert.Contains(Tank + "Tank_model__Y = 0.67;", setValues);
+            Assert.Contains(Tank + "Sumo1__muH = 6;", setValues);
+            Assert.Contains(Tank + "Sumo1__KS = 20;", setValues);
+            Assert.Contains(Tank + "Sumo1__Y = 0.67;", setValues);
         }
 
         [Fact]
@@ -145,8 +145,8 @@ namespace Sumo.Tests.Translator
             var model = TranslateTank(parameters, TankCode());
 
             var parameterNames = model.Descendants("variable")
-                .Where(v => (string)v.Attribute("type") == "Parameter" && ((string)v.Attribute("cname")).StartsWith(Tank + "Tank_model__"))
-                .Select(v => ((string)v.Attribute("cname")).Substring((Tank + "Tank_model__").Length));
+                .Where(v => (string)v.Attribute("type") == "Parameter" && ((string)v.Attribute("cname")).StartsWith(Tank + "Sumo1__"))
+                .Select(v => ((string)v.Attribute("cname")).Substring((Tank + "Sumo1__").Length));
             Assert.Equal(expected, parameterNames);
         }
 
