@@ -50,7 +50,7 @@ namespace Sumo.Tests.Translator
         /// </summary>
         public void WriteTank(object[][] parameters, object[][] code)
         {
-            WriteWorkbook(Path.Combine(ProcessCodePath, "Process units", "Tank.xlsx"),
+            WriteWorkbook(Path.Combine(ProcessCodePath, "Process units", "Bioreactors", "Tank.xlsx"),
                 ("Unit", new object[][]
                 {
                     new object[] { "Model", "Models" }, new object[] { "Symbol", "Name", "Valid" }, new object[] { "M1", "Model 1" }, null,
