@@ -4,6 +4,9 @@ using System.Linq;
 using System.Xml.Linq;
 using ProcessCodeReader;
 using ProcessCodeTranslator;
+using Sumo.Logic.Models;
+using Sumo.Logic.Plants;
+using Sumo.Support.Initialization;
 using Sumo.Tests.Translator;
 using Utl;
 using Xunit;
@@ -23,6 +26,35 @@ namespace Sumo.Tests.Data
                 line.SetProperty(properties[i], properties[i + 1]);
             }
             return line;
+        }
+
+        /// <summary>
+        /// What Sumo's palettes read from the shipped folder at start: the units the toolbox offers, by category, with
+        /// their ports, and the INI's default model with its state variables.
+        /// </summary>
+        [Fact]
+        public void PalettesOfferTheShippedUnitsAndTheDefaultModel()
+        {
+            GlobalSumo.Settings.SetSettings(null);
+            var processCode = Path.Combine(ProcessCodeTree.ShippedBuildFolder, "Process code");
+
+            UnitPalette.Instance().LoadPalette(new List<string> { Path.Combine(processCode, "Process units") });
+            ModelPalette.Instance().LoadPalette(new List<string> { Path.Combine(processCode, "Model base") });
+
+            // the toolbox lists the default prototype of every group (DrawingBoard.FillCategoryViewer)
+            var offered = UnitPalette.Instance().MultiPUs.Values.Select(m => m.DefaultPrototype).Where(p => p != null)
+                .ToDictionary(p => p.Shared.CompName, p => p);
+            Assert.Equal(new[] { "Effluent", "Influent", "Tank" }, offered.Keys.OrderBy(k => k));
+            Assert.Equal("Bioreactors", offered["Tank"].Shared.Category);
+            Assert.Equal("Influent and effluent", offered["Influent"].Shared.Category);
+            Assert.Equal(new[] { "out:Outp:L" }, offered["Influent"].Connectors.Select(c => c.OriginalName + ":" + c.CType + ":" + c.AType));
+            Assert.Equal(new[] { "in:Inp:L", "out:Outp:L" }, offered["Tank"].Connectors.Select(c => c.OriginalName + ":" + c.CType + ":" + c.AType));
+            Assert.Equal(new[] { "in:Inp:L" }, offered["Effluent"].Connectors.Select(c => c.OriginalName + ":" + c.CType + ":" + c.AType));
+            Assert.Equal(100f, offered["Tank"].GetConnector("out").GUIPos.X);
+
+            var model = ModelPalette.Instance().GetModel("Sumo1");
+            Assert.True(model.EnsureLoaded());
+            Assert.Equal(new[] { "SO", "SS", "XB" }, model.StateVariables.Rows.Select(sv => sv.Symbol));
         }
 
         /// <summary>
