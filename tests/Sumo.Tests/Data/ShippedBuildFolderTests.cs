@@ -1,14 +1,20 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Runtime.Serialization;
 using System.Xml.Linq;
 using ProcessCodeReader;
-using ProcessCodeTranslator;
+using Sumo.Engine;
 using Sumo.Logic.Models;
 using Sumo.Logic.Plants;
+using Sumo.Logic.Plants.Commands;
+using Sumo.Logic.Projects;
+using Sumo.Logic.Projects.V1;
+using Sumo.Logic.SystemCodes;
 using Sumo.Support.Initialization;
+using Sumo.Support.Logging;
 using Sumo.Tests.Translator;
-using Utl;
+using Sumo.Translation;
 using Xunit;
 
 namespace Sumo.Tests.Data
@@ -18,14 +24,38 @@ namespace Sumo.Tests.Data
     /// </summary>
     public class ShippedBuildFolderTests
     {
-        private static SumoCode Line(params string[] properties)
+        /// <summary>
+        /// The reader settings of a start (GlobalSumo.Settings.ProcessCode), with the logger the reader and translator
+        /// get (SumoLogger.Init would also open the log file).
+        /// </summary>
+        private static void InitReaderSettings()
         {
-            var line = new SumoCode();
-            for (int i = 0; i < properties.Length; i += 2)
+            if (SumoLogger.XLSXLibLogger == null)
             {
-                line.SetProperty(properties[i], properties[i + 1]);
+                typeof(SumoLogger).GetProperty("XLSXLibLogger").SetValue(null, System.Activator.CreateInstance(typeof(SumoLogger), true));
             }
-            return line;
+            GlobalSumo.Settings.SetSettings(null);
+        }
+
+        /// <summary>
+        /// The shipped systemcode.xlsx read by SystemCodeParser, as Sumo reads it at start.
+        /// </summary>
+        [Fact]
+        public void ShippedSystemCodeIsParsed()
+        {
+            InitReaderSettings();
+            var parser = new SystemCodeParser();
+
+            var systemCode = parser.Parse(Path.Combine(ProcessCodeTree.ShippedBuildFolder, "Process code", "System files", "systemcode.xlsx"));
+
+            Assert.Equal(SystemCodeParser.EverythingOk, parser.LastError);
+            Assert.Equal(new[] { "SO", "SS", "XB" }, systemCode.SpeciesConv.Parameters.Keys.OrderBy(k => k));
+            Assert.Empty(systemCode.SumoConv);
+            Assert.Empty(systemCode.ModelOptions.List);
+            Assert.Contains("SI", systemCode.UnitConverter.UnitSystems);
+            Assert.Contains("in code", systemCode.UnitConverter.UnitSystems);
+            Assert.Equal("1E-20", systemCode.Settings.ParameterBySymbol["SmallNumber"].DefaultValue);
+            Assert.Empty(systemCode.Constants.ParameterBySymbol);
         }
 
         /// <summary>
@@ -35,7 +65,7 @@ namespace Sumo.Tests.Data
         [Fact]
         public void PalettesOfferTheShippedUnitsAndTheDefaultModel()
         {
-            GlobalSumo.Settings.SetSettings(null);
+            InitReaderSettings();
             var processCode = Path.Combine(ProcessCodeTree.ShippedBuildFolder, "Process code");
 
             UnitPalette.Instance().LoadPalette(new List<string> { Path.Combine(processCode, "Process units") });
@@ -58,48 +88,62 @@ namespace Sumo.Tests.Data
         }
 
         /// <summary>
-        /// A plant drawn from the palette's units (influent, tank, effluent joined by two pipes), with the INI's default
-        /// model and the plantwide template, handed to the translator the way TranslatorWrapper.Translate builds it.
+        /// A plant drawn from the palette's units (influent, tank, effluent joined by two pipes) with the INI's default
+        /// model and the plantwide template, translated by TranslatorWrapper as a build does it.
         /// </summary>
         [Fact]
         public void PlantDrawnFromTheShippedUnitsTranslates()
         {
+            InitReaderSettings();
             var processCode = Path.Combine(ProcessCodeTree.ShippedBuildFolder, "Process code");
-            var output = Path.Combine(Path.GetTempPath(), "sumo-plant-" + System.Guid.NewGuid().ToString("N") + ".xml");
+            UnitPalette.Instance().LoadPalette(new List<string> { Path.Combine(processCode, "Process units") });
+            ModelPalette.Instance().LoadPalette(new List<string> { Path.Combine(processCode, "Model base") });
+
+            var engine = new ProtoEngine(null, new SumoCore());
+            var env = new BasicEnvironment();
+            env.Engine = engine;
+            env.WorkingTable = new WorkingTable(engine);
+            // the settings without the registry: only the process code folders the translator searches
+            env.Settings = (MixedSettingsMgr)FormatterServices.GetUninitializedObject(typeof(MixedSettingsMgr));
+            typeof(MixedSettingsMgr).GetProperty("ProcessCodes").SetValue(env.Settings, new List<string> { processCode });
+            var project = new BasicProject(env);
+            project.PlantSetup = new BasicPlantSetup();
+            project.PlantSetup.Plant = env.WorkingTable;
+            var table = env.WorkingTable;
+            table.NewDocument(project);
+            var dataPath = Path.Combine(Path.GetTempPath(), "sumo-plant-" + System.Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dataPath);
             try
             {
-                using (var logger = new SmtLogger())
+                project.SetProjectDataPath(dataPath);
+                project.SetPlantWideCodeFile(Path.Combine(processCode, "Templates", "plantwide template.xlsx"));
+                table.GlobalModel = ModelPalette.Instance().GetModel("Sumo1");
+                Assert.True(table.GlobalModel.EnsureLoaded());
+                ProcUnit Draw(string component, string name)
                 {
-                    var translator = ProcessCodeTranslator.Translator.Create(new HashSet<string> { processCode }, logger);
-                    translator.AddModel("MODEL", "Sumo1");
-                    translator.SetGlobalAttributes(new List<SumoCode>());
-                    var globals = new GroupedList<SumoCode>();
-                    globals.Add("Scope(MODEL)", Line("Symbol", "G.SV", "Default", "Default", "$type", "Handling", "$info", "Scope(MODEL)"));
-                    translator.SetGlobalHandlings(globals);
-                    var root = translator.CreateRoot("Plant", "", pu => pu.SetModels(new List<SumoCode> { Line("Symbol", "MODEL", "$type", "Model") }));
-                    root.SetCode(new List<SumoCode>());
-                    root.SetParameters(new List<SumoCode>
-                    {
-                        Line("Symbol", "PAR", "Name", "MODEL.PAR.Name", "Default", "MODEL.PAR.Default", "Low limit", "\"MODEL.PAR.Low limit\"",
-                             "High limit", "\"MODEL.PAR.High limit\"", "Unit", "MODEL.PAR.Unit", "$row", "SUMO")
-                    });
-                    root.SetInternalConnections(new List<SumoCode>
-                    {
-                        Line("Symbol", "Pipe1", "To", "Tank1..in", "From", "Influent1..out", "$type", "Internal connection"),
-                        Line("Symbol", "Pipe2", "To", "Effluent1..in", "From", "Tank1..out", "$type", "Internal connection")
-                    });
-                    root.SetStructure(new List<SumoCode>
-                    {
-                        Line("Unit component", "Influent", "Unit name", "Influent1", "Models", "MODEL", "$guiId", "1"),
-                        Line("Unit component", "Tank", "Unit name", "Tank1", "Models", "MODEL", "$guiId", "2"),
-                        Line("Unit component", "Effluent", "Unit name", "Effluent1", "Models", "MODEL", "$guiId", "3")
-                    });
-                    translator.SetPlantwideCode(Path.Combine(processCode, "Templates", "plantwide template.xlsx"));
-                    translator.LoadProcessUnit(root);
-                    translator.SerializeToXml(output);
+                    var pu = UnitPalette.Instance().Units[component].Clone(table);
+                    pu.Name = name;
+                    new AddUnitCommand(project, table, pu).Execute();
+                    return pu;
                 }
+                var influent = Draw("Influent", "Influent1");
+                var tank = Draw("Tank", "Tank1");
+                var effluent = Draw("Effluent", "Effluent1");
+                // the commands run as the undo manager runs them for the drawing board (it asks the licence first)
+                void Connect(int id, string name, Connector output, Connector input)
+                {
+                    var pipe = new Pipe { Identifier = id, Output = output, Input = input, Name = name };
+                    new PipeConnectCommand(project, table, pipe).Execute();
+                }
+                Connect(10, "Pipe1", influent.GetConnector("out"), tank.GetConnector("in"));
+                Connect(11, "Pipe2", tank.GetConnector("out"), effluent.GetConnector("in"));
 
-                var model = XDocument.Load(output);
+                var wrapper = new TranslatorWrapper();
+                Assert.True(wrapper.SetOutputFilePath(project.ModelXmlPath));
+                Assert.True(wrapper.SetPlantWideCodeFilePath(project.GetPlantWideCodeFilePath()));
+                Assert.True(wrapper.Translate(table, new List<SumoCode>(), new List<SumoCode>()));
+
+                var model = XDocument.Load(project.ModelXmlPath);
                 // the names WorkingTable gives the core: Sumo__Plant__[unit__]model__symbol
                 Assert.Equal("Parameter", ProcessCodeTree.VariableType(model, "Sumo__Plant__Sumo1__muH"));
                 Assert.Equal("Parameter", ProcessCodeTree.VariableType(model, "Sumo__Plant__Tank1__Sumo1__muH"));
@@ -111,7 +155,7 @@ namespace Sumo.Tests.Data
             }
             finally
             {
-                File.Delete(output);
+                Directory.Delete(dataPath, true);
             }
         }
     }
