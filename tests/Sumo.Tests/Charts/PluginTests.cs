@@ -7,12 +7,17 @@ using System.Reflection;
 using Sumo.Logic.Models;
 using Sumo.Logic.Plants;
 using Sumo.Logic.Plants.Commands;
+using Sumo.Plugins;
 using Sumo.Plugins.PUConverter;
 using Sumo.Plugins.RecycleChecker;
+using Sumo.Support.Initialization;
+using Sumo.SumoExport;
 using Xunit;
 
 namespace Sumo.Tests.Charts
 {
+    // The program\'s singletons (undo manager, variables pool, palettes) are shared, so these run one at a time.
+    [Collection("Sumo program")]
     public class PluginTests
     {
         [Fact]
@@ -42,49 +47,19 @@ namespace Sumo.Tests.Charts
         }
 
         /// <summary>
-        /// A unit of the plant with the given connectors, added as AddUnitCommand adds it.
-        /// </summary>
-        private static ProcUnit AddUnit(ChartProject cp, string name, int inputs, int outputs)
-        {
-            ProcUnit unit = new ProcUnit();
-            unit.Shared.MultiPU = new MultiProcessUnit { CompName = name };
-            unit.Name = name;
-            unit.Identifier = cp.Project.PlantSetup.Plant.NextPID;
-            for (int i = 0; i < inputs; i++)
-                unit.Connectors.Add(new Connector(unit, "in" + i, "L", ConIO.Inp, PointF.Empty));
-            for (int i = 0; i < outputs; i++)
-                unit.Connectors.Add(new Connector(unit, "out" + i, "L", ConIO.Outp, PointF.Empty));
-            new AddUnitCommand(cp.Project, cp.Project.PlantSetup.Plant, unit).Execute();
-            return unit;
-        }
-
-        /// <summary>
-        /// Connects the first free output of one unit to the first free input of another, as
-        /// PipeConnectCommand does.
-        /// </summary>
-        private static void Connect(ChartProject cp, ProcUnit from, ProcUnit to)
-        {
-            Pipe pipe = new Pipe();
-            pipe.Output = from.Connectors.First(c => c.CType == ConIO.Outp && c.Pipes.Count == 0);
-            pipe.Input = to.Connectors.First(c => c.CType == ConIO.Inp && c.Pipes.Count == 0);
-            pipe.Identifier = cp.Project.PlantSetup.Plant.NextPID;
-            new PipeConnectCommand(cp.Project, cp.Project.PlantSetup.Plant, pipe).Execute();
-        }
-
-        /// <summary>
         /// Influent -> Tank -> Effluent, and two units that feed each other in a loop without exit.
         /// </summary>
         private static ProcUnit[] LoopPlant(ChartProject cp, int loopOutputs)
         {
-            ProcUnit influent = AddUnit(cp, "Influent", 0, 1);
-            ProcUnit tank = AddUnit(cp, "Tank", 1, 1);
-            ProcUnit effluent = AddUnit(cp, "Effluent", 1, 0);
-            ProcUnit loop1 = AddUnit(cp, "LoopA", 1, 1);
-            ProcUnit loop2 = AddUnit(cp, "LoopB", 1, loopOutputs);
-            Connect(cp, influent, tank);
-            Connect(cp, tank, effluent);
-            Connect(cp, loop1, loop2);
-            Connect(cp, loop2, loop1);
+            ProcUnit influent = cp.AddUnit("Influent", 0, 1);
+            ProcUnit tank = cp.AddUnit("Tank", 1, 1);
+            ProcUnit effluent = cp.AddUnit("Effluent", 1, 0);
+            ProcUnit loop1 = cp.AddUnit("LoopA", 1, 1);
+            ProcUnit loop2 = cp.AddUnit("LoopB", 1, loopOutputs);
+            cp.Connect(influent, tank);
+            cp.Connect(tank, effluent);
+            cp.Connect(loop1, loop2);
+            cp.Connect(loop2, loop1);
             return new[] { loop1, loop2 };
         }
 
@@ -116,6 +91,57 @@ namespace Sumo.Tests.Charts
 
                 Assert.Empty(checker.NoWayOutUnits);
             }
+        }
+
+        [Fact]
+        public void ExternalPluginsOfThePluginDirectoryAreRegisteredAndInitializedOnce()
+        {
+            using (ChartProject cp = new ChartProject())
+            {
+                // A plugin DLL: this test assembly, whose RecordingPlugin is an ILoadableSumoPlugin.
+                string folder = Path.Combine(cp.Folder, "plugins");
+                Directory.CreateDirectory(folder);
+                string dll = Path.Combine(folder, "recording.dll");
+                File.Copy(typeof(RecordingPlugin).Assembly.Location, dll);
+                string before = INIManager.Instance.Value("Plugin_Directory");
+                INIManager.Instance["Plugin_Directory"] = folder;
+                try
+                {
+                    ExternalPlugins loader = new ExternalPlugins();
+                    loader.Init(cp.Project);
+                    loader.Init(cp.Project);
+
+                    SumoAPI api = cp.Environment.API;
+                    ILoadableSumoPlugin plugin = api.Plugins.Keys.Single();
+                    Assert.Equal("RecordingPlugin", plugin.GetType().Name);
+                    Assert.Equal(dll, api.Plugins[plugin].FullPath);
+                    Assert.Equal(1, (int)plugin.GetType().GetField("Initialized").GetValue(plugin));
+                    Assert.Same(api, plugin.GetType().GetField("Api").GetValue(plugin));
+                }
+                finally
+                {
+                    INIManager.Instance["Plugin_Directory"] = before;
+                }
+            }
+        }
+    }
+
+    /// <summary>
+    /// An external plugin as a plugin DLL holds one.
+    /// </summary>
+    public class RecordingPlugin : ILoadableSumoPlugin
+    {
+        public SumoAPI Api;
+        public int Initialized;
+
+        public void Initialize(SumoAPI api)
+        {
+            Api = api;
+            Initialized++;
+        }
+
+        public void UnhandledException(Exception ex)
+        {
         }
     }
 }
