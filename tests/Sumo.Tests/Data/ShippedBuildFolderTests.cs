@@ -51,7 +51,8 @@ namespace Sumo.Tests.Data
             Assert.Equal(SystemCodeParser.EverythingOk, parser.LastError);
             Assert.Equal(new[] { "SO", "SS", "XB" }, systemCode.SpeciesConv.Parameters.Keys.OrderBy(k => k));
             Assert.Empty(systemCode.SumoConv);
-            Assert.Empty(systemCode.ModelOptions.List);
+            // the option ModelSetup remembers for the model library
+            Assert.Equal("advancedmodel", systemCode.ModelOptions.Tables["Model"].Table["Advanced"].Value);
             Assert.Contains("SI", systemCode.UnitConverter.UnitSystems);
             Assert.Contains("in code", systemCode.UnitConverter.UnitSystems);
             Assert.Equal("1E-20", systemCode.Settings.ParameterBySymbol["SmallNumber"].DefaultValue);

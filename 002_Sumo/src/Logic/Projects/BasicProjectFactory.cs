@@ -30,6 +30,7 @@ namespace Sumo.Logic.Projects
         {
             BasicProject project = new BasicProject(this._env);
             project.Create(name, null, new ErrorManager());
+            this._env.UnitExpander.RefreshExpander(project);
             this._env.Project = project;
             return project;
         }
@@ -59,6 +60,7 @@ namespace Sumo.Logic.Projects
                 project.ExtractArchive(path, project.ProjectDataPath);
 
                 project.Ev_LoadingEvent("Setting data path", Loading.SetDataPath);
+                this._env.UnitExpander.RefreshExpander(project);
                 if (!project.Open(path, this._env, new ErrorManager()))
                 {
                     project.Close();
