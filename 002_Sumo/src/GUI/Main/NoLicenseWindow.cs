@@ -93,10 +93,12 @@ namespace Sumo.GUI.Main
 
         /// <summary>
         /// Cancelling and hiding keeps the shared instance alive for the next Show or CheckLicense
-        /// call.
+        /// call. A modal window closes as it is (it is only hidden, not disposed): Mono enables
+        /// the windows ShowDialog disabled only once the dialog has closed.
         /// </summary>
         private void NoLicenseWindow_FormClosing(object sender, FormClosingEventArgs e)
         {
+            if (Modal) return;
             Hide();
             e.Cancel = true;
             this.DialogResult = DialogResult.Cancel;
