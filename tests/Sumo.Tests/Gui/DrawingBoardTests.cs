@@ -13,6 +13,7 @@ namespace Sumo.Tests.Gui
     /// The drawing board as MainForm's SplashInit creates it, on a project whose engine runs on the
     /// core stand-in (which refuses every licence), driven with the mouse.
     /// </summary>
+    [Collection("Gui")]
     public class DrawingBoardTests
     {
         private static void Mouse(Control c, string what, MouseButtons button, PointF at)

@@ -20,6 +20,7 @@ namespace Sumo.Tests.Gui
     /// Parts of the main window that carry jobs, created as MainForm creates them: the message pane,
     /// the box that shows a project load and the box that waits for a save when quitting.
     /// </summary>
+    [Collection("Gui")]
     public class MainWindowPartsTests : IDisposable
     {
         private readonly string _folder = Path.Combine(Path.GetTempPath(), "sumo-gui-" + Guid.NewGuid().ToString("N"));

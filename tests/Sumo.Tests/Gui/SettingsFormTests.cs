@@ -8,6 +8,7 @@ using Xunit;
 
 namespace Sumo.Tests.Gui
 {
+    [Collection("Gui")]
     public class SettingsFormTests : IDisposable
     {
         private static readonly string[] Keys = { "ZoomStyle", "VariableIdentifier", "Configure_Visible", "ModelSetup_Visible", "Plantwide_Visible", "InputSetup_Visible", "OutputSetup_Visible" };

@@ -11,6 +11,7 @@ namespace Sumo.Tests.Gui
     /// <summary>
     /// The monitor's variable trees over a plant whose model the engine loaded (core stand-in).
     /// </summary>
+    [Collection("Gui")]
     public class VariableTreeTests
     {
         private static ProcUnit Unit(ChartProject p, int id, string name)
