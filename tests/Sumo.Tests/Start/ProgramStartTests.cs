@@ -120,7 +120,9 @@ namespace Sumo.Tests.Start
                 }
             }
             var logs = Path.Combine(home, ".local", "share", "Zenlania", "Sumo16", "Logs");
-            return Directory.Exists(logs) ? File.ReadAllText(Directory.GetFiles(logs, "sumo*.log").Single()) : null;
+            var log = Directory.Exists(logs) ? File.ReadAllText(Directory.GetFiles(logs, "sumo*.log").Single()) : null;
+            Directory.Delete(home, true);
+            return log;
         }
 
         /// <summary>
