@@ -4,6 +4,7 @@ using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using Sumo.GUI.Basic.Panels;
+using Sumo.GUI.Basic.TableViews.OutputDescriptors;
 using Sumo.GUI.Charts;
 using Sumo.GUI.Charts.Barcharts;
 using Sumo.GUI.Charts.Barcharts.Commands;
@@ -14,6 +15,7 @@ using Sumo.GUI.Charts.Tables;
 using Sumo.GUI.Charts.Tables.Commands;
 using Sumo.GUI.Charts.Timecharts;
 using Sumo.GUI.Charts.Timecharts.Commands;
+using Sumo.GUI.Charts.Timecharts.CustomCharts;
 using Sumo.GUI.Panels.OutputConfiguration;
 using Sumo.GUI.Panels.OutputConfiguration.Commands;
 using Sumo.Engine;
@@ -126,6 +128,73 @@ namespace Sumo.Tests.Jobs
                 Assert.Equal(11, outputs.Count);
                 Assert.Equal(outputs, tc.TabPages.Cast<OutputTab>());
 
+            }
+        }
+
+        /// <summary>
+        /// Runs one of the panel's menu handlers that opens a dialog, and answers the dialog as a
+        /// user would: pastes the clipboard into it and presses OK.
+        /// </summary>
+        private static void AnswerDialog(Monitor monitor, string handler, string clipboard)
+        {
+            Clipboard.SetText(clipboard);
+            bool answered = false;
+            using (var timer = new System.Windows.Forms.Timer { Interval = 100 })
+            {
+                timer.Tick += (s, e) =>
+                {
+                    Form dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Modal);
+                    if (dialog == null)
+                        return;
+                    timer.Stop();
+                    ((Button)dialog.Controls.Find("bt_paste", true).Single()).PerformClick();
+                    ((Button)dialog.Controls.Find("bt_ok", true).Single()).PerformClick();
+                    answered = true;
+                };
+                timer.Start();
+                Invoke(monitor, handler);
+            }
+            Assert.True(answered);
+        }
+
+        [Fact]
+        public void MeasuredDataIsImportedIntoATimeChartAndATable()
+        {
+            using (ChartProject cp = new ChartProject("SRT"))
+            using (Form window = new Form())
+            {
+                Monitor monitor = Join(cp);
+                window.Controls.Add(monitor);
+                window.Show();
+                DyPanelTC tc = monitor.GetChartTabs();
+                var time = new TimeChartTab(cp.Project, 10);
+                var table = new TableTab(cp.Project.PlantSetup.Plant, cp.Environment.Engine);
+                new CommandAddOutputTab(cp.Project, time, tc).Execute();
+                new CommandAddOutputTab(cp.Project, table, tc).Execute();
+                var srt = VariableItem.Create(cp.Environment.Engine, cp.Project.PlantSetup.Plant, "Sumo__Plant__SRT");
+                new CommandAddTableParameters(cp.Project, table, new VariableItemsArgs(new List<VariableItem> { srt })).Execute();
+
+                // a time series pasted into the import window becomes a measured line
+                tc.SelectTab(0);
+                AnswerDialog(monitor, "importMenuItem_Click", "time\tSRT_lab\n\n0\t1.5\n2\tx\n3\t2.5\n");
+                TimeLine line = time.Chart.Chart.TimeLines.Single();
+                Assert.Equal("SRT_lab", line.Name);
+                Assert.Equal(new[] { 1.5, 2.5 }, new[] { line.Points.start.value.Y, line.Points.end.value.Y });
+
+                // a table of values by symbol becomes measured columns: a known row takes its values,
+                // an unknown symbol gets a measured row, an empty cell stays empty
+                tc.SelectTab(1);
+                AnswerDialog(monitor, "importMenuItem_Click", "symbol\tDay 1\tDay 2\tunit\nSRT\t10\t11\td\nTSS\t3\t\tmg/L\n");
+                Assert.Equal(new[] { "Day 1 (Measured)", "Day 2 (Measured)" }, table.Chart.Columns.Skip(table.Chart.Columns.Count - 2).Select(c => c.Title));
+                var day1 = table.Chart.Columns[table.Chart.Columns.Count - 2];
+                var day2 = table.Chart.Columns.Last();
+                Assert.Equal(2, table.Chart.Rows.Count);
+                OutputRow measured = table.Chart.Rows[1];
+                Assert.Equal(new[] { 10.0, 11.0 }, new[] { table.Chart.Rows[0].Cells[day1].Value, table.Chart.Rows[0].Cells[day2].Value });
+                Assert.Equal(3.0, measured.Cells[day1].Value);
+                Assert.Equal(CType_e.REAL, measured.Cells[day1].Type);
+                Assert.Equal(CType_e.NumOfTypes, measured.Cells[day2].Type);
+                Assert.Equal("mg/L", measured.CurrentUnit);
             }
         }
     }
