@@ -802,7 +802,7 @@ namespace Sumo.GUI.Panels.InputConfiguration.Commands
                     _unit.InputData.Add(_deletedTable);
                 }
                 _list.Items.Add(_deletedTable.Name);
-                _form.ShowTable(_deletedTable, _unit.Parent);
+                _form.ShowTable(_deletedTable, _project.PlantSetup.Plant);
 
                 // True is passed because the files were deleted and the names cleared, so the
                 // table must be written again.
