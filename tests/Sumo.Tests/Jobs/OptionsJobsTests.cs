@@ -214,7 +214,8 @@ namespace Sumo.Tests.Jobs
                     version = dialog.Controls.Find("lb_version", true).Single().Text;
                     ((Button)dialog.Controls.Find("bt_ok", true).Single()).PerformClick();
                 });
-                Assert.Equal("Version " + typeof(MainForm).Assembly.GetName().Version, version);
+                // 16-build143 (Constants.Versioning.VersionNumber), as the assembly carries it
+                Assert.Equal("Version 16.0.143.0", version);
                 core.Hide();
                 notes.Hide();
             }
