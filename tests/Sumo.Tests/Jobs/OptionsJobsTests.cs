@@ -70,6 +70,11 @@ namespace Sumo.Tests.Jobs
             o.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(o, args);
         }
 
+        private static TreeNode[] Nodes(TreeNodeCollection nodes)
+        {
+            return nodes.Cast<TreeNode>().SelectMany(n => new[] { n }.Concat(Nodes(n.Nodes))).ToArray();
+        }
+
         /// <summary>
         /// Clicks a menu item that opens a modal dialog, and lets answer act on the dialog once it shows.
         /// </summary>
@@ -200,6 +205,8 @@ namespace Sumo.Tests.Jobs
                 Field<ToolStripMenuItem>(main, "mi_corewindow").PerformClick();
                 AdvancedCoreWindow core = Field<AdvancedCoreWindow>(main, "form_acw");
                 Assert.True(core.Visible);
+                TreeView variables = (TreeView)core.Controls.Find("tv_vars", true).Single();
+                Assert.Contains(Nodes(variables.Nodes), n => n.Text.Contains("SRT"));
                 TextBox command = (TextBox)core.Controls.Find("tb", true).Single();
                 command.Text = "set Sumo__Plant__SRT 7";
                 Call(core, "tb_KeyPress", command, new KeyPressEventArgs('\r'));
