@@ -109,6 +109,7 @@ namespace Sumo.Tests.Jobs
                 form.Engine = cp.Environment.Engine;
                 form.OwnerProcUnit = -1;
                 InputDataTable added = null;
+                // what the panel's dif_data_NewInputData hands the undo manager (which asks the licence)
                 form.NewInputData += (s, e) =>
                 {
                     form.InputData.Project = cp.Project;
@@ -130,6 +131,8 @@ namespace Sumo.Tests.Jobs
                 Assert.Equal(Path.Combine(cp.Project.ProjectDataPath, "Plant_Table0.tsv"), added.Filename);
                 string[] written = File.ReadAllLines(added.Filename);
                 Assert.Equal(4, written.Length);
+                // the column is named after the core variable the table drives
+                Assert.Equal("Sumo__Time\t" + MuH, written[0]);
                 Assert.EndsWith("\t3", written[1]);
                 Assert.EndsWith("\t?", written[2]);
                 Assert.True(added.Loaded);
