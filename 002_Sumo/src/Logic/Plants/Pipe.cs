@@ -562,6 +562,7 @@ namespace Sumo.Logic.Plants
 				_inputstart = (float) SumoConverter.ToDouble(node.Attributes["inputstart"].Value, 100.0);
 				_outputstart = (float) SumoConverter.ToDouble(node.Attributes["outputstart"].Value, 100.0);
 			}
+			PipeStyle.Width = (float) SumoConverter.ToDouble(ProjectXmlHelper.ReadParamString(node, "width", SumoConverter.ToString(PipeStyle.Width)), PipeStyle.Width);
 			
 
 			// File handling settings for saving and loading project file
