@@ -30,6 +30,7 @@ namespace Sumo.Logic.Projects
         {
             BasicProject project = new BasicProject(this._env);
             project.Create(name, null, new ErrorManager());
+            this._env.UnitExpander.RefreshExpander(project);
             this._env.Project = project;
             return project;
         }
@@ -54,6 +55,7 @@ namespace Sumo.Logic.Projects
                 project.Ev_LoadingEvent("Creating project directory", Loading.CreateProjectDirectory);
                 project.ProjectDataPath = GlobalSumo.GenerateProjectDataDirectory();
                 this.CreateFolderStructure(project.ProjectDataPath);
+                this._env.UnitExpander.RefreshExpander(project);
 
                 project.Ev_LoadingEvent("Extracting data", Loading.ExtractDataStart);
                 project.ExtractArchive(path, project.ProjectDataPath);
