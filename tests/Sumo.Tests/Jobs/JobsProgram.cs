@@ -49,7 +49,7 @@ namespace Sumo.Tests.Jobs
             Settings = new MixedSettingsMgr();
             if (SumoLogger.XLSXLibLogger == null)
                 typeof(SumoLogger).GetProperty("XLSXLibLogger").SetValue(null, Activator.CreateInstance(typeof(SumoLogger), true));
-            GlobalSumo.Settings.SetSettings(null);
+            GlobalSumo.Settings.SetSettings(Settings);
             if (SumoSettings.GUISettings.DPIHandler == null)
                 SumoSettings.GUISettings.DPIHandler = new DPIHandler(new Form());
             UnitPalette.Instance().LoadPalette(Settings.GetProcessUnitsFolderPath());
@@ -74,10 +74,8 @@ namespace Sumo.Tests.Jobs
             Environment.PlantWide = new PlantWideCode();
             Environment.PlantWide.Init(Table, Settings);
 
-            Folder = Path.Combine(Path.GetTempPath(), "sumo-jobs-" + Guid.NewGuid().ToString("N"));
-            Project = new BasicProject(Environment);
-            Project.Create("jobs", Folder, new ErrorManager());
-            Environment.Project = Project;
+            Project = new BasicProjectFactory(Environment).Create("jobs");
+            Folder = Project.ProjectDataPath;
             Project.SetPlantWideCodeFile(Settings.GetClassTemplateFilePath());
             Table.GlobalModel = ModelPalette.Instance().GetModel(Settings.GetDefaultModel());
             Table.GlobalModel.EnsureLoaded();
