@@ -121,7 +121,24 @@ namespace Sumo.Tests.Jobs
             Builder.InputFile = Project.ModelXmlPath;
             Builder.OutputFile = Project.ModelDllPath;
             Builder.Start(Project, Table);
-            return SpinWait.SpinUntil(() => Engine.Initialized, 60000);
+            return Pump(() => Engine.Initialized, 60000);
+        }
+
+        /// <summary>
+        /// Waits for a condition while running this thread's message loop, so that panels created
+        /// on it receive what the engine's threads Invoke onto them.
+        /// </summary>
+        public static bool Pump(Func<bool> condition, int ms = 30000)
+        {
+            DateTime end = DateTime.Now.AddMilliseconds(ms);
+            while (!condition())
+            {
+                if (DateTime.Now > end)
+                    return false;
+                Application.DoEvents();
+                Thread.Sleep(1);
+            }
+            return true;
         }
 
         private static void Restore(string subkey, string name, object value)
