@@ -152,6 +152,15 @@ namespace Sumo.Tests.Jobs
                     () => Assert.True(Core("Sumo__Plant__Tank1__Sumo1__muH", 2.5)),
                     () => Assert.False(tank.CustomParameters.ContainsKey(muH)));
                 Assert.True(Core("Sumo__Plant__Sumo1__muH", 6.5));
+                // the unit's own value deleted from its table (stv_localparameters_RowDeleted): the
+                // unit takes the global value again
+                Run(new RemoveLocalParameterCommand(p.Project, tank, muH, null, p.Engine),
+                    () =>
+                    {
+                        Assert.False(tank.CustomParameters.ContainsKey(muH));
+                        Assert.True(Core("Sumo__Plant__Tank1__Sumo1__muH", 6.5));
+                    },
+                    () => Assert.True(Core("Sumo__Plant__Tank1__Sumo1__muH", 2.5)));
             }
         }
     }
