@@ -61,6 +61,7 @@ namespace Sumo.Logic.Projects
                 project.ExtractArchive(path, project.ProjectDataPath);
 
                 project.Ev_LoadingEvent("Setting data path", Loading.SetDataPath);
+                this._env.UnitExpander.RefreshExpander(project);
                 if (!project.Open(path, this._env, new ErrorManager()))
                 {
                     project.Close();
