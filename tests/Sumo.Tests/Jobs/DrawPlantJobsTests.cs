@@ -5,6 +5,7 @@ using System.Reflection;
 using System.Windows.Forms;
 using Sumo.GUI.Basic.CategoryViewers;
 using Sumo.GUI.Basic.Drawingboards;
+using Sumo.GUI.Basic.Drawingboards.Commands;
 using Sumo.GUI.Panels.PlantConfiguration;
 using Sumo.Logic.Plants;
 using Sumo.Logic.Plants.Commands;
@@ -66,7 +67,7 @@ namespace Sumo.Tests.Jobs
         }
 
         [Fact]
-        public void UnitsDroppedFromThePaletteAreMovedMirroredNamedLabelledAndFound()
+        public void UnitsDroppedFromThePaletteAreMovedMirroredNamedLabelledSpreadAndFound()
         {
             using (var p = new JobsProgram())
             {
@@ -128,6 +129,25 @@ namespace Sumo.Tests.Jobs
                     Run(new ChangeUnitLabelCommand(p.Project, tank, "Second tank", true),
                         () => Assert.Equal("Second tank", tank.VisibleName),
                         () => Assert.Equal(label, tank.Label.Text));
+
+                    // spread evenly along the board (mi_hdistribute_Click on the selected units)
+                    ProcUnit influent = table.GetUnitByVisibleName("Influent1");
+                    ProcUnit effluent = table.GetUnitByVisibleName("Effluent1");
+                    influent.TopLeftLocation = new PointF(0, 50);
+                    tank1.TopLeftLocation = new PointF(40, 80);
+                    effluent.TopLeftLocation = new PointF(600, 60);
+                    board.PlantView.ClearUnitSelection();
+                    board.PlantView.AddRangeToSelection(new[] { effluent, influent, tank1 });
+                    float Gap(ProcUnit a, ProcUnit b) => b.Left - (a.Left + a.Width);
+                    Run(new DistributeProcUnits(p.Project, board.PlantView.SelectedUnits, true),
+                        () =>
+                        {
+                            Assert.Equal(Gap(influent, tank1), Gap(tank1, effluent), 2);
+                            Assert.Equal(new PointF(0, 50), influent.TopLeftLocation);
+                            Assert.Equal(new PointF(600, 60), effluent.TopLeftLocation);
+                            Assert.Equal(80f, tank1.Top);
+                        },
+                        () => Assert.Equal(new PointF(40, 80), tank1.TopLeftLocation));
 
                     // find a unit (Edit > find, Enter in the search box): the view centres on it
                     board.ActivateSearchField();
