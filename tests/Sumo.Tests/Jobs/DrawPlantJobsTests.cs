@@ -221,6 +221,11 @@ namespace Sumo.Tests.Jobs
                     Run(new ChangePipeLabelCommand(p.Project, pipe1, "Raw water", true),
                         () => Assert.Equal("Raw water", pipe1.VisibleName),
                         () => Assert.Equal(label, pipe1.Label.Text));
+                    // its name shown (the pipe menu's show name, not an undoable step)
+                    bool shown = pipe1.ShowName;
+                    board.PlantView.SelectedPipe = pipe1;
+                    ((ToolStripMenuItem)Member(board, "mi_showpipename")).PerformClick();
+                    Assert.Equal(!shown, pipe1.ShowName);
                     float width = pipe1.PipeStyle.Width;
                     Run(new ChangePipeWidthCommand(p.Project, pipe1, width + 3),
                         () => Assert.Equal(width + 3, pipe1.PipeStyle.Width),
