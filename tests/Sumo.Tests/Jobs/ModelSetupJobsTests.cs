@@ -71,6 +71,7 @@ namespace Sumo.Tests.Jobs
             using (var window = new Form { ClientSize = new Size(1000, 700) })
             {
                 // the default model as MainForm.SplashInit assigns it, with its parameters
+                var paletteEnvironment = p.Table.ModelPalette.Environment;
                 p.Table.ModelPalette.Environment = p.Environment;
                 p.Table.AssignDefaultGlobalModel();
                 p.DrawPlant();
@@ -143,7 +144,8 @@ namespace Sumo.Tests.Jobs
                 // the core takes the command on its own thread
                 bool Core(string name, double value) => JobsProgram.Pump(() => double.Parse(p.Engine.Core.CSumo_Var_Get(name), CultureInfo.InvariantCulture) == value, 5000);
                 Assert.NotEqual(6.5, defaultValue);
-                Run(new ChangeGlobalParameterCommand(p.Project, sumo1, muH, 6.5, null, p.Engine),
+                var global = new ChangeGlobalParameterCommand(p.Project, sumo1, muH, 6.5, null, p.Engine);
+                Run(global,
                     () => Assert.True(Core("Sumo__Plant__Sumo1__muH", 6.5)),
                     () => Assert.True(Core("Sumo__Plant__Sumo1__muH", defaultValue)));
                 Assert.Equal("6.5", muH.Value);
@@ -161,6 +163,10 @@ namespace Sumo.Tests.Jobs
                         Assert.True(Core("Sumo__Plant__Tank1__Sumo1__muH", 6.5));
                     },
                     () => Assert.True(Core("Sumo__Plant__Tank1__Sumo1__muH", 2.5)));
+
+                // the palette's model is shared by the tests that follow
+                global.Undo();
+                p.Table.ModelPalette.Environment = paletteEnvironment;
             }
         }
     }
