@@ -5,10 +5,12 @@
 cd "$(dirname "$0")"
 dotnet build Sumo.sln -nologo -v q -clp:NoSummary || exit 1
 classes=$(dotnet test Sumo.sln --no-build --list-tests 2>/dev/null | sed -n 's/^    \(Sumo\.Tests\.[^(]*\)\.[^.(]*\((.*)\)\?$/\1/p' | sort -u)
+log=$(mktemp)
 status=0
 for class in $classes; do
     echo "== $class"
-    dotnet test Sumo.sln --no-build --filter "FullyQualifiedName~$class." 2>&1 | grep -E '^(Passed|Failed)!|^  Failed |Error Message|^   [^ ]' || true
-    [ "${PIPESTATUS[0]}" -eq 0 ] || status=1
+    dotnet test Sumo.sln --no-build --filter "FullyQualifiedName~$class." > "$log" 2>&1 || status=1
+    grep -E '^(Passed|Failed)!|^  Failed |Error Message|^   [^ ]' "$log"
 done
+rm -f "$log"
 exit $status
