@@ -9,7 +9,7 @@ log=$(mktemp)
 status=0
 for class in $classes; do
     echo "== $class"
-    dotnet test Sumo.sln --no-build --filter "FullyQualifiedName~$class." > "$log" 2>&1 || status=1
+    timeout 900 dotnet test Sumo.sln --no-build --filter "FullyQualifiedName~$class." > "$log" 2>&1 || status=1
     grep -E '^(Passed|Failed)!|^  Failed |Error Message|^   [^ ]' "$log"
 done
 rm -f "$log"
