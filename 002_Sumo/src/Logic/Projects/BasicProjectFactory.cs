@@ -55,7 +55,6 @@ namespace Sumo.Logic.Projects
                 project.Ev_LoadingEvent("Creating project directory", Loading.CreateProjectDirectory);
                 project.ProjectDataPath = GlobalSumo.GenerateProjectDataDirectory();
                 this.CreateFolderStructure(project.ProjectDataPath);
-                this._env.UnitExpander.RefreshExpander(project);
 
                 project.Ev_LoadingEvent("Extracting data", Loading.ExtractDataStart);
                 project.ExtractArchive(path, project.ProjectDataPath);
