@@ -234,6 +234,63 @@ namespace Sumo.Tests.Jobs
         }
 
         internal BasicProject Project => MainForm.CurrentProject;
+
+        /// <summary>The last project put away unasked (as after a save) and a new default project, as File > New does.</summary>
+        public void NewProject()
+        {
+            Ui(() =>
+            {
+                Project.IsProjectModified = false;
+                Call("handleCloseProject", true);
+            });
+        }
+
+        /// <summary>
+        /// A unit from the palette, named and labelled as WorkingTable.AddUnit does and added by its AddUnitCommand (run
+        /// directly: UndoManager asks the licence).
+        /// </summary>
+        internal ProcUnit Draw(string component, string name)
+        {
+            return Ui(() =>
+            {
+                WorkingTable table = Project.PlantSetup.Plant;
+                ProcUnit pu = UnitPalette.Instance().Units[component].Clone(table);
+                pu.Name = name;
+                pu.Label.Text = table.FirstAllowedLabel(name, pu);
+                new Sumo.Logic.Plants.Commands.AddUnitCommand(Project, table, pu).Execute();
+                Project.IsProjectModified = true;
+                return pu;
+            });
+        }
+
+        /// <summary>A pipe as WorkingTable.Connect makes it between liquid ports, added by its PipeConnectCommand.</summary>
+        internal void Connect(string name, Connector output, Connector input)
+        {
+            Ui(() =>
+            {
+                WorkingTable table = Project.PlantSetup.Plant;
+                var pipe = new Pipe { Identifier = table.NextPID, Output = output, Input = input, Name = name, PipeStyle = new LiquidPipeStyle("Water") };
+                pipe.Label.Text = table.FirstAllowedLabel(name, pipe);
+                new Sumo.Logic.Plants.Commands.PipeConnectCommand(Project, table, pipe).Execute();
+            });
+        }
+
+        /// <summary>Influent1 -> Pipe1 -> Tank1 -> Pipe2 -> Effluent1, a changed project.</summary>
+        public void DrawPlant()
+        {
+            ProcUnit influent = Draw("Influent", "Influent1");
+            ProcUnit tank = Draw("Tank", "Tank1");
+            ProcUnit effluent = Draw("Effluent", "Effluent1");
+            Connect("Pipe1", influent.GetConnector("out"), tank.GetConnector("in"));
+            Connect("Pipe2", tank.GetConnector("out"), effluent.GetConnector("in"));
+        }
+
+        /// <summary>Waits until no save and no load is running.</summary>
+        public void WaitIdle()
+        {
+            if (!WaitFor(() => Get<SaveState>("_savestate") == SaveState.None && !Get<bool>("_loadingFile")))
+                throw new TimeoutException("save or load still running");
+        }
         internal BasicProjectFactory Factory => Get<BasicProjectFactory>("_projectFactory");
 
         /// <summary>Waits, pumping nothing itself, until a condition holds on the UI thread (a background load ends).</summary>
@@ -258,17 +315,21 @@ namespace Sumo.Tests.Jobs
                 done.Set();
             }));
             foreach (Action<Form> answer in answers)
-            {
-                Form dialog = null;
-                if (!SpinWait.SpinUntil(() => done.IsSet || (dialog = Ui(() => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f != Form && f.Visible && f.Modal))) != null, 20000) || dialog == null)
-                    throw new InvalidOperationException("no window to answer", error);
-                Ui(() => answer(dialog));
-                SpinWait.SpinUntil(() => done.IsSet || !Ui(() => dialog.Visible), 10000);
-            }
+                Answer(answer, () => done.IsSet);
             if (!done.Wait(30000))
-                throw new TimeoutException("the job did not return; open: " + Ui(() => string.Join(", ", Application.OpenForms.Cast<Form>().Where(f => f.Visible).Select(f => f.Text))));
+                throw new TimeoutException("the job did not return; open: " + Ui(() => string.Join(", ", Application.OpenForms.Cast<Form>().Where(f => f.Visible).Select(f => f.Text + " " + f.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic)?.GetValue(f)))));
             if (error != null)
                 throw new InvalidOperationException("failed on the UI thread", error);
+        }
+
+        /// <summary>Waits for the modal window the program opens (also from a background load) and answers it.</summary>
+        public void Answer(Action<Form> answer, Func<bool> gaveUp = null)
+        {
+            Form dialog = null;
+            if (!SpinWait.SpinUntil(() => (gaveUp != null && gaveUp()) || (dialog = Ui(() => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f != Form && f.Visible && f.Modal))) != null, 20000) || dialog == null)
+                throw new InvalidOperationException("no window to answer");
+            Ui(() => answer(dialog));
+            SpinWait.SpinUntil(() => !Ui(() => dialog.Visible), 10000);
         }
 
         /// <summary>Presses the window's button with this caption.</summary>

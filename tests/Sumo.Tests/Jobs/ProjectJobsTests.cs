@@ -16,18 +16,12 @@ namespace Sumo.Tests.Jobs
         public ProjectJobsTests(ProgramHarness p)
         {
             _p = p;
+            _p.NewProject();
         }
 
-        /// <summary>A unit from the palette, added as the drawing board's AddUnitCommand adds it.</summary>
         private void DrawTank()
         {
-            _p.Ui(() =>
-            {
-                var table = _p.Project.PlantSetup.Plant;
-                var pu = UnitPalette.Instance().Units["Tank"].Clone(table);
-                pu.Name = "Tank1";
-                new AddUnitCommand(_p.Project, table, pu).Execute();
-            });
+            _p.Draw("Tank", "Tank1");
         }
 
         [Fact]
@@ -35,6 +29,8 @@ namespace Sumo.Tests.Jobs
         {
             DrawTank();
             var old = _p.Project;
+            // as after a save: New asks nothing
+            _p.Ui(() => old.IsProjectModified = false);
             string oldFolder = old.ProjectDataPath;
 
             _p.Call("mi_newProject_Click", _p.Form, EventArgs.Empty);
@@ -54,7 +50,6 @@ namespace Sumo.Tests.Jobs
         {
             DrawTank();
             var old = _p.Project;
-            _p.Ui(() => old.IsProjectModified = true);
 
             _p.Answering(() => _p.Call("mi_closeProject_Click", _p.Form, EventArgs.Empty), ProgramHarness.Press("Cancel"));
             Assert.Same(old, _p.Project);
