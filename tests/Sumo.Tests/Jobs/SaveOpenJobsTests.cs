@@ -135,8 +135,11 @@ namespace Sumo.Tests.Jobs
             Assert.True(_p.Ui(() => _p.Project.IsProjectModified));
 
             _p.NewProject();
+            int loads = _p.Get<int>("_lcount");
             _p.Call("LoadNewProject", _p.Form, new StringEventArgs(path));
             _p.Answer(ProgramHarness.Press("Yes"));
+            // the file's load, then the autosave's
+            Assert.True(_p.WaitFor(() => _p.Get<int>("_lcount") >= loads + 2));
             _p.WaitIdle();
 
             Assert.Equal("Basin", _p.Project.Name);
