@@ -40,6 +40,9 @@ namespace Sumo.Tests.Jobs
         private readonly Thread _ui;
         private Exception _startError;
 
+        /// <summary>Exceptions the window's events threw (Program.Main shows them; here they are kept).</summary>
+        public System.Collections.Concurrent.ConcurrentBag<Exception> UiErrors { get; } = new System.Collections.Concurrent.ConcurrentBag<Exception>();
+
         /// <summary>A folder of the test's own; the recent list and the autosaves go here.</summary>
         public string Folder { get; }
         public string RecentFile => Path.Combine(Folder, "recent.txt");
@@ -70,6 +73,8 @@ namespace Sumo.Tests.Jobs
                     _startError = e;
                 }
                 started.Set();
+                // as Program.Main traps them: an exception in one event of the window does not end its message loop
+                Application.ThreadException += (s, e) => UiErrors.Add(e.Exception);
                 if (_startError == null)
                     Application.Run();
             });
