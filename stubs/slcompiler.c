@@ -209,6 +209,11 @@ static void put_variable(FILE *out, const char *tag, const char *end, const char
 
 	put_attribute(out, tag, end, "cname");
 	fputc('\t', out);
+	/* the core names a variable by its Sumo symbol in its namespace, as VariableItem does */
+	if ((v = attribute(tag, end, "namespace", &len)) != NULL && len > 0) {
+		put_text(out, v, v + len);
+		fputs("__", out);
+	}
 	s = child(end, body_end, "sumosymbol", &len);
 	if (s != NULL && len > 0)
 		put_text(out, s, s + len);

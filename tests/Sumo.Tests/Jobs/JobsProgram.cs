@@ -120,7 +120,24 @@ namespace Sumo.Tests.Jobs
             Builder.InputFile = Project.ModelXmlPath;
             Builder.OutputFile = Project.ModelDllPath;
             Builder.Start(Project, Table);
-            return SpinWait.SpinUntil(() => Engine.Initialized, 60000);
+            return Pump(() => Engine.Initialized, 60000);
+        }
+
+        /// <summary>
+        /// Waits for a condition while running this thread's message loop, so that panels created
+        /// on it receive what the engine's threads Invoke onto them.
+        /// </summary>
+        public static bool Pump(Func<bool> condition, int ms = 30000)
+        {
+            DateTime end = DateTime.Now.AddMilliseconds(ms);
+            while (!condition())
+            {
+                if (DateTime.Now > end)
+                    return false;
+                Application.DoEvents();
+                Thread.Sleep(1);
+            }
+            return true;
         }
 
         private static void Restore(string subkey, string name, object value)
@@ -135,9 +152,15 @@ namespace Sumo.Tests.Jobs
         public void Dispose()
         {
             RunTimeVariablesPool.Instance.Clear();
-            if (Engine.IsModelLoaded)
-                Engine.UnloadModel();
-            Engine.Core.CSumo_Destroy();
+            // on another thread while this one pumps: a run still going Invokes onto panels made here
+            Thread end = new Thread(() =>
+            {
+                if (Engine.IsModelLoaded)
+                    Engine.UnloadModel();
+                Engine.Core.CSumo_Destroy();
+            });
+            end.Start();
+            Pump(() => !end.IsAlive, 30000);
             Restore("PATHS", "INST", _inst);
             Restore("Core", "buildPath", _build);
             if (Directory.Exists(Folder))

@@ -80,7 +80,7 @@ namespace Sumo.Tests.Stubs
                 Assert.True(engine.LoadModel(model, project.PlantSetup.Plant));
                 Assert.True(engine.DynamicModel);
                 Assert.False(engine.AlgebraicModel);
-                Assert.Equal("°C", core.GetVariable("T").Unit);
+                Assert.Equal("°C", core.GetVariable("Sumo__Plant__T").Unit);
                 // the load's initial run (stop time 0) ends with 530004, which initializes the model
                 for (int i = 0; i < 500 && !engine.Initialized; i++)
                     Thread.Sleep(10);
