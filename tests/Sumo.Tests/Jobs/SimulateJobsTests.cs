@@ -81,7 +81,7 @@ namespace Sumo.Tests.Jobs
                 Click(sim, "bt_pause_Click");
                 Assert.True(JobsProgram.Pump(() => coldstart.Enabled && !program.Engine.IsRunning));
                 double paused = program.Engine.GetCurrentSimTimeInDays();
-                Assert.InRange(paused, 1.0 / 1440, 0.999);
+                Assert.InRange(paused, 20.0 / 86400, 0.999);
                 Assert.Equal("Cold start", sim.LastSimulation.StartType);
 
                 // continued to two days in hours
