@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -43,8 +44,16 @@ namespace Sumo.Tests.Jobs
             program.Engine.SystemStateLoaded += sim.OnEngineSystemStateLoaded;
             program.Engine.CallbackStarted += sim.OnCallbackStarted;
             program.Engine.CallbackEnded += sim.OnCallbackEnded;
-            program.Engine.SystemStateLoaded += program.Table.OnSystemStateLoaded;
             return sim;
+        }
+
+        /// <summary>
+        /// Lets the end of a run finish on the panel (the core's thread Invokes onto it) before
+        /// this thread sends the core a command that waits for the core's thread.
+        /// </summary>
+        private static void Settle()
+        {
+            JobsProgram.Pump(() => false, 300);
         }
 
         private static Parameter TankVolume(JobsProgram program)
@@ -105,6 +114,55 @@ namespace Sumo.Tests.Jobs
                 Assert.Equal(0.5, program.Engine.GetCurrentSimTimeInDays());
                 Assert.Equal("Hot start", sim.LastSimulation.StartType);
                 Assert.Equal(0.5, line.Points.end.value.X);
+            }
+        }
+    
+
+        [Fact]
+        public void SteadyStateStartChainsAHotStartAlgebraicStartRunsAloneAndTheSystemStateComesBack()
+        {
+            using (JobsProgram program = new JobsProgram())
+            using (Form window = new Form())
+            {
+                Simulate sim = Panel(program, window);
+                program.DrawPlant();
+                Assert.True(program.Build());
+                Control coldstart = Field<Control>(sim, "bt_coldstart");
+                Assert.True(JobsProgram.Pump(() => coldstart.Enabled));
+                List<string> modes = new List<string>();
+                program.Engine.CoreMessageArrived += (s, e) => { if (e.Code == "530020") modes.Add(e.Message); };
+                Field<TextBox>(sim, "Txt_StopTime").Text = "3";
+                Field<ComboBox>(sim, "cb_stunit").SelectedIndex = 2;
+
+                // the steady run (stop time 0) is followed by a dynamic run to the stop time, 3 h
+                Click(sim, "bt_steadystatestart_Click");
+                Assert.True(JobsProgram.Pump(() => modes.Count == 2 && !program.Engine.IsRunning && coldstart.Enabled));
+                Settle();
+                Assert.Equal(new[] { "mode: steady", "mode: dynamic" }, modes);
+                Assert.Equal(0.125, program.Engine.GetCurrentSimTimeInDays());
+                Assert.Equal("Hot start", sim.LastSimulation.StartType);
+
+                // the system state of that run, saved and loaded back over a changed core
+                program.Engine.Core.CSumo_Command_Send("set Sumo__Plant__Tank1__V 1234");
+                Assert.True(JobsProgram.Pump(() => program.Engine.GetCurrentValue("Sumo__Plant__Tank1__V") == 1234));
+                string state = program.Project.GetSystemStatesPath();
+                program.Engine.SaveSystemState(state);
+                Assert.True(File.Exists(state));
+                program.Engine.Core.CSumo_Command_Send("set Sumo__Plant__Tank1__V 5");
+                Assert.True(JobsProgram.Pump(() => program.Engine.GetCurrentValue("Sumo__Plant__Tank1__V") == 5));
+                modes.Clear();
+                Click(sim, "bt_startalgebraic_Click");
+                Assert.True(JobsProgram.Pump(() => modes.Count == 1 && !program.Engine.IsRunning && coldstart.Enabled));
+                Settle();
+                Assert.Equal("mode: algebraic", modes.Single());
+                Assert.Equal(0.0, program.Engine.GetCurrentSimTimeInDays());
+
+                sim.HasRun = false;
+                program.Engine.LoadSystemState(state);
+                Assert.True(JobsProgram.Pump(() => sim.HasRun));
+                Assert.Equal(1234.0, program.Engine.GetCurrentValue("Sumo__Plant__Tank1__V"));
+                Assert.Equal(0.125, program.Engine.GetCurrentSimTimeInDays());
+                Assert.True(Field<Control>(sim, "bt_hotstart").Enabled);
             }
         }
     }
