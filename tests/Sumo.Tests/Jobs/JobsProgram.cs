@@ -153,9 +153,15 @@ namespace Sumo.Tests.Jobs
         public void Dispose()
         {
             RunTimeVariablesPool.Instance.Clear();
-            if (Engine.IsModelLoaded)
-                Engine.UnloadModel();
-            Engine.Core.CSumo_Destroy();
+            // on another thread while this one pumps: a run still going Invokes onto panels made here
+            Thread end = new Thread(() =>
+            {
+                if (Engine.IsModelLoaded)
+                    Engine.UnloadModel();
+                Engine.Core.CSumo_Destroy();
+            });
+            end.Start();
+            Pump(() => !end.IsAlive, 30000);
             Restore("PATHS", "INST", _inst);
             Restore("Core", "buildPath", _build);
             if (Directory.Exists(Folder))
