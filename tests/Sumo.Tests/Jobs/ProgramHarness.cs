@@ -387,6 +387,8 @@ namespace Sumo.Tests.Jobs
                 {
                     Ui(() =>
                     {
+                        // put away unasked: the last test may leave a changed project, whose save question nobody answers
+                        Project.IsProjectModified = false;
                         Call("handleCloseProject", false);
                         Form.Dispose();
                         Application.ExitThread();

@@ -22,7 +22,7 @@ namespace Sumo.Tests.Jobs
             _p.DrawPlant();
         }
 
-        [Fact(Skip = "Hangs since the jobs4 harness and stand-in changes were merged: to find and mend (issue 10)")]
+        [Fact]
         public void ExportTsvWritesTheDrawnUnitsWithTheirComponentsNamesAndModel()
         {
             string path = Path.Combine(_p.Folder, "plant.tsv");
@@ -40,7 +40,7 @@ namespace Sumo.Tests.Jobs
             Assert.Contains("MODEL_1", units["Tank"]);
         }
 
-        [Fact(Skip = "Hangs since the jobs4 harness and stand-in changes were merged: to find and mend (issue 10)")]
+        [Fact]
         public void EachReportButtonWritesTheProjectWorkbookWithTheModelAndOneSheetPerUnit()
         {
             var sim = _p.Get<Control>("sim");
