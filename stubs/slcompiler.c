@@ -2,9 +2,10 @@
  * Stand-in for slcompiler.dll, the model compiler that Translation/SLCompilerDllWrapper.cs calls: SLCompile,
  * getCompilationSuccess, getProgress, killSlCompiler. The real one turns the translator's model XML into C++ and
  * builds the model DLL; this one compiles nothing. It reads the variables of the model XML (<systemsettings>'
- * <systemparameter>s with their values and <variabledefinitions>' <variable>s with their Sumo symbol and unit) and
- * writes them as the "model DLL" file that the sumocore stand-in loads: a text file, see csumo_model_load in
- * sumocore.c. Strings arrive as .NET byte arrays without a terminating zero, as in sumocore.c.
+ * <systemparameter>s with their values and <variabledefinitions>' <variable>s with their Sumo symbol and unit, each
+ * starting at the number the LoadBlock's setvalues code gives it, as the compiled model does) and writes them as
+ * the "model DLL" file that the sumocore stand-in loads: a text file, see csumo_model_load in sumocore.c. Strings
+ * arrive as .NET byte arrays without a terminating zero, as in sumocore.c.
  */
 #define _GNU_SOURCE
 #include <stdint.h>
@@ -200,8 +201,30 @@ static long elements(const char *tag, const char *end)
 	return n;
 }
 
-/* writes one model line for the <variable> or <systemparameter> start tag [tag, end) and its body [end, body_end) */
-static void put_variable(FILE *out, const char *tag, const char *end, const char *body_end)
+/* the number that the statement "cname = <number>;" in [from, to) (the LoadBlock's setvalues code) gives cname */
+static void put_set_value(FILE *out, const char *cname, size_t n, const char *from, const char *to)
+{
+	const char *p;
+	for (p = from; p != NULL && p < to && (p = memmem(p, to - p, cname, n)) != NULL; p += n) {
+		const char *q = p + n, *number;
+		size_t len;
+		if (p > from && p[-1] != '\n' && p[-1] != ' ' && p[-1] != '\t')
+			continue;
+		q += strspn(q, " \t");
+		if (*q != '=')
+			continue;
+		number = q + 1 + strspn(q + 1, " \t");
+		len = strspn(number, "0123456789.eE+-");
+		if (len > 0 && number[len + strspn(number + len, " \t")] == ';') {
+			fwrite(number, 1, len, out);
+			return;
+		}
+	}
+}
+
+/* writes one model line for the <variable> or <systemparameter> start tag [tag, end) and its body [end, body_end);
+   a variable without a value attribute starts at the value that the setvalues code [sv, sv_end) gives it */
+static void put_variable(FILE *out, const char *tag, const char *end, const char *body_end, const char *sv, const char *sv_end)
 {
 	size_t len;
 	const char *s, *name, *v;
@@ -233,7 +256,10 @@ static void put_variable(FILE *out, const char *tag, const char *end, const char
 	if (s != NULL)
 		put_text(out, s, s + len);
 	fputc('\t', out);
-	put_attribute(out, tag, end, "value");
+	if (attribute(tag, end, "value", &len) != NULL)
+		put_attribute(out, tag, end, "value");
+	else if ((v = attribute(tag, end, "cname", &len)) != NULL && len > 0)
+		put_set_value(out, v, len, sv, sv_end);
 	fputc('\n', out);
 }
 
@@ -241,7 +267,7 @@ static void put_variable(FILE *out, const char *tag, const char *end, const char
 static int translate(const char *in, const char *out_path)
 {
 	char *xml = read_file(in);
-	const char *p, *end, *body_end;
+	const char *p, *end, *body_end, *sv, *sv_end = NULL;
 	FILE *out;
 	int count = 0;
 
@@ -254,6 +280,8 @@ static int translate(const char *in, const char *out_path)
 		free(xml);
 		return 4;
 	}
+	if ((sv = strstr(xml, "<blocksection id=\"setvalues\">")) != NULL && (sv_end = strstr(sv, "</blocksection>")) == NULL)
+		sv = NULL;
 	fprintf(out, "SUMOMODEL-STANDIN 1\n# model file written by the slcompiler stand-in from %s\n", in);
 	fprintf(out, "# name\tsymbol\ttype\telements\tdimension variables\tunit\tvalue\n");
 	for (p = xml; (p = strchr(p, '<')) != NULL; p = end) {
@@ -270,7 +298,7 @@ static int translate(const char *in, const char *out_path)
 			if (body_end == NULL)
 				body_end = end;
 		}
-		put_variable(out, p, end, body_end);
+		put_variable(out, p, end, body_end, sv, sv_end);
 		count++;
 		end = body_end;
 	}

@@ -1,4 +1,8 @@
+using System.Collections.Generic;
+using System.Linq;
 using System.Runtime.InteropServices;
+using System.Text;
+using SumoModelTranslator16.Interfaces;
 
 namespace SumoModelTranslator16
 {
@@ -59,6 +63,32 @@ namespace SumoModelTranslator16
         public string CreateTail()
         {
             return "}\n";
+        }
+
+        /// <summary>
+        /// One loop per dimension of the array rules, in the namespace ns: "[n][m]" loops i over
+        /// n and j over m.
+        /// </summary>
+        public static List<LoopExpression> ForArrayRules(IEnumerable<string> rules, string ns)
+        {
+            return Common.GetArrayRules(rules).Select((dimension, index) => new LoopExpression(StringConstants._Indexers.ElementAt(index), "1", ns + dimension)).ToList();
+        }
+
+        /// <summary>
+        /// Writes the model code inside the loops: every header, the code, every tail.
+        /// </summary>
+        public static void Surround(IEnumerable<LoopExpression> loops, ISortableModelCode modelCode, ref StringBuilder strBuilder)
+        {
+            string header = "";
+            string tail = "";
+            foreach (LoopExpression le in loops)
+            {
+                header += le.CreateHeader();
+                tail += le.CreateTail();
+            }
+            strBuilder.Append(header);
+            modelCode.ToCPPString(ref strBuilder);
+            strBuilder.Append(tail);
         }
 
         public override string ToString()

@@ -110,7 +110,6 @@ namespace SumoModelTranslator16
             {
                 if (_loopExpressions == null)
                 {
-                    _loopExpressions = new List<LoopExpression>();
                     CreateLoopExpressions();
                 }
                 return _loopExpressions;
@@ -122,34 +121,16 @@ namespace SumoModelTranslator16
         /// </summary>
         public bool CreateLoopExpressions()
         {
-            if (_loopExpressions == null)
+            if (_loopExpressions == null || !_loopExpressions.Any())
             {
-                _loopExpressions = new List<LoopExpression>();
-            }
-            if (_loopExpressions.Any())
-            {
-                return true;
-            }
-            var dimensions = Common.GetArrayRules(Rules);
-            for (int index = 0; index < dimensions.Count; index++)
-            {
-                _loopExpressions.Add(new LoopExpression(StringConstants._Indexers.ElementAt(index), "1", GetNamespace() + dimensions[index]));
+                _loopExpressions = LoopExpression.ForArrayRules(Rules, GetNamespace());
             }
             return _loopExpressions.Any();
         }
 
         public void Surround(ISortableModelCode modelCode, ref StringBuilder strBuilder)
         {
-            string header = "";
-            string tail = "";
-            foreach (LoopExpression le in LoopExpressions)
-            {
-                header += le.CreateHeader();
-                tail += le.CreateTail();
-            }
-            strBuilder.Append(header);
-            modelCode.ToCPPString(ref strBuilder);
-            strBuilder.Append(tail);
+            LoopExpression.Surround(LoopExpressions, modelCode, ref strBuilder);
         }
 
         public string Indent()

@@ -72,9 +72,11 @@ namespace Sumo.Tests.Data
             UnitPalette.Instance().LoadPalette(new List<string> { Path.Combine(processCode, "Process units") });
             ModelPalette.Instance().LoadPalette(new List<string> { Path.Combine(processCode, "Model base") });
 
-            // the toolbox lists the default prototype of every group (DrawingBoard.FillCategoryViewer)
-            var offered = UnitPalette.Instance().MultiPUs.Values.Select(m => m.DefaultPrototype).Where(p => p != null)
+            // the toolbox lists the default prototype of every group but the open-port unit the translation hangs on an
+            // output without a pipe (DrawingBoard.FillCategoryViewer)
+            var offered = UnitPalette.Instance().MultiPUs.Values.Select(m => m.DefaultPrototype).Where(p => p != null && p.Shared.CompName != "EmptyInput")
                 .ToDictionary(p => p.Shared.CompName, p => p);
+            Assert.True(UnitPalette.Instance().Units.ContainsKey("EmptyInput"));
             Assert.Equal(new[] { "Effluent", "Influent", "Tank" }, offered.Keys.OrderBy(k => k));
             Assert.Equal("Bioreactors", offered["Tank"].Shared.Category);
             Assert.Equal("Influent and effluent", offered["Influent"].Shared.Category);

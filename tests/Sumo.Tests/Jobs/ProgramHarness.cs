@@ -99,6 +99,9 @@ namespace Sumo.Tests.Jobs
             Directory.CreateDirectory(settings.LogDirectory);
             SumoLogger.Init(Path.Combine(settings.LogDirectory, "sumo" + DateTime.Now.ToString("yyyyMMdd_HHmmssfff") + ".log"));
             GlobalSumo.Settings.SetSettings(settings);
+            Sumo.Plugins.PluginList.LoadPlugins();
+            foreach (Sumo.Plugins.Interfaces.ISumoPlugin plugin in Sumo.Plugins.PluginList.Plugins)
+                plugin.SetDefaultINI(INIManager.Instance);
             GlobalSumo.ReloadINI();
             INIManager.Instance["RecentProjects_Data"] = RecentFile;
             INIManager.Instance["AutoSave_Directory"] = AutoSaveFolder;
@@ -328,10 +331,10 @@ namespace Sumo.Tests.Jobs
         }
 
         /// <summary>Waits for the modal window the program opens (also from a background load) and answers it.</summary>
-        public void Answer(Action<Form> answer, Func<bool> gaveUp = null)
+        public void Answer(Action<Form> answer, Func<bool> gaveUp = null, int ms = 20000)
         {
             Form dialog = null;
-            if (!SpinWait.SpinUntil(() => (gaveUp != null && gaveUp()) || (dialog = Ui(() => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f != Form && f.Visible && f.Modal))) != null, 20000) || dialog == null)
+            if (!SpinWait.SpinUntil(() => (gaveUp != null && gaveUp()) || (dialog = Ui(() => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f != Form && f.Visible && f.Modal))) != null, ms) || dialog == null)
                 throw new InvalidOperationException("no window to answer");
             Ui(() => answer(dialog));
             SpinWait.SpinUntil(() => !Ui(() => dialog.Visible), 10000);
