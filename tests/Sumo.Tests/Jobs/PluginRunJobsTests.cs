@@ -1,11 +1,9 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using Sumo.GUI.Basic.Drawingboards;
 using Sumo.GUI.Basic.Panels;
-using Sumo.GUI.Main;
 using Sumo.Logic.Plants;
 using Sumo.Support.Initialization;
 using Xunit;
@@ -73,7 +71,7 @@ namespace Sumo.Tests.Jobs
                 _p.Ui(() =>
                 {
                     Timer timer = _p.Get<Timer>("_loadtimer");
-                    timer.Tick += (EventHandler)Delegate.CreateDelegate(typeof(EventHandler), _p.Form, typeof(MainForm).GetMethod("_loadtimer_Tick", BindingFlags.Instance | BindingFlags.NonPublic));
+                    ProgramHarness.Hook(timer, "Tick", _p.Form, "_loadtimer_Tick");
                     timer.Start();
                 });
 

@@ -367,7 +367,7 @@ namespace Sumo.Tests.Jobs
         }
 
         /// <summary>Subscribes source's event (a static one when source is a type) to target's method of that name.</summary>
-        private static void Hook(object source, string evt, object target, string handler)
+        internal static void Hook(object source, string evt, object target, string handler)
         {
             Type st = source as Type ?? source.GetType();
             EventInfo e = st.GetEvent(evt, BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
