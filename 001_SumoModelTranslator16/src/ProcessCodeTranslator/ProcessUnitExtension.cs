@@ -63,7 +63,7 @@ namespace ProcessCodeTranslator
 
             string parentNamespace = pu.ParentNamespace();
 
-            StringBuilder bld = SumoStringBuilderCache.Acquire(16);
+            StringBuilder bld = SumoStringBuilderCache.Acquire();
             // not valid expression
             if (!m.Success)
             {
@@ -157,7 +157,7 @@ namespace ProcessCodeTranslator
                 ? portResult.ProcessUnitName + currentPrefix
                 : portResult.PipeName;
 
-            StringBuilder bld = SumoStringBuilderCache.Acquire(16);
+            StringBuilder bld = SumoStringBuilderCache.Acquire();
             bld.Append("Sumo__");
             bld.Append(portResult.Namespace);
             bld.Append(pipeName); // Argon

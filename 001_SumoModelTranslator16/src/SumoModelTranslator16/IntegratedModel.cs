@@ -9,6 +9,8 @@ using System.Text.RegularExpressions;
 using SumoModelTranslator16.Utilities;
 namespace SumoModelTranslator16
 {
+    // Utl names this namespace (ExcelParser, Common, ModelCodeHandler); global::Utl is the namespace Utl
+    using Utl = SumoModelTranslator16;
     [System.Runtime.InteropServices.ComVisible(false)]
     public class IntegratedModel : ModelBase, Interfaces.INamespaceProvider, Interfaces.IModelCodeProvider
     {
@@ -41,7 +43,7 @@ namespace SumoModelTranslator16
 
             if(!Boolean.TryParse(s, out result))
             {
-                throw new Utl.GUIFriendlyException(string.Format("Invalid pH value"), "@ERROR_SMT_INVALIDPHVALUE", Utl.ExceptionSource.ProcessCode) { Data = { { Utl.ExDataKey.PropertyName, "pH" }, { Utl.ExDataKey.PropertyValue, s } } };
+                throw new global::Utl.GUIFriendlyException(string.Format("Invalid pH value"), "@ERROR_SMT_INVALIDPHVALUE", global::Utl.ExceptionSource.ProcessCode) { Data = { { global::Utl.ExDataKey.PropertyName, "pH" }, { global::Utl.ExDataKey.PropertyValue, s } } };
             }
             
             return result;
@@ -164,10 +166,10 @@ namespace SumoModelTranslator16
 
         private XmlDocument GetModelCodeXML()
         {
-            ExcelParser.Log("IntegratedModel.GetModelCodeXML() started");
+            Utl.ExcelParser.Log("IntegratedModel.GetModelCodeXML() started");
             FillIntegratedModelCode();
             XmlDocument result = this.GenerateXMLDoc();
-            ExcelParser.Log("IntegratedModel.GetModelCodeXML() ended");
+            Utl.ExcelParser.Log("IntegratedModel.GetModelCodeXML() ended");
             return result;
         }
 
@@ -199,7 +201,7 @@ namespace SumoModelTranslator16
 
             Dictionary<string, string> algebraicLoopSections = this.CreateAlgebraicSections(this.ModelCodeContainer);
 
-            ExcelParser.Log("IntegratedModel.GetModelCodeXML() starting iteration");
+            Utl.ExcelParser.Log("IntegratedModel.GetModelCodeXML() starting iteration");
 
             List<Parameter> systemParameters = this.SystemSettings.SystemParameters != null
                 ? this.SystemSettings.SystemParameters.ParameterEntries.SelectMany((ParentedInfoTypeList<Parameter> paramList) => paramList).ToList()
@@ -214,11 +216,11 @@ namespace SumoModelTranslator16
             // whole document is dropped and null is returned.
             foreach (string blockName in this.ModelCodeContainer.ModelCodeCont.Keys)
             {
-                if (ExcelParser.IsXmlGenerationCanceled)
+                if (Utl.ExcelParser.IsXmlGenerationCanceled)
                 {
                     return null;
                 }
-                ExcelParser.Log("IntegratedModel.GetModelCodeXML() Iterating on block: " + blockName);
+                Utl.ExcelParser.Log("IntegratedModel.GetModelCodeXML() Iterating on block: " + blockName);
 
                 XmlNode nodeBlock = xmldoc.CreateElement("block");
                 XmlAttribute blockNameAttr = xmldoc.CreateAttribute("name");
@@ -228,7 +230,7 @@ namespace SumoModelTranslator16
 
                 foreach (string sectionName in this.ModelCodeContainer.ModelCodeCont[blockName].Keys)
                 {
-                    if (ExcelParser.IsXmlGenerationCanceled)
+                    if (Utl.ExcelParser.IsXmlGenerationCanceled)
                     {
                         return null;
                     }
@@ -339,7 +341,7 @@ namespace SumoModelTranslator16
                                 }
                                 else
                                 {
-                                    ExcelParser.Log("Warning: no solver settings!");
+                                    Utl.ExcelParser.Log("Warning: no solver settings!");
                                 }
                             }
 
@@ -383,11 +385,11 @@ namespace SumoModelTranslator16
                 }
             }
 
-            if (ExcelParser.IsXmlGenerationCanceled)
+            if (Utl.ExcelParser.IsXmlGenerationCanceled)
             {
                 return null;
             }
-            ExcelParser.Log("IntegratedModel.GetModelCodeXML() steady state started.");
+            Utl.ExcelParser.Log("IntegratedModel.GetModelCodeXML() steady state started.");
             XmlSteadyStateSolver sss = XmlSteadyStateSolver.Create(xmldoc);
             if (sss != null)
             {
@@ -410,7 +412,7 @@ namespace SumoModelTranslator16
         {
             if (this.SystemSettings.SystemParameters == null)
             {
-                ExcelParser.Log("Warning: No System parameters!");
+                Utl.ExcelParser.Log("Warning: No System parameters!");
                 return;
             }
 
@@ -495,7 +497,7 @@ namespace SumoModelTranslator16
 
         private void CreateFunctionDefinitions(XmlDocument xmldoc, XmlNode codeBlocks)
         {
-            ExcelParser.Log("IntegratedModel.CreateFunctionDefinitions(...) started");
+            Utl.ExcelParser.Log("IntegratedModel.CreateFunctionDefinitions(...) started");
 
             XmlNode nodeBlock = xmldoc.CreateElement("block");
             XmlAttribute blockNameAttr = xmldoc.CreateAttribute("name");
@@ -544,12 +546,12 @@ namespace SumoModelTranslator16
                 nodeBlockSection.AppendChild(nodeBlockCodeSection);
                 nodeBlockCodeSection.AppendChild(block);
             }
-            ExcelParser.Log("IntegratedModel.CreateFunctionDefinitions(...) end.");
+            Utl.ExcelParser.Log("IntegratedModel.CreateFunctionDefinitions(...) end.");
         }
 
         private void CreateVariableDefinitions(ModelCodeContainer codeContainer, XmlDocument xmldoc, XmlNode variabledefinitions)
         {
-            ExcelParser.Log("IntegratedModel.CreateVariableDefinitions(...) started.");
+            Utl.ExcelParser.Log("IntegratedModel.CreateVariableDefinitions(...) started.");
             HashSet<TypedIdentifier> variables = codeContainer.GetAllIdentifiersWithReorderedDimensions();
 
             HashSet<string> distinctVariables = new HashSet<string>();
@@ -602,12 +604,12 @@ namespace SumoModelTranslator16
                     XmlAttribute variableAttrDimensionVariables = xmldoc.CreateAttribute("arrayDimensionVariables");
                     // An explicit Dimension takes precedence over the list of dimension variables.
                     // The same string is then the key into the dimension catalog.
-                    variableAttrDimensionVariables.Value = string.IsNullOrEmpty(id.Dimension) ? Common.GetCommaSeparatedList(id.ArrayDimensionVariables) : id.Dimension;
+                    variableAttrDimensionVariables.Value = string.IsNullOrEmpty(id.Dimension) ? Utl.Common.GetCommaSeparatedList(id.ArrayDimensionVariables) : id.Dimension;
                     XmlAttribute variableAttrDimensions = xmldoc.CreateAttribute("dimensions");
 
                     string dimensions;
                     dimensionCatalog.TryGetValue(variableAttrDimensionVariables.Value, out dimensions);
-                    variableAttrDimensions.Value = string.IsNullOrEmpty(dimensions) ? Common.GetCommaSeparatedList(id.InitialDimensions) : dimensions;
+                    variableAttrDimensions.Value = string.IsNullOrEmpty(dimensions) ? Utl.Common.GetCommaSeparatedList(id.InitialDimensions) : dimensions;
                     nodeVariable.Attributes.Append(variableAttrDimensions);
                     nodeVariable.Attributes.Append(variableAttrDimensionVariables);
                 }
@@ -642,7 +644,7 @@ namespace SumoModelTranslator16
                 }
                 else
                 {
-                    nodeSumoSymbol.InnerText = Common.CommaToUnderscore(id.SumoSymbol);
+                    nodeSumoSymbol.InnerText = Utl.Common.CommaToUnderscore(id.SumoSymbol);
                 }
                 nodeVariable.AppendChild(nodeSumoSymbol);
 
@@ -657,7 +659,7 @@ namespace SumoModelTranslator16
                 variabledefinitions.AppendChild(nodeVariable);
             }
 
-            ExcelParser.Log("IntegratedModel.CreateVariableDefinitions(...) end.");
+            Utl.ExcelParser.Log("IntegratedModel.CreateVariableDefinitions(...) end.");
         }
 
         private void AddParameterInfo(XmlDocument xmldoc, XmlNode variabledefinition, TypedIdentifier identifier, List<Parameter> sysParams)
@@ -764,7 +766,7 @@ namespace SumoModelTranslator16
             {
                 return;
             }
-            ExcelParser.Log("IntegratedModel.CreateSystemParameters(...) started.");
+            Utl.ExcelParser.Log("IntegratedModel.CreateSystemParameters(...) started.");
 
             foreach (ParentedInfoTypeList<Parameter> paramList in this.SystemSettings.SystemParameters.ParameterEntries)
             {
@@ -801,14 +803,14 @@ namespace SumoModelTranslator16
                 }
             }
 
-            ExcelParser.Log("IntegratedModel.CreateSystemParameters(...) end.");
+            Utl.ExcelParser.Log("IntegratedModel.CreateSystemParameters(...) end.");
         }
 
         public void SaveModelCodeXMLToFile(string fileName)
         {
             // The cancel flag is cleared before and after generation, so a cancel request only
             // affects the run in progress.
-            ExcelParser.IsXmlGenerationCanceled = false;
+            Utl.ExcelParser.IsXmlGenerationCanceled = false;
             XmlWriterSettings settings = new XmlWriterSettings();
             settings.Encoding = Encoding.UTF8;
             settings.ConformanceLevel = ConformanceLevel.Document;
@@ -820,12 +822,12 @@ namespace SumoModelTranslator16
 
             XmlDocument xdoc = this.GetModelCodeXML();
 
-            ExcelParser.IsXmlGenerationCanceled = false;
+            Utl.ExcelParser.IsXmlGenerationCanceled = false;
             // A null document means generation was cancelled, and then no file is written.
             if (xdoc == null)
             {
-                ExcelParser.Log();
-                ExcelParser.Log("XML generation aborted!");
+                Utl.ExcelParser.Log();
+                Utl.ExcelParser.Log("XML generation aborted!");
                 return;
             }
 
@@ -840,7 +842,7 @@ namespace SumoModelTranslator16
 
         public void StreamToXml(string fileName)
         {
-            ExcelParser.IsXmlGenerationCanceled = false;
+            Utl.ExcelParser.IsXmlGenerationCanceled = false;
             XmlWriterSettings settings = new XmlWriterSettings();
             settings.Encoding = Encoding.UTF8;
             settings.ConformanceLevel = ConformanceLevel.Document;
@@ -875,7 +877,7 @@ namespace SumoModelTranslator16
             StreamSystemParameters(xml);
             xml.WriteEndElement();
             sw.Stop();
-            ExcelParser.Log("Xml system parameters created - " + sw.ElapsedMilliseconds + "ms.");
+            Utl.ExcelParser.Log("Xml system parameters created - " + sw.ElapsedMilliseconds + "ms.");
         }
 
         private void AddVariables(XmlWriter xml)
@@ -886,7 +888,7 @@ namespace SumoModelTranslator16
             this.StreamVariableDefinitions(ModelCodeContainer, xml);
             xml.WriteEndElement();
             sw.Stop();
-            ExcelParser.Log("Xml variables created - " + sw.ElapsedMilliseconds + "ms.");
+            Utl.ExcelParser.Log("Xml variables created - " + sw.ElapsedMilliseconds + "ms.");
         }
 
         private void AddCodeBlocks(XmlWriter xml)
@@ -898,7 +900,7 @@ namespace SumoModelTranslator16
             this.StreamCodeBlocks(xml);
             xml.WriteEndElement();
             sw.Stop();
-            ExcelParser.Log("Xml Code blocks created - " + sw.ElapsedMilliseconds + "ms.");
+            Utl.ExcelParser.Log("Xml Code blocks created - " + sw.ElapsedMilliseconds + "ms.");
         }
 
         private void StreamSystemParameters(XmlWriter xml)
@@ -961,7 +963,7 @@ namespace SumoModelTranslator16
                     string dimensionVariable = id.ArrayDimensionVariables.FirstOrDefault();
                     if (string.IsNullOrEmpty(dimensionVariable))
                     {
-                        throw new Utl.GUIFriendlyException($"Missing array dimension of identifier", "@ERROR_SMT_MISSINGARRAYDIMENSIONIDENTIFIER", Utl.ExceptionSource.ProcessCode) { Data = { { Utl.ExDataKey.Symbol, id.CPPVariableName } } };
+                        throw new global::Utl.GUIFriendlyException($"Missing array dimension of identifier", "@ERROR_SMT_MISSINGARRAYDIMENSIONIDENTIFIER", global::Utl.ExceptionSource.ProcessCode) { Data = { { global::Utl.ExDataKey.Symbol, id.CPPVariableName } } };
                     }
 
                     string replacementDimensions;
@@ -1063,7 +1065,7 @@ namespace SumoModelTranslator16
 
             foreach (string blockName in this.ModelCodeContainer.ModelCodeCont.Keys)
             {
-                if (ExcelParser.IsXmlGenerationCanceled)
+                if (Utl.ExcelParser.IsXmlGenerationCanceled)
                 {
                     return;
                 }
@@ -1188,17 +1190,17 @@ namespace SumoModelTranslator16
 
         private void FillIntegratedModelCode()
         {
-            if (ExcelParser.IsXmlGenerationCanceled)
+            if (Utl.ExcelParser.IsXmlGenerationCanceled)
             {
                 return;
             }
             // This is set before any unit code is filled. It is shared state, so only one plant
             // can be translated at a time.
-            ExcelParser.PlantInstance = this;
+            Utl.ExcelParser.PlantInstance = this;
             Handling instanceGasPhaseHandling = Common.GetHandlingFromString(this.GasPhase);
             this.ApplyInstanceLevelSVHandlingRec(this.ProcessUnits, instanceGasPhaseHandling);
             this.IncludePlantWideCode();
-            ExcelParser.Log("IntegratedModel.FillIntegratedModelCode() started");
+            Utl.ExcelParser.Log("IntegratedModel.FillIntegratedModelCode() started");
             ModelCodeContainer modelCodeContainer = new ModelCodeContainer(this);
             this.ModelCodeContainer = modelCodeContainer;
 
@@ -1216,9 +1218,9 @@ namespace SumoModelTranslator16
 
             // Translation to C++ must come before normalization, identity removal and sorting,
             // because all of those work on the translated entries.
-            ModelCodeHandler.TranslateToCPP(ref modelCodeContainer, this.GetFunctionDefinitions(), this.SystemSettings);
+            Utl.ModelCodeHandler.TranslateToCPP(ref modelCodeContainer, this.GetFunctionDefinitions(), this.SystemSettings);
 
-            ModelCodeHandler.NormalizeCodeEntries(ref modelCodeContainer);
+            Utl.ModelCodeHandler.NormalizeCodeEntries(ref modelCodeContainer);
 
             this.ModelCodeContainer = modelCodeContainer;
 
@@ -1238,7 +1240,7 @@ namespace SumoModelTranslator16
 
             this.ModelCodeContainer = modelCodeContainer;
 
-            ExcelParser.Log("IntegratedModel.FillIntegratedModelCode() ended");
+            Utl.ExcelParser.Log("IntegratedModel.FillIntegratedModelCode() ended");
         }
 
         void CheckPortsOfProcessUnits(IEnumerable<ProcessUnit> source) 
@@ -1250,7 +1252,7 @@ namespace SumoModelTranslator16
                     //if the port is an input one (being the input of child)
                     if (port.Direction == ConnectionDirection.Input && string.IsNullOrEmpty(port.RenamedTo))
                     {
-                        throw new Utl.GUIFriendlyException($"Unconnected input port", "@ERROR_SMT_UNCONNECTEDINPUTPORT", Utl.ExceptionSource.ProcessCode) { Data = { { Utl.ExDataKey.ProcessUnit, pu.Name }, { Utl.ExDataKey.Code, port.InternalName } } };
+                        throw new global::Utl.GUIFriendlyException($"Unconnected input port", "@ERROR_SMT_UNCONNECTEDINPUTPORT", global::Utl.ExceptionSource.ProcessCode) { Data = { { global::Utl.ExDataKey.ProcessUnit, pu.Name }, { global::Utl.ExDataKey.Code, port.InternalName } } };
                     }
                     else if (port.Direction == ConnectionDirection.Output && string.IsNullOrEmpty(port.RenamedTo))
                     {
@@ -1371,7 +1373,7 @@ namespace SumoModelTranslator16
             try
             {
 
-                CodeContainer commonCode = ExcelParser.GetCodeFromFile(extraCodeFile);
+                CodeContainer commonCode = Utl.ExcelParser.GetCodeFromFile(extraCodeFile);
                 ProcessUnit firstRoot = this.ProcessUnits.First();
                 foreach (AssignmentBlock assignment in firstRoot.ProcessUnitCode.AssignmentBlocks)
                 {
@@ -1384,7 +1386,7 @@ namespace SumoModelTranslator16
                 firstRoot.ProcessUnitCode = commonCode;
 
                 // add the parameters as well
-                firstRoot.Parameters.ParameterEntries.AddRange(ExcelParser.GetParametersFromFile(extraCodeFile).ParameterEntries);
+                firstRoot.Parameters.ParameterEntries.AddRange(Utl.ExcelParser.GetParametersFromFile(extraCodeFile).ParameterEntries);
             }
             catch (Exception ex) 
             {

@@ -14,7 +14,7 @@ namespace Utl
         [ThreadStatic]
         private static StringBuilder cachedInstance;
 
-        public static StringBuilder Acquire(int capacity)
+        public static StringBuilder Acquire(int capacity = 16)
         {
             if (capacity <= MaxBuilderSize)
             {

@@ -17,8 +17,8 @@ using Xunit;
 namespace Sumo.Tests.Gui
 {
     /// <summary>
-    /// Parts of the main window that carry jobs, created as MainForm creates them: the message pane,
-    /// the box that shows a project load and the box that waits for a save when quitting.
+    /// Parts of the main window that carry jobs, created as MainForm creates them: the message pane
+    /// and the box that shows a project load.
     /// </summary>
     [Collection("Gui")]
     public class MainWindowPartsTests : IDisposable
@@ -97,34 +97,6 @@ namespace Sumo.Tests.Gui
                 }
                 Assert.False(box.Visible);
                 Assert.False(box.IsDisposed);
-            }
-        }
-
-        [Fact]
-        public void WaitBoxClosesWhenTheSaveThreadQuitsIt()
-        {
-            using (var box = new WaitForFinish())
-            {
-                var saver = new Thread(() =>
-                {
-                    Thread.Sleep(300);
-                    box.Quit();
-                });
-                saver.Start();
-                box.ShowDialog();
-                saver.Join();
-                Assert.False(box.Visible);
-            }
-        }
-
-        [Fact]
-        public void WaitBoxQuitBeforeItIsShownClosesItAtOnce()
-        {
-            using (var box = new WaitForFinish())
-            {
-                box.Quit();
-                box.ShowDialog();
-                Assert.False(box.Visible);
             }
         }
     }

@@ -228,7 +228,7 @@ namespace Sumo.Support.Reporting
         public void Finish()
         {
             WorkbookPart.Workbook.Save();
-            SpreadsheetDocument.Dispose();
+            SpreadsheetDocument.Close();
         }
     }
 }

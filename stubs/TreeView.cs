@@ -1,3 +1,5 @@
+// Stand-in for the outside multi-select TreeView control (CodersLab.Windows.Controls.TreeView) that the variable trees
+// use; no package registry serves it. Written from its callers: a TreeView with SelectedNodes and SelectionMode.
 using System.Collections;
 using System.Collections.Generic;
 using System.Drawing;
