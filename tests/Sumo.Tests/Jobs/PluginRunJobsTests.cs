@@ -65,6 +65,10 @@ namespace Sumo.Tests.Jobs
             INIManager.Instance["Testing_InputDirectory"] = input;
             INIManager.Instance["Testing_OutputDirectory"] = output;
             GlobalSumo.CommandLineArguments.ParseArguments(new[] { "-triggertest" });
+            // the pH attribute of the plant each build translates
+            var builds = new System.Collections.Generic.List<bool>();
+            EventHandler started = (s, e) => builds.Add(_p.Project.PlantSetup.Plant.GlobalAttributes["pH"].Value);
+            _p.Form.Builder.BuildStarted += started;
             try
             {
                 // as MainForm_OldShown starts it once the licence is accepted
@@ -79,11 +83,13 @@ namespace Sumo.Tests.Jobs
             }
             finally
             {
+                _p.Form.Builder.BuildStarted -= started;
                 GlobalSumo.CommandLineArguments.TriggerTest = false;
                 INIManager.Instance["Testing_InputDirectory"] = before[0];
                 INIManager.Instance["Testing_OutputDirectory"] = before[1];
             }
 
+            Assert.Equal(new[] { false, true }, builds);
             string report = File.ReadAllText(Path.Combine(output, "testresults.html"));
             Assert.Contains("<td bgcolor=\"green\">OK</td>", report);
             Assert.Contains("<td bgcolor=\"red\">" + V + " failed</td>", report);

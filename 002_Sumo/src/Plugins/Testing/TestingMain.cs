@@ -637,8 +637,8 @@ namespace Sumo.Plugins.Testing
                 _project.IsPlantModified = true;
                 SumoLogger.XLSXLibLogger.LogInfo("TESTING", "SWRESET - EV-PL");
                 _sw.Restart();
-                // The pH attribute is set to true here, before the first build.
-                _project.PlantSetup.Plant.GlobalAttributes["pH"] = new Attribute<bool>("pH", "pH", true);
+                // The first build is the run without pH.
+                _project.PlantSetup.Plant.GlobalAttributes["pH"] = new Attribute<bool>("pH", "pH", false);
                 SumoLogger.XLSXLibLogger.LogInfo("TESTING", "EV-PL: build project");
                 _mainform.Invoke((MethodInvoker)(() => _mainform.tc_TabPageSelected(this, new DyTabPageSelectedEventArgs(new Point(0, 0), 5, 0, false))));
             }
