@@ -70,13 +70,15 @@ namespace Sumo.Tests.Jobs
             {
                 Simulate sim = Panel(program, window);
                 program.DrawPlant();
+                // charted before the build, a unit's and a pipe's variable: the model load points them at the core's
+                TimeChartTab tab = new TimeChartTab(program.Project, 1);
+                TimeLine line = tab.Chart.AddSimulatedParameter(VariableItem.Create(program.Engine, program.Table, "Sumo__Plant__Tank1__V"), -1);
+                TimeLine flow = tab.Chart.AddSimulatedParameter(VariableItem.Create(program.Engine, program.Table, "Sumo__Plant__Pipe2__Q"), -1);
+                sim.GetChartTabs().TabPages.Add(tab);
                 Assert.True(program.Build());
                 Control coldstart = Field<Control>(sim, "bt_coldstart");
                 Assert.True(JobsProgram.Pump(() => coldstart.Enabled));
                 TankVolume(program).Value = "1234";
-                TimeChartTab tab = new TimeChartTab(program.Project, 1);
-                TimeLine line = tab.Chart.AddSimulatedParameter(VariableItem.Create(program.Engine, program.Table, "Sumo__Plant__Tank1__V"), -1);
-                sim.GetChartTabs().TabPages.Add(tab);
                 TextBox stoptime = Field<TextBox>(sim, "Txt_StopTime");
                 TextBox datacomm = Field<TextBox>(sim, "Txt_DataComm");
                 ComboBox dcunit = Field<ComboBox>(sim, "cb_dcunit");
@@ -86,7 +88,7 @@ namespace Sumo.Tests.Jobs
 
                 // a day in seconds, paused on the way
                 Click(sim, "bt_coldstart_Click");
-                Assert.True(JobsProgram.Pump(() => line.Points.Count > 20));
+                Assert.True(JobsProgram.Pump(() => line.Points.Count > 20 && flow.Points.Count > 20));
                 Click(sim, "bt_pause_Click");
                 Assert.True(JobsProgram.Pump(() => coldstart.Enabled && !program.Engine.IsRunning));
                 double paused = program.Engine.GetCurrentSimTimeInDays();
@@ -106,6 +108,7 @@ namespace Sumo.Tests.Jobs
                 // the chart has the cold start's volume from the plant, up to the new stop time
                 Assert.Equal(2.0, line.Points.end.value.X);
                 Assert.Equal(1234.0, line.Points.end.value.Y);
+                Assert.Equal(program.Engine.GetCurrentValue("Sumo__Plant__Pipe2__Q"), flow.Points.end.value.Y);
 
                 // a hot start runs from the initial conditions again, to the stop time now set
                 stoptime.Text = "0.5";

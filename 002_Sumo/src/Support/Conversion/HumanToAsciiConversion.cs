@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
@@ -32,10 +33,20 @@ namespace Sumo.Support.Conversion
                 .ToList();
         }
 
+        /// <summary>
+        /// A "&lt;&lt;" marker (VariableItem's connector names) puts the name after it in place of the
+        /// name component before it: "Sumo__Plant__P1__&lt;&lt;Pipe3__Q" is "Sumo__Plant__Pipe3__Q".
+        /// </summary>
         public static string Translate(string human, string separator)
         {
             if (human == null)
                 return null;
+            for (int marker = human.IndexOf("<<"); marker >= 0; marker = human.IndexOf("<<"))
+            {
+                string owner = human.Substring(0, marker).TrimEnd('_');
+                int cut = Math.Max(owner.LastIndexOf("__"), owner.LastIndexOf(".."));
+                human = (cut < 0 ? "" : owner.Substring(0, cut + 2)) + human.Substring(marker + 2);
+            }
             foreach (var conversion in _conversions)
                 human = human.Replace(conversion.Key, conversion.Value ?? "");
             var sb = new StringBuilder(human.Length);
