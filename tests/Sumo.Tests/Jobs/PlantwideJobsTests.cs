@@ -78,7 +78,6 @@ namespace Sumo.Tests.Jobs
                 p.DrawPlant();
                 WorkingTable table = p.Table;
                 ProcUnit tank = table.GetUnitByVisibleName("Tank1");
-                ProcUnit effluent = table.GetUnitByVisibleName("Effluent1");
                 // as MainForm.SplashInit gives the environment its DPI handler
                 p.Environment.DPIHandler = SumoSettings.GUISettings.DPIHandler;
                 PlantWideCode panel = p.Environment.PlantWide;
@@ -129,31 +128,25 @@ namespace Sumo.Tests.Jobs
                 Assert.Equal(new[] { "SUM1=(Tank1..V)", "RATIO1=((Tank1..XB)/(Tank1..V))" },
                     Code(panel).Select(c => c.GetProperty("Symbol") + "=" + c.GetProperty("Expression")));
 
-                // the effluent's inlet dropped on the retention time's outflow, marked controlled
-                // (GeneralEquation.mi_mark_Click), unmarked, marked and cleared
+                // the retention time of the tank's solids; its outlet dropped on the outflow: the tank has the outlet's
+                // target flow Qout_target, so the port can be controlled, and the drop marks it (no port is controlled
+                // yet); unmarked, marked, cleared
+                Drop(((EqDivision)srt.Chart.RootElement).Upper, tank);
                 var srtLower = (EqSum)((EqDivision)srt.Chart.RootElement).Lower;
-                Drop(srtLower, effluent);
-                var inlet = (EqUnitOrPort)srtLower.Elements.Single();
-                Assert.Equal("in", inlet.Connector);
+                Drop(srtLower, tank.GetConnector("out"));
+                var outlet = (EqUnitOrPort)srtLower.Elements.Single();
+                Assert.Equal("out", outlet.Connector);
                 IEqMark controlled = srt.Chart.Marks.Keys.Single();
-                Run(new AddMarkCommand(p.Project, inlet, controlled, srt.Chart),
-                    () =>
-                    {
-                        Assert.Same(inlet, srt.Chart.Marks[controlled].Single().AttachedTo);
-                        Assert.Equal(Markable_e.Marked, controlled.Markable(inlet));
-                    },
-                    () =>
-                    {
-                        Assert.Empty(srt.Chart.Marks[controlled]);
-                        Assert.Empty(inlet.Marks);
-                    });
-                Run(new RemoveMarkCommand(p.Project, inlet, controlled, srt.Chart),
-                    () => Assert.Empty(inlet.Marks),
-                    () => Assert.Same(inlet, srt.Chart.Marks[controlled].Single().AttachedTo));
-                new AddMarkCommand(p.Project, inlet, controlled, srt.Chart).Execute();
+                Assert.True(outlet.MarkableWithSomething);
+                Assert.Same(outlet, srt.Chart.Marks[controlled].Single().AttachedTo);
+                Assert.Equal(Markable_e.Marked, controlled.Markable(outlet));
+                Run(new RemoveMarkCommand(p.Project, outlet, controlled, srt.Chart),
+                    () => Assert.Equal(Markable_e.Enabled, controlled.Markable(outlet)),
+                    () => Assert.Same(outlet, srt.Chart.Marks[controlled].Single().AttachedTo));
+                new AddMarkCommand(p.Project, outlet, controlled, srt.Chart).Execute();
                 Run(new ClearMarksCommand(p.Project, controlled, srt.Chart),
                     () => Assert.Empty(srt.Chart.Marks[controlled]),
-                    () => Assert.Same(inlet, inlet.Marks.Single().AttachedTo));
+                    () => Assert.Same(outlet, outlet.Marks.Single().AttachedTo));
 
                 // renamed (tb_renametab_KeyPress): the title changes, the code keeps its symbol
                 Run(new RenamePlantwideTabCommand(p.Project, panel, sum, "Volume"),
@@ -165,12 +158,20 @@ namespace Sumo.Tests.Jobs
                 Run(new DeletePlantwideTabCommand(p.Project, panel, ratio),
                     () => Assert.Equal(new EquationTab[] { sum, srt, flow }, panel.GetPages()),
                     () => Assert.Equal(new EquationTab[] { sum, ratio, srt, flow }, panel.GetPages()));
-                Assert.Equal(new[] { "SUM1" }, Code(panel).Select(c => c.GetProperty("Symbol")));
+                Assert.Equal(new[] { "SUM1", "SRT1" }, Code(panel).Select(c => c.GetProperty("Symbol")));
 
-                // the build translates what the tabs left (BackgroundModelBuilder.doBuild)
+                // the outlet marked from the port's menu (GeneralEquation.mi_mark_Click)
+                typeof(GeneralEquation).GetField("_menuElement", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(srt.Chart, outlet);
+                typeof(GeneralEquation).GetMethod("mi_mark_Click", BindingFlags.NonPublic | BindingFlags.Instance)
+                    .Invoke(srt.Chart, new object[] { new ToolStripMenuItem { Tag = controlled }, EventArgs.Empty });
+                Assert.Equal(Markable_e.Marked, controlled.Markable(outlet));
+
+                // the build translates what the tabs left (BackgroundModelBuilder.doBuild), the control of the outlet too
                 Assert.True(p.Build());
                 XDocument model = XDocument.Load(p.Project.ModelXmlPath);
-                Assert.Contains("Sumo__Plant__SUM1 = (Sumo__Plant__Tank1__V);", ProcessCodeTree.Code(model, "DataComm", "1"));
+                string code = ProcessCodeTree.Code(model, "DataComm", "1");
+                Assert.Contains("Sumo__Plant__SUM1 = (Sumo__Plant__Tank1__V);", code);
+                Assert.Contains("if(Sumo__Plant__SRT1_control){\n    Sumo__Plant__Tank1__Qout_target = (((Sumo__Plant__Tank1__M_XTSS)/(Sumo__Plant__SRT1_target", code);
                 Assert.Null(ProcessCodeTree.VariableType(model, "Sumo__Plant__RATIO1"));
             }
         }
