@@ -11,7 +11,8 @@ bin=${SUMO_BIN:-$here/002_Sumo/bin/Debug/net48}
 setreg() {
 	dir=$HOME/.mono/registry/CurrentUser/software/zenlania/sumo16/$1
 	mkdir -p "$dir"
-	[ -f "$dir/values.xml" ] || printf '<values>\n</values>\n' > "$dir/values.xml"
+	# no file yet, or Mono's "<values/>" for a key without values
+	grep -qs '</values>' "$dir/values.xml" || printf '<values>\n</values>\n' > "$dir/values.xml"
 	text=$(printf '%s' "$3" | sed -e 's/&/\&amp;/g' -e 's/</\&lt;/g' -e 's/>/\&gt;/g')
 	awk -v name="$2" -v text="$text" '
 		$0 == "<value name=\"" name "\"" { skip = 1; next }
