@@ -32,19 +32,6 @@ namespace Sumo.Tests.Jobs
             o.GetType().GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(o, args);
         }
 
-        /// <summary>
-        /// Executes, undoes and redoes a command, checking the plant after each step.
-        /// </summary>
-        private static void Run(ICommand command, Action done, Action undone)
-        {
-            command.Execute();
-            done();
-            command.Undo();
-            undone();
-            command.Redo();
-            done();
-        }
-
         private static (DrawingBoard, BasicDrawingBoard, Form) Board(JobsProgram p)
         {
             var window = new Form { ClientSize = new Size(1000, 700) };
@@ -97,7 +84,7 @@ namespace Sumo.Tests.Jobs
                     // moved (PlantView.StopMoveSelectedUnits records where it stood)
                     PointF from = tank.TopLeftLocation;
                     tank.TopLeftLocation = new PointF(from.X + 50, from.Y - 20);
-                    Run(new MoveUnitCommand(p.Project, tank, from, tank.TopLeftLocation),
+                    JobsProgram.Run(new MoveUnitCommand(p.Project, tank, from, tank.TopLeftLocation),
                         () => Assert.Equal(new PointF(from.X + 50, from.Y - 20), tank.TopLeftLocation),
                         () => Assert.Equal(from, tank.TopLeftLocation));
 
@@ -107,7 +94,7 @@ namespace Sumo.Tests.Jobs
                     Connector outlet = tank.GetConnector("out");
                     board.Refresh();
                     Assert.True(inlet.AbsPos.X < outlet.AbsPos.X);
-                    Run(new MirrorUnitCommand(p.Project, tank, false),
+                    JobsProgram.Run(new MirrorUnitCommand(p.Project, tank, false),
                         () =>
                         {
                             board.Refresh();
@@ -121,12 +108,12 @@ namespace Sumo.Tests.Jobs
 
                     // name shown or hidden (mi_showname_Click), label given (EnterOnTextBox)
                     bool shown = tank.ShowName;
-                    Run(new ShowUnitNameCommand(p.Project, tank, !shown),
+                    JobsProgram.Run(new ShowUnitNameCommand(p.Project, tank, !shown),
                         () => Assert.Equal(!shown, tank.ShowName),
                         () => Assert.Equal(shown, tank.ShowName));
                     string label = tank.Label.Text;
                     Assert.Equal(AllowedNameResult.Valid, table.AllowedLabel("Second tank", tank));
-                    Run(new ChangeUnitLabelCommand(p.Project, tank, "Second tank", true),
+                    JobsProgram.Run(new ChangeUnitLabelCommand(p.Project, tank, "Second tank", true),
                         () => Assert.Equal("Second tank", tank.VisibleName),
                         () => Assert.Equal(label, tank.Label.Text));
 
@@ -139,7 +126,7 @@ namespace Sumo.Tests.Jobs
                     board.PlantView.ClearUnitSelection();
                     board.PlantView.AddRangeToSelection(new[] { effluent, influent, tank1 });
                     float Gap(ProcUnit a, ProcUnit b) => b.Left - (a.Left + a.Width);
-                    Run(new DistributeProcUnits(p.Project, board.PlantView.SelectedUnits, true),
+                    JobsProgram.Run(new DistributeProcUnits(p.Project, board.PlantView.SelectedUnits, true),
                         () =>
                         {
                             Assert.Equal(Gap(influent, tank1), Gap(tank1, effluent), 2);
@@ -180,7 +167,7 @@ namespace Sumo.Tests.Jobs
                     Pipe pipe2 = table.Pipes.Values.Single(x => x.Name == "Pipe2");
 
                     // an end of a pipe dropped on another connector (MsUp_PipeReconnectInput/Output)
-                    Run(new ChangePipeInputCommand(p.Project, pipe1, tank2.GetConnector("in")),
+                    JobsProgram.Run(new ChangePipeInputCommand(p.Project, pipe1, tank2.GetConnector("in")),
                         () =>
                         {
                             Assert.Same(tank2, pipe1.Input.Owner);
@@ -192,7 +179,7 @@ namespace Sumo.Tests.Jobs
                             Assert.Same(tank1, pipe1.Input.Owner);
                             Assert.Empty(tank2.GetConnector("in").Pipes);
                         });
-                    Run(new ChangePipeOutputCommand(p.Project, pipe2, tank2.GetConnector("out")),
+                    JobsProgram.Run(new ChangePipeOutputCommand(p.Project, pipe2, tank2.GetConnector("out")),
                         () => Assert.Equal(new[] { pipe2 }, tank2.GetConnector("out").Pipes),
                         () => Assert.Equal(new[] { pipe2 }, tank1.GetConnector("out").Pipes));
 
@@ -200,7 +187,7 @@ namespace Sumo.Tests.Jobs
                     // pipe out when it paints
                     board.Refresh();
                     PointF start = pipe1.InputPoint;
-                    Run(new DragPipePointCommand(p.Project, pipe1, PipeSelection.InputPoint, start, new PointF(start.X - 30, start.Y)),
+                    JobsProgram.Run(new DragPipePointCommand(p.Project, pipe1, PipeSelection.InputPoint, start, new PointF(start.X - 30, start.Y)),
                         () =>
                         {
                             board.Refresh();
@@ -214,11 +201,11 @@ namespace Sumo.Tests.Jobs
 
                     // renamed, labelled and widened (ChangePipeName, EnterOnTextBox, ChangePipeWidth)
                     Assert.Equal(AllowedNameResult.Valid, table.AllowedName("Feed", pipe1));
-                    Run(new ChangePipeNameCommand(p.Project, pipe1, "Feed", table.GlobalModel),
+                    JobsProgram.Run(new ChangePipeNameCommand(p.Project, pipe1, "Feed", table.GlobalModel),
                         () => Assert.Equal("Feed", pipe1.Name),
                         () => Assert.Equal("Pipe1", pipe1.Name));
                     string label = pipe1.Label.Text;
-                    Run(new ChangePipeLabelCommand(p.Project, pipe1, "Raw water", true),
+                    JobsProgram.Run(new ChangePipeLabelCommand(p.Project, pipe1, "Raw water", true),
                         () => Assert.Equal("Raw water", pipe1.VisibleName),
                         () => Assert.Equal(label, pipe1.Label.Text));
                     // its name shown (the pipe menu's show name, not an undoable step)
@@ -227,7 +214,7 @@ namespace Sumo.Tests.Jobs
                     ((ToolStripMenuItem)Member(board, "mi_showpipename")).PerformClick();
                     Assert.Equal(!shown, pipe1.ShowName);
                     float width = pipe1.PipeStyle.Width;
-                    Run(new ChangePipeWidthCommand(p.Project, pipe1, width + 3),
+                    JobsProgram.Run(new ChangePipeWidthCommand(p.Project, pipe1, width + 3),
                         () => Assert.Equal(width + 3, pipe1.PipeStyle.Width),
                         () => Assert.Equal(width, pipe1.PipeStyle.Width));
 

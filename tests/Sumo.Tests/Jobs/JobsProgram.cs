@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
 using Microsoft.Win32;
@@ -11,6 +12,7 @@ using Sumo.Logic.Plants;
 using Sumo.Logic.Plants.Commands;
 using Sumo.Logic.Projects;
 using Sumo.Logic.Projects.V1;
+using Sumo.SumoExport;
 using Sumo.Support.Conversion;
 using Sumo.Support.DataManipulation;
 using Sumo.Support.Initialization;
@@ -139,6 +141,42 @@ namespace Sumo.Tests.Jobs
                 Thread.Sleep(1);
             }
             return true;
+        }
+
+        /// <summary>
+        /// Executes, undoes and redoes a command, checking the result after each step.
+        /// </summary>
+        public static void Run(ICommand command, Action done, Action undone)
+        {
+            command.Execute();
+            done();
+            command.Undo();
+            undone();
+            command.Redo();
+            done();
+        }
+
+        /// <summary>
+        /// Opens a modal dialog with open, and lets answer act on the dialog once it shows.
+        /// </summary>
+        public static void AnswerDialog(Action open, Action<Form> answer)
+        {
+            bool answered = false;
+            using (var timer = new System.Windows.Forms.Timer { Interval = 100 })
+            {
+                timer.Tick += (s, e) =>
+                {
+                    Form dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Modal);
+                    if (dialog == null)
+                        return;
+                    timer.Stop();
+                    answer(dialog);
+                    answered = true;
+                };
+                timer.Start();
+                open();
+            }
+            Xunit.Assert.True(answered);
         }
 
         private static void Restore(string subkey, string name, object value)

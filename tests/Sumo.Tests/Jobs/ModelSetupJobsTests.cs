@@ -45,16 +45,6 @@ namespace Sumo.Tests.Jobs
             return code;
         }
 
-        private static void Run(ICommand command, Action done, Action undone)
-        {
-            command.Execute();
-            done();
-            command.Undo();
-            undone();
-            command.Redo();
-            done();
-        }
-
         private static string Translated(JobsProgram p)
         {
             var translator = new TranslatorWrapper();
@@ -145,18 +135,18 @@ namespace Sumo.Tests.Jobs
                 bool Core(string name, double value) => JobsProgram.Pump(() => double.Parse(p.Engine.Core.CSumo_Var_Get(name), CultureInfo.InvariantCulture) == value, 5000);
                 Assert.NotEqual(6.5, defaultValue);
                 var global = new ChangeGlobalParameterCommand(p.Project, sumo1, muH, 6.5, null, p.Engine);
-                Run(global,
+                JobsProgram.Run(global,
                     () => Assert.True(Core("Sumo__Plant__Sumo1__muH", 6.5)),
                     () => Assert.True(Core("Sumo__Plant__Sumo1__muH", defaultValue)));
                 Assert.Equal("6.5", muH.Value);
                 ProcUnit tank = p.Table.GetUnitByVisibleName("Tank1");
-                Run(new ChangeLocalParameterCommand(p.Project, tank, muH, 2.5, null, p.Engine),
+                JobsProgram.Run(new ChangeLocalParameterCommand(p.Project, tank, muH, 2.5, null, p.Engine),
                     () => Assert.True(Core("Sumo__Plant__Tank1__Sumo1__muH", 2.5)),
                     () => Assert.False(tank.CustomParameters.ContainsKey(muH)));
                 Assert.True(Core("Sumo__Plant__Sumo1__muH", 6.5));
                 // the unit's own value deleted from its table (stv_localparameters_RowDeleted): the
                 // unit takes the global value again
-                Run(new RemoveLocalParameterCommand(p.Project, tank, muH, null, p.Engine),
+                JobsProgram.Run(new RemoveLocalParameterCommand(p.Project, tank, muH, null, p.Engine),
                     () =>
                     {
                         Assert.False(tank.CustomParameters.ContainsKey(muH));

@@ -75,29 +75,6 @@ namespace Sumo.Tests.Jobs
             return nodes.Cast<TreeNode>().SelectMany(n => new[] { n }.Concat(Nodes(n.Nodes))).ToArray();
         }
 
-        /// <summary>
-        /// Clicks a menu item that opens a modal dialog, and lets answer act on the dialog once it shows.
-        /// </summary>
-        private static void AnswerDialog(ToolStripMenuItem item, Action<Form> answer)
-        {
-            bool answered = false;
-            using (var timer = new System.Windows.Forms.Timer { Interval = 100 })
-            {
-                timer.Tick += (s, e) =>
-                {
-                    Form dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Modal);
-                    if (dialog == null)
-                        return;
-                    timer.Stop();
-                    answer(dialog);
-                    answered = true;
-                };
-                timer.Start();
-                item.PerformClick();
-            }
-            Assert.True(answered);
-        }
-
         [Fact]
         public void MenusChangeUnitSystemZoomLanguageNamesSettingsNotesCoreAndAbout()
         {
@@ -177,7 +154,7 @@ namespace Sumo.Tests.Jobs
                 INIManager.Instance.LastLoadedFile = Path.Combine(_folder, "sumo.ini");
                 INIManager.Instance["ZoomStyle"] = "Mouse";
                 INIManager.Instance["VariableIdentifier"] = "Name";
-                AnswerDialog(Field<ToolStripMenuItem>(main, "mi_usersettings"), dialog =>
+                JobsProgram.AnswerDialog(Field<ToolStripMenuItem>(main, "mi_usersettings").PerformClick, dialog =>
                 {
                     ((ComboBox)dialog.Controls.Find("cb_zoomstyle", true).Single()).SelectedIndex = 0;
                     ((ComboBox)dialog.Controls.Find("cb_varidentifier", true).Single()).SelectedIndex = 1;
@@ -216,7 +193,7 @@ namespace Sumo.Tests.Jobs
 
                 // About shows the program's version
                 string version = null;
-                AnswerDialog(Field<ToolStripMenuItem>(main, "mi_about"), dialog =>
+                JobsProgram.AnswerDialog(Field<ToolStripMenuItem>(main, "mi_about").PerformClick, dialog =>
                 {
                     version = dialog.Controls.Find("lb_version", true).Single().Text;
                     ((Button)dialog.Controls.Find("bt_ok", true).Single()).PerformClick();

@@ -138,23 +138,11 @@ namespace Sumo.Tests.Jobs
         private static void AnswerDialog(Monitor monitor, string handler, string clipboard)
         {
             Clipboard.SetText(clipboard);
-            bool answered = false;
-            using (var timer = new System.Windows.Forms.Timer { Interval = 100 })
+            JobsProgram.AnswerDialog(() => Invoke(monitor, handler), dialog =>
             {
-                timer.Tick += (s, e) =>
-                {
-                    Form dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Modal);
-                    if (dialog == null)
-                        return;
-                    timer.Stop();
-                    ((Button)dialog.Controls.Find("bt_paste", true).Single()).PerformClick();
-                    ((Button)dialog.Controls.Find("bt_ok", true).Single()).PerformClick();
-                    answered = true;
-                };
-                timer.Start();
-                Invoke(monitor, handler);
-            }
-            Assert.True(answered);
+                ((Button)dialog.Controls.Find("bt_paste", true).Single()).PerformClick();
+                ((Button)dialog.Controls.Find("bt_ok", true).Single()).PerformClick();
+            });
         }
 
         [Fact]

@@ -31,16 +31,6 @@ namespace Sumo.Tests.Jobs
     /// </summary>
     public class PlantwideJobsTests
     {
-        private static void Run(ICommand command, Action done, Action undone)
-        {
-            command.Execute();
-            done();
-            command.Undo();
-            undone();
-            command.Redo();
-            done();
-        }
-
         /// <summary>
         /// Runs the commands an equation makes for one drop (GeneralEquation_DragDrop).
         /// </summary>
@@ -97,7 +87,7 @@ namespace Sumo.Tests.Jobs
                     GeneralEquationTab tab = s.CreateEq(p.Project, s.Name + "1");
                     tab.Chart.Scheme = scheme;
                     var before = panel.GetPages();
-                    Run(new CommandAddEquationTab(p.Project, tab, tc),
+                    JobsProgram.Run(new CommandAddEquationTab(p.Project, tab, tc),
                         () => Assert.Equal(before.Concat(new[] { tab }), panel.GetPages()),
                         () => Assert.Equal(before, panel.GetPages()));
                     Assert.Same(tab, tc.SelectedTab);
@@ -140,22 +130,22 @@ namespace Sumo.Tests.Jobs
                 Assert.True(outlet.MarkableWithSomething);
                 Assert.Same(outlet, srt.Chart.Marks[controlled].Single().AttachedTo);
                 Assert.Equal(Markable_e.Marked, controlled.Markable(outlet));
-                Run(new RemoveMarkCommand(p.Project, outlet, controlled, srt.Chart),
+                JobsProgram.Run(new RemoveMarkCommand(p.Project, outlet, controlled, srt.Chart),
                     () => Assert.Equal(Markable_e.Enabled, controlled.Markable(outlet)),
                     () => Assert.Same(outlet, srt.Chart.Marks[controlled].Single().AttachedTo));
                 new AddMarkCommand(p.Project, outlet, controlled, srt.Chart).Execute();
-                Run(new ClearMarksCommand(p.Project, controlled, srt.Chart),
+                JobsProgram.Run(new ClearMarksCommand(p.Project, controlled, srt.Chart),
                     () => Assert.Empty(srt.Chart.Marks[controlled]),
                     () => Assert.Same(outlet, outlet.Marks.Single().AttachedTo));
 
                 // renamed (tb_renametab_KeyPress): the title changes, the code keeps its symbol
-                Run(new RenamePlantwideTabCommand(p.Project, panel, sum, "Volume"),
+                JobsProgram.Run(new RenamePlantwideTabCommand(p.Project, panel, sum, "Volume"),
                     () => Assert.Equal("Volume", sum.Text),
                     () => Assert.Equal("SUM1", sum.Text));
                 Assert.Equal("SUM1", Code(panel).First().GetProperty("Symbol"));
 
                 // deleted (mi_delete_Click): the ratio leaves the code the build gets
-                Run(new DeletePlantwideTabCommand(p.Project, panel, ratio),
+                JobsProgram.Run(new DeletePlantwideTabCommand(p.Project, panel, ratio),
                     () => Assert.Equal(new EquationTab[] { sum, srt, flow }, panel.GetPages()),
                     () => Assert.Equal(new EquationTab[] { sum, ratio, srt, flow }, panel.GetPages()));
                 Assert.Equal(new[] { "SUM1", "SRT1" }, Code(panel).Select(c => c.GetProperty("Symbol")));
