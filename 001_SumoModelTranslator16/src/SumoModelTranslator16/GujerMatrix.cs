@@ -469,16 +469,7 @@ namespace SumoModelTranslator16
 				modelCode.ToCPPString(ref strBuilder);
 				return;
 			}
-			string header = "";
-			string tail = "";
-			foreach (LoopExpression le in LoopExpressions)
-			{
-				header += le.CreateHeader();
-				tail += le.CreateTail();
-			}
-			strBuilder.Append(header);
-			modelCode.ToCPPString(ref strBuilder);
-			strBuilder.Append(tail);
+			LoopExpression.Surround(LoopExpressions, modelCode, ref strBuilder);
 		}
 
 		private bool CodeHasRateLhId(ISortableModelCode modelCode)
