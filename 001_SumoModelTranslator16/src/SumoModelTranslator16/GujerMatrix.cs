@@ -469,7 +469,16 @@ namespace SumoModelTranslator16
 				modelCode.ToCPPString(ref strBuilder);
 				return;
 			}
-			LoopExpression.Surround(LoopExpressions, modelCode, ref strBuilder);
+			string header = "";
+			string tail = "";
+			foreach (LoopExpression le in LoopExpressions)
+			{
+				header += le.CreateHeader();
+				tail += le.CreateTail();
+			}
+			strBuilder.Append(header);
+			modelCode.ToCPPString(ref strBuilder);
+			strBuilder.Append(tail);
 		}
 
 		private bool CodeHasRateLhId(ISortableModelCode modelCode)
