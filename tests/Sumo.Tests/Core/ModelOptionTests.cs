@@ -12,10 +12,13 @@ namespace Sumo.Tests.Core
 {
     public class ModelOptionTests
     {
-        private static SumoCode Option(string symbol, string value, string rule)
+        /// <summary>
+        /// A row of the system code's model option sheet.
+        /// </summary>
+        internal static SumoCode Option(string table, string symbol, string value, string rule)
         {
             var code = new SumoCode();
-            code.SetProperty("$name", "Aeration");
+            code.SetProperty("$name", table);
             code.SetProperty("$info", "ShowIndicator");
             code.SetProperty("Symbol", symbol);
             code.SetProperty("Name", symbol);
@@ -40,8 +43,8 @@ namespace Sumo.Tests.Core
             var options = new ModelOptionTableCollection();
             options.LoadSheet(new List<SumoCode>
             {
-                Option("DO", "coreset Sumo__Plant__DOsp 2; attribute Aerated true", "default"),
-                Option("OFF", "coreset Sumo__Plant__DOsp 0; attribute Aerated false; smtgasphase NoGas", null),
+                Option("Aeration", "DO", "coreset Sumo__Plant__DOsp 2; attribute Aerated true", "default"),
+                Option("Aeration", "OFF", "coreset Sumo__Plant__DOsp 0; attribute Aerated false; smtgasphase NoGas", null),
             });
             ModelOptionTable aeration = options.Tables["Aeration"];
             int modified = 0;

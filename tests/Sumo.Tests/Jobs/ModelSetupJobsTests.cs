@@ -16,6 +16,7 @@ using Sumo.Logic.SystemCodes.Commands;
 using Sumo.SumoExport;
 using Sumo.Support.DataManipulation;
 using Sumo.Support.Undomanager;
+using Sumo.Tests.Core;
 using Sumo.Tests.Translator;
 using Sumo.Translation;
 using Xunit;
@@ -30,21 +31,6 @@ namespace Sumo.Tests.Jobs
     /// </summary>
     public class ModelSetupJobsTests
     {
-        /// <summary>
-        /// A row of the system code's model option sheet.
-        /// </summary>
-        private static SumoCode Option(string table, string symbol, string value, string rule)
-        {
-            var code = new SumoCode();
-            code.SetProperty("$name", table);
-            code.SetProperty("$info", "ShowIndicator");
-            code.SetProperty("Symbol", symbol);
-            code.SetProperty("Name", symbol);
-            code.SetProperty("Value", value);
-            code.SetProperty("Rule", rule);
-            return code;
-        }
-
         private static string Translated(JobsProgram p)
         {
             var translator = new TranslatorWrapper();
@@ -68,10 +54,10 @@ namespace Sumo.Tests.Jobs
                 var options = new ModelOptionTableCollection();
                 options.LoadSheet(new List<SumoCode>
                 {
-                    Option("Model", "ADVANCED", "advancedmodel", null),
-                    Option("Model", "SUMO1", "model Sumo1", "default"),
-                    Option("Solids", "XBFIXED", "svhandling XB fixed", null),
-                    Option("Solids", "XBANY", "svhandling XB *", "default"),
+                    ModelOptionTests.Option("Model", "ADVANCED", "advancedmodel", null),
+                    ModelOptionTests.Option("Model", "SUMO1", "model Sumo1", "default"),
+                    ModelOptionTests.Option("Solids", "XBFIXED", "svhandling XB fixed", null),
+                    ModelOptionTests.Option("Solids", "XBANY", "svhandling XB *", "default"),
                 });
                 options.Init(p.Project);
                 var board = new BasicDrawingBoard { Dock = DockStyle.Fill };
