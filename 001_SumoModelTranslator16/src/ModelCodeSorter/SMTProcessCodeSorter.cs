@@ -195,7 +195,7 @@ namespace ModelCodeSorter
 
         public int GetHashCode(ModelCodeSorter obj)
         {
-            return _code.GetHashCode();
+            return obj._code == null ? 0 : obj._code.GetHashCode();
         }
     }
 
