@@ -97,11 +97,15 @@ namespace ModelCodeSorter
                 AddEquationsToGraph(mcb.ModelCodes, graph, lgraph, inblock);
                 Connect(graph);
                 List<ModelCodeSorter> sorted = new List<ModelCodeSorter>();
-                SortBlockRec(inblock, sorted, null, null);
+                CodeLocation blockloc = inblock[0].Code.CodeLocation;
+                SortBlockRec(inblock, sorted, null, blockloc);
                 mcb.ModelCodes.Clear();
 
                 foreach (ModelCodeSorter mcs in sorted)
-                    mcb.ModelCodes.Add(mcs.Code);
+                    if (Equals(mcs.Code.CodeLocation, blockloc))
+                        mcb.ModelCodes.Add(mcs.Code);
+
+                FillResults(modelCode, sorted.Where(mcs => !Equals(mcs.Code.CodeLocation, blockloc)).ToList());
             }
         }
 
