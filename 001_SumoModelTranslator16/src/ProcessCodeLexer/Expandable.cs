@@ -176,7 +176,7 @@ namespace ProcessCodeLexer
                     {
                         Value = m.Value.Replace(SpaceReplacePattern, " "),
                         ModelId = ModelidFromMatch(match),
-                        SheetName = SheetNameFromMatch(match),
+                        SheetName = SheetNameFromMatch(match).Replace(SpaceReplacePattern, " "),
                         ColumnName = ColumnNameFromMatch(match).Replace(SpaceReplacePattern, " ") + ArrayNotationFromMatch(match)
                     });
                     // Removes the quoted reference so the unquoted pass below does not match it a
