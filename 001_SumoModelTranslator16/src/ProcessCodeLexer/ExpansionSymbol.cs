@@ -15,7 +15,7 @@ namespace ProcessCodeLexer
         /// <returns></returns>
         internal static string Append(string target, string source)
         {
-            if (target.Contains(source))
+            if (Split(target).Contains(source))
             {
                 return target;
             }
