@@ -273,6 +273,7 @@ namespace ProcessCodeLexer
         {
             var replaced = "";
             var tokens = TokenizeSum(sumExpression, out replaced);
+            replaced = sumExpression;
             var isArrayExpression = !string.IsNullOrEmpty(currentCodeLine.GetProperty("$[]"));
             foreach (var token in tokens)
             {
