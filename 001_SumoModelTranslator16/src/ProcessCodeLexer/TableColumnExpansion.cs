@@ -21,9 +21,16 @@ namespace ProcessCodeLexer
         {
             var processor = new TableColumnExpansion(ruleFunctions);
             var expansion = processor.Expand(source);
-            foreach (var fn in processor.columnFunctionsIdentified)
+            for (var i = ruleFunctions.Count - 1; i >= 0; i--)
             {
-                ruleFunctions.Remove(fn);
+                foreach (var fn in new RuleFunctionCatalog(new List<string> { ruleFunctions[i] }).FunctionNames)
+                {
+                    if (processor.columnFunctionsIdentified.Contains(fn))
+                    {
+                        ruleFunctions.RemoveAt(i);
+                        break;
+                    }
+                }
             }
             return expansion;
         }
