@@ -297,12 +297,15 @@ namespace ProcessCodeTranslator
 
                 var j = text.IndexOf(fn, ix);
                 // The loop moves to the next occurrence until one is followed by '(', so a
-                // variable sharing a function's name is left alone; the bounds are checked only
-                // after indexing.
-                while (text[j + fn.Length] != '(' && j != -1 && j < text.Length)
+                // variable sharing a function's name is left alone; a name with no such occurrence
+                // from ix on is skipped.
+                while (j != -1 && (j + fn.Length >= text.Length || text[j + fn.Length] != '('))
                 {
                     j = text.IndexOf(fn, j + fn.Length);
                 }
+
+                if (j == -1)
+                    continue;
 
                 var expFn = "";
 
@@ -389,7 +392,7 @@ namespace ProcessCodeTranslator
                     }
 
                     // Only the name is decorated; the index part is appended back unchanged.
-                    vn = isModelParameter ? context.Decorate(withoutIndexes, modelName, out nameSpace, out pipeName) + indexes : withoutIndexes;
+                    vn = isModelParameter ? context.Decorate(withoutIndexes, modelName, out nameSpace, out pipeName) + indexes : withoutIndexes + indexes;
 
                 }
 
