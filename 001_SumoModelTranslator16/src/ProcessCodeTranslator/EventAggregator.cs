@@ -22,8 +22,13 @@ namespace ProcessCodeTranslator
             if (subscriptions.TryGetValue(typeof(T), out subscribers))
             {
                 // Iterates a copy so handlers may subscribe or unsubscribe while being called; the
-                // copy itself is taken without the list lock.
-                foreach (Action<T> sub in subscribers.ToArray())
+                // copy itself is taken under the list lock.
+                object[] copy;
+                lock (subscribers)
+                {
+                    copy = subscribers.ToArray();
+                }
+                foreach (Action<T> sub in copy)
                 {
                     sub(message);
                 }
