@@ -159,7 +159,7 @@ namespace ProcessCodeTranslator.SMT
                     from = Decoration.RegexDimensionVariable.Replace(from, dimension);
                 }
                 var to = arrayRange.GetProperty(indexTo);
-                if (to != null && to.Length < codeComponentNamespace.Length)
+                if (to != null && !Decoration.RunningIndexers.Contains(to) && !int.TryParse(to, out unused))
                 {
                     // this is a user variable which needs to be normalized
                     to = Decoration.RegexDimensionVariable.Replace(to, dimension);
