@@ -746,9 +746,9 @@ namespace ProcessCodeTranslator
         {
             var restored = source;
 
-            // Keys are restored in dictionary order, so "@@1" can match the start of "@@10"; an
+            // Keys are restored longest first, so "@@1" cannot match the start of "@@10"; an
             // input with ten or more literals depends on that order.
-            foreach (var key in literalCatalog.Keys)
+            foreach (var key in literalCatalog.Keys.OrderByDescending(k => k.Length))
             {
                 restored = restored.Replace(key, literalCatalog[key]);
             }
