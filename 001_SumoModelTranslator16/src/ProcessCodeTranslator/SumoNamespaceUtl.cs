@@ -59,9 +59,11 @@ namespace ProcessCodeTranslator
             if (string.IsNullOrEmpty(result.Namespace))
                 return ToPathInfo("", "");
 
+            ns.Clear();
             ns.Add(result.Namespace);
 
-            // Joins with "__" and ends with "__", so units "A" and "B" give "A__B__".
+            // result.Namespace already runs from the root through every prefix, so only the
+            // closing "__" is added: "Plant1__A__B" gives "Plant1__A__B__".
             return ToPathInfo(string.Join("__", ns) + "__", result.PipeName);
         }
 
