@@ -105,17 +105,16 @@ namespace SumoModelTranslator16
 
         public AssignmentBlock Clone()
         {
-            // The clone shares the same CodeLocation instance. Editing one CodeLocation in place,
-            // as the Event branch of FillIntegratedModelCode does, also affects the other.
+            // The clone gets its own copy of CodeLocation, so editing one CodeLocation in place,
+            // as the Event branch of FillIntegratedModelCode does, does not affect the other.
             var clone = new AssignmentBlock
             {
                 Parent = this.Parent,
                 Assignments = { GroupInfo = this.Assignments.GroupInfo },
-                CodeLocation = this.CodeLocation
+                CodeLocation = this.CodeLocation == null ? null : new CodeLocation(this.CodeLocation.CodeBlockName, this.CodeLocation.Section)
             };
 
-            // The check reads the clone's location, but the source block is the one reassigned.
-            // The clone keeps the shared section "1" object.
+            // A clone located in Equilibrium section "1" gets a section derived from the namespace.
             if (clone.CodeLocation != null && clone.CodeLocation.CodeBlockName == "Equilibrium" && clone.CodeLocation.Section == "1")
             {
                 string newSection = this.GetNamespace().TrimEnd(new char[] { '.' });
@@ -125,7 +124,7 @@ namespace SumoModelTranslator16
                 { 
                     newSection=newSection.Remove(0, newSection.LastIndexOf('.') + 1);
                 }
-                this.CodeLocation = new CodeLocation("Equilibrium", newSection);
+                clone.CodeLocation = new CodeLocation("Equilibrium", newSection);
             }
 
             clone.Assignments.AddRange(this.Assignments.Select(a => a.Clone()));
