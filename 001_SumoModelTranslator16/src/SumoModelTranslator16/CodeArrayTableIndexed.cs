@@ -104,9 +104,9 @@ namespace SumoModelTranslator16
 
         public string ReplaceIndexedIdentifier(Match match)
         {
-            // Every header's indexer is concatenated with the namespace prefix, and nothing
-            // separates them.
-            string commaSeperatedIndexer = LoopExpressions.Aggregate(string.Empty, (current, loopexp) => current + this.GetNamespace() + loopexp.Indexer);
+            // Every header's indexer is prefixed with the namespace, and they are separated
+            // by commas.
+            string commaSeperatedIndexer = string.Join(",", LoopExpressions.Select(loopexp => this.GetNamespace() + loopexp.Indexer));
             
             commaSeperatedIndexer = Common.StringToCPP(commaSeperatedIndexer);
             
