@@ -375,9 +375,10 @@ namespace SumoModelTranslator16
 
         private string GetSymbolForMatch()
         {
-            // Returns the text before '('. A symbol without '(' returns an empty string, so it
-            // never matches a call name.
-            return Symbol.Substring(0, Math.Max(0, Symbol.IndexOf("(")));
+            // Returns the name before '(', without any return type prefix. A symbol without '('
+            // returns an empty string, so it never matches a call name.
+            string head = Symbol.Substring(0, Math.Max(0, Symbol.IndexOf("("))).Trim();
+            return head.Substring(head.LastIndexOf(' ') + 1);
         }
 
         private string[] GetParameterDefinitionFromString(string str)
@@ -526,9 +527,9 @@ namespace SumoModelTranslator16
                 // same name as the matched text without its trailing '('.
                 if (containerModel.FunctionDefinitions.Any(f => f.Value.GetSymbolForMatch() == match.Value.TrimEnd('(')))
                 {
-                    // This picks the definition whose Name is "(". When there is none, the call is
+                    // This picks the definition whose name matches the call. When there is none, the call is
                     // left without a namespace prefix and is only passed through StringToCPP.
-                    var fd = containerModel.FunctionDefinitions.FirstOrDefault(f => f.Value.Name == "(").Value;
+                    var fd = containerModel.FunctionDefinitions.FirstOrDefault(f => f.Value.GetSymbolForMatch() == match.Value.TrimEnd('(')).Value;
                     return Common.StringToCPP((fd == null ? "" : fd._modelComponent.GetNamespace()) + match.Value);
                 }
             }
