@@ -43,6 +43,7 @@ namespace SumoModelTranslator16 {
             // All code for this matrix goes into one equilibrium section, keyed by namespace and
             // process unit.
             string equKey = Common.GetEquilibriumSection(GetNamespace(), GetContainerProcessUnit().CPPName);
+            bool addAlkalinityError = false;
             foreach (EMRow row in this.Rows)
             {
                 // Rows with no elements add nothing, and they also skip the alkalinity check
@@ -69,6 +70,7 @@ namespace SumoModelTranslator16 {
                     // (-1 * SNO3)", assigned to the row symbol.
                     if (row.Symbol.Equals("chargebalance") || row.Symbol.Equals("IScalc"))
                     {
+                        addAlkalinityError = true;
                         StringBuilder chargeBalanceRightSide = new StringBuilder();
                         foreach (EMRowElement rowElement in row.RowElements)
                         {
@@ -86,19 +88,19 @@ namespace SumoModelTranslator16 {
                             chargeBalanceRightSide.ToString(),
                             new CodeLocation("Equilibrium", equKey), this));
                     }
-                    // When the unit has both SALK and pH and no namespace override, SALK becomes a
-                    // computed SALK_calc, and alkalinityerror holds the gap to the given SALK.
-                    // This runs for every non-empty row, so the rename and add may happen more
-                    // than once.
-                    if (GetContainerProcessUnit().Parameters.ContainsParameter("SALK") && GetContainerProcessUnit().Parameters.ContainsParameter("pH") && NamespaceInsertionString.Equals(string.Empty))
-                    {
-                        codeContainer.ChangeLHSSymbol("Equilibrium", equKey, "SALK", "SALK_calc");
-                        codeContainer.Add("Equilibrium", equKey, new ModelCode(
-                            new LeftHandSide("alkalinityerror", null, null, this, VariableType.SystemState, string.Empty),
-                            "SALK - SALK_calc",
-                            new CodeLocation("Equilibrium", equKey), this));
-                    }
                 }
+            }
+            // When the unit has both SALK and pH and no namespace override, SALK becomes a
+            // computed SALK_calc, and alkalinityerror holds the gap to the given SALK.
+            // This runs once, after all rows, when a non-empty charge balance or ionic
+            // strength row exists.
+            if (addAlkalinityError && GetContainerProcessUnit().Parameters.ContainsParameter("SALK") && GetContainerProcessUnit().Parameters.ContainsParameter("pH") && NamespaceInsertionString.Equals(string.Empty))
+            {
+                codeContainer.ChangeLHSSymbol("Equilibrium", equKey, "SALK", "SALK_calc");
+                codeContainer.Add("Equilibrium", equKey, new ModelCode(
+                    new LeftHandSide("alkalinityerror", null, null, this, VariableType.SystemState, string.Empty),
+                    "SALK - SALK_calc",
+                    new CodeLocation("Equilibrium", equKey), this));
             }
         }
 
