@@ -333,13 +333,17 @@ namespace SumoModelTranslator16
 				IList<string> withQualifier = new List<string>();
 
 				// Prefixes the C++ namespace only if the first entry lacks it; when already
-				// qualified, an empty list is returned.
+				// qualified, the names are returned as they are.
 				if (_arrayDimensionVariables.Count > 0 && !_arrayDimensionVariables[0].Contains(Common.StringToCPP(GetNamespace())))
 				{
 					foreach (string arrayDimensionVariable in _arrayDimensionVariables)
 					{
 						withQualifier.Add(Common.StringToCPP(GetNamespace()) + arrayDimensionVariable);
 					}
+				}
+				else
+				{
+					withQualifier = new List<string>(_arrayDimensionVariables);
 				}
 
 				return withQualifier;
@@ -379,10 +383,11 @@ namespace SumoModelTranslator16
 			set
 			{
 				_rules = value;
-				// Assigning rules always forces the array value type, even if no array rules are
+				// Assigning rules switches to the array value type only when array rules are
 				// found.
-				_valueType = ValueType.ARRAY;
 				_arrayDimensionVariables = Common.GetArrayRules(Rules);
+				if (_arrayDimensionVariables.Count > 0)
+					_valueType = ValueType.ARRAY;
 			}
 		}
 
