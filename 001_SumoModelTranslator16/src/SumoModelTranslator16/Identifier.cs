@@ -32,6 +32,7 @@ namespace SumoModelTranslator16
 		{
 			Symbol = identifier.Symbol;
 			IsExtendable = identifier.IsExtendable;
+			ExpansionMode = identifier.ExpansionMode;
 		}
 
 		/// <summary>
