@@ -20,7 +20,7 @@ namespace SumoModelTranslator16
         static Regex regexFullSumArray = new Regex(@"(\[[a-zA-Z][.\w]*\]).*(sum\(\d+\)).*(Equal|Head|Tail|Free)+", RegexOptions.Compiled);
         static Regex regexSumArray = new Regex(@"(\[[a-zA-Z][.\w]*\]).*(sum\(\d+\))", RegexOptions.Compiled);
         static Regex regexRealNum = new Regex(@"^-?\d+\.?\d*((e[+-]?)?\d+)?$", RegexOptions.Compiled);
-        static UniqDictionary<int, FunctionDefinition> AllFunctionDefs = null;
+        UniqDictionary<int, FunctionDefinition> AllFunctionDefs = null;
 
         private Dictionary<string, string> xmlAlgebraicSections;
         private string xmlIntegratedSolverCode;
@@ -130,8 +130,8 @@ namespace SumoModelTranslator16
 
         public UniqDictionary<int, FunctionDefinition> GetFunctionDefinitions() 
         {
-            // This cache is static, so it is shared by every IntegratedModel. After the first
-            // call, function definitions from a later model are never picked up.
+            // This cache belongs to this model, so each translation, which builds its own model,
+            // reads its own function definitions.
             if (AllFunctionDefs != null)
             {
                 return AllFunctionDefs;
@@ -910,7 +910,10 @@ namespace SumoModelTranslator16
             string namespaceValueNoDot = this.GetNamespace().Replace(".", "_");
             string namespaceValue = namespaceValueNoDot.TrimEnd('_');
 
-            // SystemParameters is not null-checked here, unlike in CreateSystemParameters.
+            if (this.SystemSettings.SystemParameters == null)
+            {
+                return;
+            }
             foreach (ParentedInfoTypeList<Parameter> paramList in this.SystemSettings.SystemParameters.ParameterEntries)
             {
                 foreach (Parameter p in paramList)
@@ -1055,7 +1058,9 @@ namespace SumoModelTranslator16
 
             // The solver and stepper codes and the pH flag are read once into fields for
             // StreamSolverSettings. They must be set before any section is streamed.
-            List<Parameter> systemParameters = this.SystemSettings.SystemParameters.ParameterEntries.SelectMany((paramList) => paramList).ToList();
+            List<Parameter> systemParameters = this.SystemSettings.SystemParameters != null
+                ? this.SystemSettings.SystemParameters.ParameterEntries.SelectMany((paramList) => paramList).ToList()
+                : new List<Parameter>();
             Parameter solverParam = systemParameters.FirstOrDefault(p => p.Symbol.Equals("SolverAlg"));
             xmlIntegratedSolverCode = (solverParam == null ? "" : solverParam.Value);
 
@@ -1197,6 +1202,7 @@ namespace SumoModelTranslator16
             // This is set before any unit code is filled. It is shared state, so only one plant
             // can be translated at a time.
             Utl.ExcelParser.PlantInstance = this;
+            AllFunctionDefs = null;
             Handling instanceGasPhaseHandling = Common.GetHandlingFromString(this.GasPhase);
             this.ApplyInstanceLevelSVHandlingRec(this.ProcessUnits, instanceGasPhaseHandling);
             this.IncludePlantWideCode();
