@@ -27,8 +27,8 @@ namespace SumoModelTranslator16
         protected static Dictionary<string, HashSet<string>> ModelParamSymbols = new Dictionary<string, HashSet<string>>();
 
         /// <summary>
-        /// Filled from the first model that needs it and shared by every instance afterwards, so
-        /// function lookups always resolve against that first model's definitions.
+        /// Holds the function definitions of the model most recently looked up, so function
+        /// lookups resolve against the current model's definitions.
         /// </summary>
         private static UniqDictionary<int, FunctionDefinition> ModelFuncs;
 
@@ -159,8 +159,8 @@ namespace SumoModelTranslator16
 
             if (mod != null)
             {
-                // Only the first model's definitions are cached, so later models reuse them.
-                if (ModelFuncs == null)
+                // The cache is refreshed whenever a different model is processed.
+                if (ModelFuncs != mod.FunctionDefinitions)
                 {
                     ModelFuncs = mod.FunctionDefinitions;
                 }
@@ -174,7 +174,7 @@ namespace SumoModelTranslator16
                 }                
             }
 
-            if (SysFuncs == null)
+            if (SysFuncs != containerIntegratedModel.GetFunctionDefinitions())
             {
                 SysFuncs = containerIntegratedModel.GetFunctionDefinitions();
             }
@@ -344,7 +344,7 @@ namespace SumoModelTranslator16
             {
                 // An unconnected from-port is addressed through the parent namespace and the
                 // unit's C++ name.
-                return parentPu.GetNamespace() + pu.CPPName + portName + "..";
+                return parentPu.GetNamespace() + pu.CPPName + ".." + portName + "..";
             }
             return FindInFromConnections(parentPu, partner.CPPName);
         }
