@@ -493,7 +493,7 @@ namespace SumoModelTranslator16
             string splitter = ";\n";
             
             // introduce storing into the beginning of cpp code
-            cppCode.Code = cppCode.Code.Insert(1, string.Join(splitter, infos.Select(ei => string.Format(ei.lhs.ValueType == ValueType.ARRAY ? "pvtarray" : "pvt {0} = {1}", ei.PrevLefthandSideVar, ei.lhs.CPPVariableName))) + splitter);
+            cppCode.Code = cppCode.Code.Insert(1, string.Join(splitter, infos.Select(ei => string.Format(ei.lhs.ValueType == ValueType.ARRAY ? "pvtarray {0} = {1}" : "pvt {0} = {1}", ei.PrevLefthandSideVar, ei.lhs.CPPVariableName))) + splitter);
 
             // Each "_error" equals the current value minus the "_prev" value stored at the start,
             // e.g. x_error = x - x_prev.
