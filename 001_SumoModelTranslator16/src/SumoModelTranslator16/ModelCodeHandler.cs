@@ -226,8 +226,11 @@ namespace SumoModelTranslator16
                                 case Identifier.ExpansionType.CVAR:
                                     throw new Exception("CVAR expansion in InsertSum expressions is not implemented yet.");
                                 case Identifier.ExpansionType.None:
-                                    // With no expansion mode on the first identifier, the entry is
-                                    // not added and is dropped from the output.
+                                default:
+                                    // With parameter or no expansion mode on the first identifier,
+                                    // the entry is kept once without expanding the InsertSum.
+                                    if (!expandedModelCodes.Contains(modelCode))
+                                        expandedModelCodes.Add(modelCode);
                                     break;
                             }
                         }
