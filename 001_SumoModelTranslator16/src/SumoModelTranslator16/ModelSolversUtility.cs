@@ -7,8 +7,8 @@ using static SumoModelTranslator16.Utilities.SumoXmlStream;
 namespace SumoModelTranslator16
 {
     /// <summary>
-    /// Each instance is built from either identifiers or XML variable nodes; only the node list is
-    /// read when generating.
+    /// Each instance is built from either identifiers or XML variable nodes; generating reads
+    /// whichever list was given.
     /// </summary>
     internal sealed class XmlSteadyStateSolver
     {
@@ -17,8 +17,8 @@ namespace SumoModelTranslator16
         private readonly XmlDocument xmlDoc;
 
         /// <summary>
-        /// Only integratedSvNodes is read by GenerateSolverNode, so an instance from this
-        /// constructor leaves it null and would throw there.
+        /// An instance from this constructor leaves integratedSvNodes null, so GenerateSolverNode
+        /// works from the identifiers instead.
         /// </summary>
         private XmlSteadyStateSolver(List<TypedIdentifier> source, XmlDocument xmlDoc)
         {
@@ -56,6 +56,18 @@ namespace SumoModelTranslator16
         {
             XmlElement nrSolverNode = xmlDoc.CreateElement("solver");
             XmlEquilibriumSolver.CreateSolverAttributes(nrSolverNode);
+            if (integratedSvNodes == null)
+            {
+                integratedSvs.ForEach(dt =>
+                {
+                    // "ns__dX_dt" is the derivative of "ns__X".
+                    string name = dt.CPPVariableName.Substring(0, dt.CPPVariableName.Length - "_dt".Length);
+                    name = name.Remove(name.LastIndexOf("__") < 0 ? 0 : name.LastIndexOf("__") + "__".Length, "d".Length);
+                    CreateInputNode(nrSolverNode, new TypedIdentifier(name, null, null, VariableType.StateVariable, ""));
+                    CreateOutputNode(nrSolverNode, dt);
+                });
+                return nrSolverNode;
+            }
             integratedSvNodes.ForEach(svn =>
             {
                 // The new identifier carries no value type, so its prefix depends on
