@@ -120,9 +120,8 @@ namespace SumoModelTranslator16
                 string modelName = GetNamespace().TrimEnd('.');
                 if (modelName.LastIndexOf('.') > 0)
                     modelName = modelName.Remove(0, modelName.LastIndexOf('.') + 1);
-                // This sets CodeLocation on the object being cloned, not on the clone, which keeps
-                // the location read above.
-                CodeLocation = new CodeLocation("Equilibrium", modelName);
+                // This sets CodeLocation on the clone; the object being cloned keeps its location.
+                ret.CodeLocation = new CodeLocation("Equilibrium", modelName);
             }
             foreach (var entry in NREntries)
                 ret.NREntries.Add((NREntry)entry.Clone());
