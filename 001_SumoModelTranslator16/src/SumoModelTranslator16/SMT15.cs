@@ -101,7 +101,7 @@ namespace SumoModelTranslator16 {
         public System.Collections.Generic.IList<Model> Models { get; private set; }
         public Model Model {
             get {
-                return Models[0];
+                return Models.FirstOrDefault();
             }
         }
 
