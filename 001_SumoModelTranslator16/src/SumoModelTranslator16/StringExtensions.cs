@@ -68,10 +68,10 @@ namespace SumoModelTranslator16
 
         public static Tuple<string, string> ToArrayIndexRange(this string source)
         {
-            // Replaces every "to", including inside names, before splitting. For example "(1 to
+            // Replaces each whole word "to", leaving names intact, before splitting. For example "(1 to
             // n)" reversed gives ("1","n"); a single word gives empty strings, and "for i" gives
             // ("i","").
-            source = source.Replace("to", ",");
+            source = Regex.Replace(source, @"\bto\b", ",");
             var sRev = source.Split(",()".ToCharArray()).Where(p => !string.IsNullOrWhiteSpace(p)).Reverse().ToArray();
 
             if (sRev.Length == 1)
@@ -120,12 +120,12 @@ namespace SumoModelTranslator16
                 foreach (var paramPair in ruleParameters)
                 {
                     var oldParam = string.Format("({0})", paramPair.Key);
-                    if (rule.Contains(oldParam))
+                    if (newRule.Contains(oldParam))
                     {
-                        newRule = rule.Replace(oldParam, string.Format("({0})", paramPair.Value));
-                        // Only the first key found is put back, so a rule with two argument lists
-                        // keeps the second one as its key.
-                        break;
+                        newRule = newRule.Replace(oldParam, string.Format("({0})", paramPair.Value));
+                        // Every key found is put back, so a rule with two argument lists
+                        // gets both restored.
+                        continue;
                     }
                 }
                 toReturn.Add(newRule);
@@ -241,12 +241,12 @@ namespace SumoModelTranslator16
             if (beginPos < 0)
                 return null;
 
-            endPos = source.IndexOf(end);
+            endPos = source.IndexOf(end, beginPos + 1);
             if (endPos < 0)
                 return null;
 
-            // Uses the first 'end' in the string, even one before 'begin', so the length can be
-            // negative and Substring throws.
+            // Uses the first 'end' after 'begin', so the same character may serve as both
+            // delimiters.
             return source.Substring(beginPos + 1, (endPos - beginPos) - 1);
         }
 
