@@ -226,10 +226,9 @@ namespace Sumo.Engine
             if (BeforeCommandSent != null)
                 BeforeCommandSent(this, new StringEventArgs(command));
 
-            // GetBytes adds no terminating zero, so the engine receives a string with no
-            // terminator after the bytes. Callers depend on the native side handling that. The
+            // A terminating zero is appended, so the engine receives a zero-terminated string. The
             // array is pinned only for the duration of the call.
-            byte[] bytes = _encoding.GetBytes(command);
+            byte[] bytes = _encoding.GetBytes(command + "\0");
             fixed (byte* bPtr = bytes)
             {
                 SumoLogger.LogDebug(LogCategory.CORE_COMMUNICATION, "Send command: " + command);
@@ -242,7 +241,7 @@ namespace Sumo.Engine
         /// </summary>
         public unsafe void CSumo_Command_Send_Blocking(string command)
         {
-            byte[] bytes = _encoding.GetBytes(command);
+            byte[] bytes = _encoding.GetBytes(command + "\0");
             fixed (byte* bPtr = bytes)
             {
                 SumoLogger.LogDebug(LogCategory.CORE_COMMUNICATION, "Send command: " + command);
@@ -324,7 +323,7 @@ namespace Sumo.Engine
 
         public unsafe string CSumo_Var_Get(string var)
         {
-            byte[] bytes = _encoding.GetBytes(var);
+            byte[] bytes = _encoding.GetBytes(var + "\0");
             fixed (byte* bPtr = bytes)
             {
                 IntPtr resval = csumo_var_get(_corehandle, (IntPtr)bPtr);
@@ -373,7 +372,7 @@ namespace Sumo.Engine
 
         public unsafe string CSumo_Model_Get_Variable_Info_Unit(string variable)
         {
-            byte[] bytes = _encoding.GetBytes(variable);
+            byte[] bytes = _encoding.GetBytes(variable + "\0");
             fixed (byte* bPtr = bytes)
             {
                 IntPtr resval = csumo_model_get_variable_info_unit(_corehandle, (IntPtr)bPtr);
@@ -430,7 +429,7 @@ namespace Sumo.Engine
 
         public unsafe void CSumo_Set_Initial_Mode(string mode)
         {
-            byte[] bytes = _encoding.GetBytes(mode);
+            byte[] bytes = _encoding.GetBytes(mode + "\0");
             fixed (byte* bPtr = bytes)
             {
                 SumoLogger.LogDebug(LogCategory.CORE_COMMUNICATION, "Setting core initial mode: " + mode + " ...");
@@ -451,7 +450,7 @@ namespace Sumo.Engine
 
         private unsafe int CSumo_Model_Load(string model)
         {
-            byte[] bytes = _encoding.GetBytes(model);
+            byte[] bytes = _encoding.GetBytes(model + "\0");
             fixed (byte* bPtr = bytes)
             {
                 SumoLogger.LogDebug(LogCategory.CORE_COMMUNICATION, "Loading model: " + model + " ...");
@@ -595,7 +594,7 @@ namespace Sumo.Engine
 
         private unsafe List<string> CSumo_Var_Get_Dimension_Variables(string name)
         {
-            byte[] bytes = _encoding.GetBytes(name);
+            byte[] bytes = _encoding.GetBytes(name + "\0");
             fixed (byte* bPtr = bytes)
             {
                 // The engine is asked for '|' and the result is split on 124, the same character.
@@ -643,7 +642,7 @@ namespace Sumo.Engine
                         v.ArrayIndex = indextable[types[vnum]]++;
                         if (v.Type == CType_e.REALARRAY)
                         {
-                            byte[] bytes = _encoding.GetBytes(v.FullName);
+                            byte[] bytes = _encoding.GetBytes(v.FullName + "\0");
                             fixed (byte* name = bytes)
                             {
                                 v.Sizes.Add(csumo_var_get_pvtarray_size(_corehandle, (IntPtr) name));
@@ -1080,10 +1079,8 @@ namespace Sumo.Engine
         public virtual void ProcessMessages()
         {
             string msgs = CSumo_Messages_Get_All();
-            // When new messages arrive while older ones are still stored, the method returns
-            // early. _storedMsgs stays unchanged, the new text is not forwarded, and _pendingInit
-            // is not cleared.
-            if (!string.IsNullOrEmpty(msgs) && !string.IsNullOrEmpty(_storedMsgs))
+            // When there are neither new nor stored messages, the method returns early.
+            if (string.IsNullOrEmpty(msgs) && string.IsNullOrEmpty(_storedMsgs))
                 return;
             
             // msgs is never null here, because PtrToString and CSumo_Messages_Get_All return ""
