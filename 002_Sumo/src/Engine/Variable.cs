@@ -116,7 +116,11 @@ namespace Sumo.Engine
                     int val = Convert.ToInt32(Owner.CSumo_Var_Get(dmcur));
                     // The live size is written back, so later reads without a dimension variable
                     // return it.
-                    if (this.Sizes.Count > dimension) this.Sizes[dimension] = val;
+                    if (this.Sizes.Count > dimension)
+                    {
+                        if (dimension == 0 && !_alreadyCheckedSize && this.Sizes[0] != val) _sizeChanged = true;
+                        this.Sizes[dimension] = val;
+                    }
                     return val;
                 }
                 catch (Exception) { return 1; }
