@@ -30,6 +30,7 @@ namespace Sumo.Engine
         #region Fields
 
         private bool _ownedByModel;
+        private Model _ownerModel;
         private WorkingTable _owningTable;
         private ProcUnit _cachedOwnerUnit;
 
@@ -142,14 +143,12 @@ namespace Sumo.Engine
                 {
                     _cachedOwnerUnit = value;
                     _ownerUnitId = value.Identifier;
-                    // The owning table is taken from the unit; OwnerModel also depends on it, so a
-                    // model alone cannot be resolved until a unit has been set.
+                    // The owning table is taken from the unit.
                     _owningTable = value.Parent;
                 }
                 else
                 {
-                    // Clearing the unit leaves _owningTable untouched, so OwnerModel can still
-                    // resolve afterwards.
+                    // Clearing the unit leaves _owningTable untouched.
                     _cachedOwnerUnit = null;
                     _ownerUnitId = -1;
                 }
@@ -181,15 +180,15 @@ namespace Sumo.Engine
         {
             get
             {
-                // Only a flag is stored; the model returned is always the table's GlobalModel, not
-                // the instance that was assigned.
-                if (_owningTable == null || !_ownedByModel) return null;
-                return _owningTable.GlobalModel;
+                // The instance that was assigned is returned.
+                if (!_ownedByModel) return null;
+                return _ownerModel;
             }
             set
             {
-                // Assigning any non-null model just marks the item as model-owned.
+                // Assigning any non-null model marks the item as model-owned and keeps the instance.
                 _ownedByModel = value != null;
+                _ownerModel = value;
             }
         }
 
