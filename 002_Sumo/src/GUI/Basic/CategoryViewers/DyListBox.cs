@@ -54,6 +54,11 @@ namespace Sumo.GUI.Basic.CategoryViewers
                 _br.Color = Color.LightBlue;
                 e.Graphics.FillRectangle(_br, e.Bounds);
             }
+            else
+            {
+                _br.Color = this.BackColor;
+                e.Graphics.FillRectangle(_br, e.Bounds);
+            }
 
             _br.Color = a.Color;
 
