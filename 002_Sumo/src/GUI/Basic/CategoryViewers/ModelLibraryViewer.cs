@@ -186,7 +186,7 @@ namespace Sumo.GUI.Basic.CategoryViewers
             // e.Y is at or below cat.YPos here, so index is never negative. Clicks below the last
             // item clear Selected.
             index = (int)((e.Y - cat.YPos) / ItemHeight);
-            if (cat.Objects.Count > index)
+            if (!cat.Closed && cat.Objects.Count > index)
             {
                 Selected = cat.Objects[index];
                 // A right-click on an item selects it and opens the menu. MultipleSelected is kept
