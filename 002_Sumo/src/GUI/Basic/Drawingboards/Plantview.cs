@@ -277,7 +277,7 @@ namespace Sumo.GUI.Basic.Drawingboards
                 return;
             // Index i matches the i-th unit of SelectedUnits. The selection must not change before
             // StopMoveSelectedUnits.
-            _movestart = new PointF[_selectedunits.Count];
+            _movestart = new PointF[SelectedUnits.Count()];
             int i = 0;
             foreach (ProcUnit pu in this.SelectedUnits)
             {
@@ -307,7 +307,7 @@ namespace Sumo.GUI.Basic.Drawingboards
                     // move together. If it has not moved, no undo entry is made. With
                     // executecommand false the units stay where they are and no undo entry is
                     // made.
-                    if (SelectedUnits.First().Left != _movestart[0].X || SelectedUnits.First().Top != _movestart[0].Y)
+                    if (_movestart.Length > 0 && (SelectedUnits.First().Left != _movestart[0].X || SelectedUnits.First().Top != _movestart[0].Y))
                     {
                         GroupCommand gc = new GroupCommand();
                         foreach (ProcUnit pu in SelectedUnits)
