@@ -637,7 +637,7 @@ namespace Sumo.GUI.Basic.EquationDefinitions.Generalized
         public bool IsDependent(object o)
         {
             ProcUnit el = _table.GetUnitByID(_unit);
-            if (!string.IsNullOrEmpty(_connector) && ((object)el.GetConnector(_connector)) == o)
+            if (el != null && !string.IsNullOrEmpty(_connector) && ((object)el.GetConnector(_connector)) == o)
                 return true;
             return ((object)el) == o || o == ((object)this);
         }
