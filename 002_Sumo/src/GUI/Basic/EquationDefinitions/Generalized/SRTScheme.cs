@@ -182,6 +182,14 @@ namespace Sumo.GUI.Basic.EquationDefinitions.Generalized
         {
             EqParameter parameter = sender as EqParameter;
             this.UpdateEngine(parameter.Parent);
+            if (!parameter.Checked)
+            {
+                foreach (KeyValuePair<IEqMark, MaxedList<IEqMark>> v in parameter.Parent.Marks)
+                {
+                    this.RestoreQTarget(parameter.Parent, v.Key as ControlledMark);
+                    break;
+                }
+            }
         }
 
         private void SrtTarget_ValueChanged(object sender, EventArgs e)
