@@ -839,6 +839,10 @@ namespace Sumo.GUI.Basic
             {
                 if (disposing)
                 {
+                    _project.PlantSetup.Plant.UnitBeingDeleted -= Plant_UnitBeingDeleted;
+                    UndoManager.Instance.Undone -= Instance_Executed;
+                    UndoManager.Instance.Redone -= Instance_Executed;
+                    UndoManager.Instance.Executed -= Instance_Executed;
                     _br.Dispose();
                 }
                 if (disposing && (components != null))
