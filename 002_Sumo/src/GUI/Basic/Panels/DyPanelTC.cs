@@ -54,6 +54,7 @@ namespace Sumo.GUI.Basic.Panels
 
     private int _selectix = -1;
     private int _hoverindex = -1;
+    private int _pressix = -1;
 
     public int FirstButtonX { get; set; }
 
@@ -295,7 +296,12 @@ namespace Sumo.GUI.Basic.Panels
       var ix = 0;
       foreach (Control p in TabPages)
       {
-        var pd = _pagedata[p];
+        PageData pd;
+        if (!_pagedata.TryGetValue(p, out pd))
+        {
+          ix++;
+          continue;
+        }
 
         if (pd.StartX <= e.X && pd.EndX >= e.X && p.Enabled)
         {
@@ -315,7 +321,12 @@ namespace Sumo.GUI.Basic.Panels
       var ix = 0;
       foreach (Control p in TabPages)
       {
-        var pd = _pagedata[p];
+        PageData pd;
+        if (!_pagedata.TryGetValue(p, out pd))
+        {
+          ix++;
+          continue;
+        }
 
         if (pd.StartX <= e.X && pd.EndX >= e.X && p.Enabled)
         {
@@ -337,7 +348,12 @@ namespace Sumo.GUI.Basic.Panels
       var ix = 0;
       foreach (Control p in TabPages)
       {
-        var pd = _pagedata[p];
+        PageData pd;
+        if (!_pagedata.TryGetValue(p, out pd))
+        {
+          ix++;
+          continue;
+        }
 
         if (pd.StartX <= x && pd.EndX >= x && p.Enabled)
           return ix;
@@ -394,14 +410,14 @@ namespace Sumo.GUI.Basic.Panels
     }
 
     /// <summary>
-    /// Uses the layout from the last paint and returns Rectangle.Empty for an out-of-range index.
+    /// Uses the layout from the last paint and returns Rectangle.Empty for an out-of-range index
+    /// or a page not painted yet.
     /// </summary>
     public Rectangle GetTabRect(int k)
     {
-      if (k >= 0 && k < TabPages.Count)
+      PageData pd;
+      if (k >= 0 && k < TabPages.Count && _pagedata.TryGetValue(TabPages[k], out pd))
       {
-        var pd = _pagedata[TabPages[k]];
-
         return new Rectangle((int)pd.StartX, 0, (int)(pd.EndX - pd.StartX), ButtonHeight);
       }
       else
@@ -419,11 +435,11 @@ namespace Sumo.GUI.Basic.Panels
 
     private void DyPanelTC_MouseDown(object sender, MouseEventArgs e)
     {
-      _selectix = -1;
+      _pressix = -1;
 
       // The left arrow's hit area is the first ButtonHeight pixels, and only while the row is
       // scrolled.
-      if (FirstButtonX < 0 && e.X < ButtonHeight)
+      if (TabButtonStyle != TabButtonStyle.Skretch && FirstButtonX < 0 && e.X < ButtonHeight)
       {
         _clickstate = ClickState.LeftButton;
 
@@ -434,7 +450,7 @@ namespace Sumo.GUI.Basic.Panels
           this.tm_scroll.Start();
 
       }
-      else if (_lastx > (_clipWidth) && e.X > (_clipWidth - ButtonHeight) && e.X < (_clipWidth))
+      else if (TabButtonStyle != TabButtonStyle.Skretch && _lastx > (_clipWidth) && e.X > (_clipWidth - ButtonHeight) && e.X < (_clipWidth))
       {
         _clickstate = ClickState.RightButton;
 
@@ -446,7 +462,7 @@ namespace Sumo.GUI.Basic.Panels
       else
       {
         // Remembers the pressed tab so MouseUp can compare it with the tab under the release.
-        _selectix = CheckTabIndex(e.Location);
+        _pressix = CheckTabIndex(e.Location);
         _clickstate = ClickState.Click;
       }
 
@@ -460,7 +476,7 @@ namespace Sumo.GUI.Basic.Panels
       switch (_clickstate)
       {
         case ClickState.Click:
-          this.ClickToSelectTab(e.Location, _selectix);
+          this.ClickToSelectTab(e.Location, _pressix);
           break;
 
         case ClickState.LeftButton:
