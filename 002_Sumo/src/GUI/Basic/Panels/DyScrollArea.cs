@@ -231,7 +231,7 @@ namespace Sumo.GUI.Basic.Panels
             int maxwidth = (AutoVertical || vbar.Visible) ? vbar.Left : Width;
             int maxheight = (AutoHorizontal || sc_bottom.Visible) ? Height - sc_bottom.Height : Height;
             
-            maxheight -= Padding.Top - Padding.Bottom;
+            maxheight -= Padding.Top + Padding.Bottom;
 
             if (AutoVertical)
             {
