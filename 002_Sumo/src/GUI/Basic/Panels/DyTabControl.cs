@@ -272,6 +272,7 @@ namespace Sumo.GUI.Basic.Panels
             }
             set 
             {
+                sc.Panel2.Controls.Remove(_base);
                 _base = value;
                 // Assigning a new default page adds it to the page panel and hides it. It becomes
                 // visible only through HideAllPages.
