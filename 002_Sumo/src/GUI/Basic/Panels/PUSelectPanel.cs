@@ -30,7 +30,7 @@ namespace Sumo.GUI.Basic.Panels
 
         /// <summary>
         /// Maps each generated option control to its event payload. Only controls in here raise
-        /// AttributeClicked, and Clear disposes exactly these.
+        /// AttributeClicked; Clear disposes these and the group heading labels.
         /// </summary>
         private Dictionary<Control, DoubleStringEventArgs> _info = new Dictionary<Control, DoubleStringEventArgs>();
 
@@ -77,6 +77,14 @@ namespace Sumo.GUI.Basic.Panels
         /// </summary>
         public void Clear()
         {
+            Control[] old = new Control[Controls.Count];
+            Controls.CopyTo(old, 0);
+            foreach (Control cnt in old)
+            {
+                if (cnt is Label && !_info.ContainsKey(cnt))
+                    cnt.Dispose();
+            }
+
             foreach (Control cnt in _info.Keys)
             {
                 cnt.Dispose();
