@@ -273,6 +273,7 @@ namespace Sumo.GUI.Basic.ScrollBars
             WheelViewProportion = 0.000833f;
 
             Bounded = false;
+            Maximum = PreferredMaximum;
 
             // The timer runs for the control's whole life; Tick does nothing unless an arrow or
             // page area is held.
@@ -394,6 +395,7 @@ namespace Sumo.GUI.Basic.ScrollBars
                     default:
                         // The first step happens at once; the next 5 timer ticks are then skipped
                         // before auto-repeat begins.
+                        _delay = 0;
                         tm_scroller_Tick(sender, e);
                         _delay = 5;
                         break;
