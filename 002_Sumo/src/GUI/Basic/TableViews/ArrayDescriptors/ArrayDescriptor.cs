@@ -98,7 +98,7 @@ namespace Sumo.GUI.Basic.TableViews.ArrayDescriptors
             }
             catch (System.Exception)
             {
-                return 0;
+                return 0.0;
             }
         }
     }
@@ -194,9 +194,9 @@ namespace Sumo.GUI.Basic.TableViews.ArrayDescriptors
         {
             if (value == LanguageSupport.Instance().Translate("@TR_UNITCONVERSION_SYSTEMDEFAULT"))
             {
-                // The default is stored as an empty string here, not as the "!!SystemDefault!!"
-                // marker that the display and parse code check.
-                parameter.CurrentUnit = "";
+                // The default is stored as the "!!SystemDefault!!" marker that the display and
+                // parse code check.
+                parameter.CurrentUnit = "!!SystemDefault!!";
             }
             else
             {
@@ -335,7 +335,7 @@ namespace Sumo.GUI.Basic.TableViews.ArrayDescriptors
             catch (System.Exception)
             {
                 // Values that fail to convert sort as 0.
-                return 0;
+                return 0.0;
             }
         }
 
