@@ -28,10 +28,10 @@ namespace Sumo.GUI.Basic.TableViews.OutputDescriptors
                 switch (SumoSettings.GUISettings.VariableIdentifier)
                 {
                     case SumoSettings.VarIdentifier_e.Symbol:
-                        // These keys have no leading "@", unlike the other descriptors' titles.
-                        return "TR_TABLEVIEW_HEADER_SYMBOL";
+                        // These keys have a leading "@", like the other descriptors' titles.
+                        return "@TR_TABLEVIEW_HEADER_SYMBOL";
                     default:
-                        return "TR_TABLEVIEW_HEADER_NAME";
+                        return "@TR_TABLEVIEW_HEADER_NAME";
                 }
             }
         }
