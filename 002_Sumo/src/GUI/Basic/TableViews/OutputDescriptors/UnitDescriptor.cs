@@ -72,9 +72,9 @@ namespace Sumo.GUI.Basic.TableViews.OutputDescriptors
         {
             if (value == LanguageSupport.Instance().Translate("@TR_UNITCONVERSION_SYSTEMDEFAULT"))
             {
-                // Choosing system default stores an empty string, not "!!SystemDefault!!", so
-                // GetStringValue does not map it back to the default unit.
-                parameter.CurrentUnit = "";
+                // Choosing system default stores "!!SystemDefault!!", which GetStringValue maps
+                // back to the default unit.
+                parameter.CurrentUnit = "!!SystemDefault!!";
             }
             else
             {
