@@ -242,7 +242,7 @@ namespace Sumo.GUI.Basic.TableViews.ParameterDescriptors
             catch (System.Exception)
             {
                 // Values that fail to convert sort as 0.
-                return 0;
+                return 0.0;
             }
         }
 
