@@ -552,7 +552,9 @@ namespace Sumo.GUI.Basic.TableViews
                 // reset
                 ParameterDescriptor.Reset(p);
                 // The grid row index is taken as equal to the data index, as built by Reconstruct.
+                _filling = true;
                 FillRowData(dgv.Rows[rowix], p, rowix);
+                _filling = false;
 
                 if (ValueChanged != null)
                 {
@@ -891,7 +893,7 @@ namespace Sumo.GUI.Basic.TableViews
 
         private void dgv_CellMouseEnter(object sender, DataGridViewCellEventArgs e)
         {
-            if (e.ColumnIndex >= _columns.Count - 1)
+            if (e.ColumnIndex < 1 || e.ColumnIndex > _columns.Count)
             {
                 return;
             }
