@@ -59,6 +59,7 @@ namespace Sumo.GUI.Basic.VariableTrees
         private bool _tf_canceled = false;
         private Thread _tf_thread = null;
         private Thread _tf_restarter = null;
+        private readonly object _tf_lock = new object();
         private string _tf_filterfor = "";
         private TreeSearch _tf_lookfor = TreeSearch.Variable;
         private List<DisplayTreeNode> _tf_newroots = new List<DisplayTreeNode>();
@@ -672,6 +673,10 @@ namespace Sumo.GUI.Basic.VariableTrees
                 return;
             }
             tv_search.Nodes.Clear();
+            tv_fullraw.SelectedNodes.Clear();
+            tv_fullraw.Nodes.Clear();
+            tv_searchraw.SelectedNodes.Clear();
+            tv_searchraw.Nodes.Clear();
             for (int i = 0; i < _NumTrees; i++)
                 _trees[i] = null;
             pn_buttons.ApplyTreePosition(null);
@@ -810,17 +815,31 @@ namespace Sumo.GUI.Basic.VariableTrees
         /// </summary>
         private void thread_Restarter()
         {
-            if (_tf_thread != null && _tf_thread.IsAlive)
+            while (true)
             {
-                _tf_thread.Join();
+                Thread running = _tf_thread;
+                if (running != null && running.IsAlive)
+                {
+                    running.Join();
+                }
+
+                lock (_tf_lock)
+                {
+                    // A run that the UI thread started meanwhile can still be canceled by later
+                    // typing, so it is waited for as well.
+                    if (_tf_thread != null && _tf_thread.IsAlive) continue;
+
+                    _tf_restarter = null;
+
+                    if (_currentView == _FullView) return;
+
+                    _tf_thread = new Thread(thread_Filter);
+                    _tf_thread.CurrentCulture =
+                    _tf_thread.CurrentUICulture = System.Globalization.CultureInfo.InvariantCulture;
+                    _tf_thread.Start();
+                    return;
+                }
             }
-
-            if (_currentView == _FullView) return;
-
-            _tf_thread = new Thread(thread_Filter);
-            _tf_thread.CurrentCulture =
-            _tf_thread.CurrentUICulture = System.Globalization.CultureInfo.InvariantCulture;
-            _tf_thread.Start();
         }
 
         #endregion
@@ -856,27 +875,30 @@ namespace Sumo.GUI.Basic.VariableTrees
             // A search is already running, so it is only flagged to cancel. The new filter text
             // and mode are stored for the restarter to pick up. At most one restarter runs at a
             // time, so rapid typing queues only one restart, which uses the latest text.
-            if (_tf_thread != null && _tf_thread.IsAlive)
+            lock (_tf_lock)
             {
-                _tf_canceled = true;
-                _tf_filterfor = tb_search.Text;
-                _tf_lookfor = (TreeSearch)cb_search.SelectedIndex;
-                if (_tf_restarter == null || !_tf_restarter.IsAlive)
+                if (_tf_thread != null && _tf_thread.IsAlive)
                 {
-                    _tf_restarter = new Thread(thread_Restarter);
-                    _tf_restarter.CurrentCulture =
-                    _tf_restarter.CurrentUICulture = System.Globalization.CultureInfo.InvariantCulture;
-                    _tf_restarter.Start();
+                    _tf_canceled = true;
+                    _tf_filterfor = tb_search.Text;
+                    _tf_lookfor = (TreeSearch)cb_search.SelectedIndex;
+                    if (_tf_restarter == null || !_tf_restarter.IsAlive)
+                    {
+                        _tf_restarter = new Thread(thread_Restarter);
+                        _tf_restarter.CurrentCulture =
+                        _tf_restarter.CurrentUICulture = System.Globalization.CultureInfo.InvariantCulture;
+                        _tf_restarter.Start();
+                    }
                 }
-            }
-            else
-            {
-                _tf_filterfor = tb_search.Text;
-                _tf_lookfor = (TreeSearch)cb_search.SelectedIndex;
-                _tf_thread = new Thread(thread_Filter);
-                _tf_thread.CurrentCulture =
-                _tf_thread.CurrentUICulture = System.Globalization.CultureInfo.InvariantCulture;
-                _tf_thread.Start();
+                else
+                {
+                    _tf_filterfor = tb_search.Text;
+                    _tf_lookfor = (TreeSearch)cb_search.SelectedIndex;
+                    _tf_thread = new Thread(thread_Filter);
+                    _tf_thread.CurrentCulture =
+                    _tf_thread.CurrentUICulture = System.Globalization.CultureInfo.InvariantCulture;
+                    _tf_thread.Start();
+                }
             }
         }
 
