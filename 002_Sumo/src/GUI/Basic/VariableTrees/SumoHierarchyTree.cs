@@ -148,7 +148,7 @@ namespace Sumo.GUI.Basic.VariableTrees
 
       // Refreshes the open tooltip with the current value of the last hovered variable. Namespaces
       // are skipped.
-      ToolTipWindow.UpdateToolTip(v.FullName, _core.CSumo_Var_Get(v.FullName));
+      ToolTipWindow.UpdateToolTip(v.FullName, _core.CSumo_Var_Get(v.Variable.FullName));
     }
 
     public void Filter(string filter)
@@ -180,7 +180,7 @@ namespace Sumo.GUI.Basic.VariableTrees
         if (varn.Variable != null)
         {
           // The tooltip gets a 10 by 10 pixel area centred on the cursor.
-          ToolTipWindow.ShowToolTip(fullname, _core.CSumo_Var_Get(fullname),
+          ToolTipWindow.ShowToolTip(fullname, _core.CSumo_Var_Get(varn.Variable.FullName),
             Cursor.Position.X - 5,
             Cursor.Position.Y - 5,
             Cursor.Position.X + 5,
