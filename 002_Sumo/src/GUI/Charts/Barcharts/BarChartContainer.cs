@@ -613,9 +613,7 @@ namespace Sumo.GUI.Charts.Barcharts
 							var.SumoSymbol = sumotext;
 							var.FullNameWithSumoSymbol = var.FullName.Substring(0, var.FullName.Length - var.Symbol.Length) + var.SumoSymbol;
 							var hr = CreateRow(var);
-							// Reads "nativeunit", while ObjectXML writes the unit under "unit", so
-							// a saved unit comes back as "?" unless the file has nativeunit.
-							hr.UnitConversion = UnitConverter.MasterInstance.GetConversion(ProjectXmlHelper.ReadParamString(pnode, "nativeunit", "?"), "!!SystemDefault!!");
+							hr.UnitConversion = UnitConverter.MasterInstance.GetConversion(ProjectXmlHelper.ReadParamString(pnode, "unit", ProjectXmlHelper.ReadParamString(pnode, "nativeunit", "?")), "!!SystemDefault!!");
 							rows[sumotext] = hr;
 							break;
 					}
@@ -970,6 +968,9 @@ namespace Sumo.GUI.Charts.Barcharts
 			{
 				case BarChartState_e.ColumnDrag:
 					MsUp_DragColumn(e);
+					break;
+				case BarChartState_e.ColumnSelected:
+					_state = BarChartState_e.None;
 					break;
 			}
 		}
