@@ -475,7 +475,7 @@ namespace Sumo.GUI.Charts.Barcharts.CustomCharts
             PointF TL = new PointF(ss.Width, ss.Height * 1.5f);       //Top left corner
             PointF BR = new PointF(_width - TL.Y, _height - TL.Y); //Bottom right corner
             // _ldp maps data to screen including X0,Y0, while drawing here uses the translated
-            // origin, so the Y values it returns assume Y0 is 0.
+            // origin, so Y0 is taken off the Y values it returns before drawing.
             _ldp.Init(X0+TL.X, Y0+2*TL.Y, BR.X-TL.X, BR.Y-2*TL.Y, 0, YL, Columns.Count, YH);
             //Calc Y value of Zero X axis
             float XY = _height - TL.Y;
@@ -485,7 +485,7 @@ namespace Sumo.GUI.Charts.Barcharts.CustomCharts
             {
                 //I will not test if really, lets go...
                 PointF zero = _ldp.RealWorldCoord(0, 0);
-                XY = zero.Y;
+                XY = zero.Y - Y0;
                 Neg = true;
             }
 
@@ -542,7 +542,7 @@ namespace Sumo.GUI.Charts.Barcharts.CustomCharts
                 double yp = dy2 * (int)(YL / dy2);
                 while (yp <= YH)
                 {
-                    float yp2 = _ldp.RealWorldCoord(0,(float)yp).Y;
+                    float yp2 = _ldp.RealWorldCoord(0,(float)yp).Y - Y0;
                     gr.DrawLine(_pn, TL.X - TL.Y * 0.25f, yp2, BR.X, yp2);
                     string ystr = yp.ToString(_yFormat);
                     ss = gr.MeasureString(ystr, _font);
