@@ -321,9 +321,10 @@ namespace Sumo.GUI.Charts.Piecharts
 
         public void Clear()
         {
-            // Only the data and checkboxes are reset; listeners and the measured and simulated
-            // maps keep their entries.
+            // Only the data, checkboxes and measured map are reset; listeners and the simulated
+            // map keep their entries.
             this.Chart.Data.Clear();
+            this._measuredSeries.Clear();
             // cleanup checkboxes
             foreach (var cb in this._boxtoline.Keys)
                 cb.Dispose();
@@ -502,7 +503,7 @@ namespace Sumo.GUI.Charts.Piecharts
                 ProjectXmlHelper.AddXmlParam(sbuilder, "color", s.Color.Name);
                 ProjectXmlHelper.AddXmlParam(sbuilder, "value", s.Value.ToString());
                 // "?" marks a slice without a unit conversion; FromXML reads this back from
-                // "nativeunit", not "unit".
+                // "unit".
                 ProjectXmlHelper.AddXmlParam(sbuilder, "unit", s.UnitConversion == null ? "?" : s.UnitConversion.NativeUnit);
                 if (s.Reference != null)
                 {
@@ -551,7 +552,7 @@ namespace Sumo.GUI.Charts.Piecharts
                                 continue;
                             }
                             var series = AddSimulatedParameter(variable, arrayIndex, ProjectXmlHelper.ReadParamDouble(child, "value", 0));
-                            series.UnitConversion = UnitConverter.MasterInstance.GetConversion(ProjectXmlHelper.ReadParamString(child, "nativeunit", "?"));
+                            series.UnitConversion = UnitConverter.MasterInstance.GetConversion(ProjectXmlHelper.ReadParamString(child, "unit", ProjectXmlHelper.ReadParamString(child, "nativeunit", "?")));
                         }
                         break;
                     case "measured_serie":
