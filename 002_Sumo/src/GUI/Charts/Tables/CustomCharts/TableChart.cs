@@ -158,17 +158,17 @@ namespace Sumo.GUI.Charts.Tables.CustomCharts
             }
 
             // When the name and unit columns plus the minimum content width exceed the control
-            // width, the name column is shrunk by the shortfall, split in proportion to the two
+            // width, both columns are shrunk by the shortfall, split in proportion to their
             // widths.
             if (nsize + usize + MinContentWidth > Width)
             {
-                tmp = Width - MinContentWidth - nsize - usize;
+                tmp = nsize + usize + MinContentWidth - Width;
+                float total = nsize + usize;
 
-                nsize -= tmp * nsize / (nsize + usize);
-                nsize -= tmp * usize / (nsize + usize);
+                nsize -= tmp * nsize / total;
+                usize -= tmp * usize / total;
 
-                // Both widths are floored at zero; the unit width is not reduced above, so only
-                // the name column shrinks.
+                // Both widths are floored at zero.
                 if (nsize <= 0) nsize = 0;
                 if (usize <= 0) usize = 0;
             }
