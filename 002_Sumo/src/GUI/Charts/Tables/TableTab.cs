@@ -283,6 +283,8 @@ namespace Sumo.GUI.Charts.Tables
                             var maxsize = 0;
                             foreach (var row in _chart.Rows)
                             {
+                                if (row.Variable == null)
+                                    continue;
                                 string symb = prefix + row.Variable.SumoSymbol;
                                 if (engine.Core.VariablesBySumoSymbols.ContainsKey(symb))
                                 {
