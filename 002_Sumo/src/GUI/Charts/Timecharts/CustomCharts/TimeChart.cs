@@ -295,7 +295,7 @@ namespace Sumo.GUI.Charts.Timecharts.CustomCharts
             result.MaxX = MaxX;
             result.MaxY = MaxY;
             result.MinX = MinX;
-            result.MaxX = MaxX;
+            result.MinY = MinY;
             // Only the maximum is copied; the target's _smallest keeps whatever it held until its
             // next SetMax.
             result._biggest = _biggest;
@@ -420,7 +420,7 @@ namespace Sumo.GUI.Charts.Timecharts.CustomCharts
                 if (dist<distance)
                 {
                     distance=dist;
-                    nearest=it.value;
+                    nearest=new PointD(x, y);
                 }
             }
 
@@ -464,6 +464,8 @@ namespace Sumo.GUI.Charts.Timecharts.CustomCharts
             // Requires a non-empty list; Pointing skips lines whose start is null before calling
             // this.
             PointD p0=tl.Points.start.value;
+            if (tl.UnitConversion!=null) p0.Y=tl.UnitConversion.ConvertFromNative(p0.Y);
+            if (XAxleConversion!=null) p0.X=XAxleConversion.ConvertFromNative(p0.X);
             
 			// Je zabudovany na TimeLine; jinak musi mit jen jeden "host"
             if (tl.Host==null)
@@ -675,7 +677,7 @@ namespace Sumo.GUI.Charts.Timecharts.CustomCharts
             if (ymin < 0 && ymax > 0)
             {
                 PointF xy0=_ldp.RealWorldCoord(0, 0);
-                curX = xy0.Y;
+                curX = xy0.Y - Y0;
                 y0 = true;
             }
                 XAxleY = curX;
@@ -766,7 +768,7 @@ namespace Sumo.GUI.Charts.Timecharts.CustomCharts
                         for(double y=rozhodnotX*(int)(ymin/rozhodnotX);y<=ymax;y+=rozhodnotX)
                         {
                             bmpGr.SmoothingMode = SmoothingMode.None;
-                            float a=_ldp.RealWorldCoord(0,(float)y).Y;
+                            float a=_ldp.RealWorldCoord(0,(float)y).Y - Y0;
                             bmpGr.DrawLine(_pn, s.X - s.Y * 0.25F, a, rbp.X, a);
 
                             string text = _yFormat.Format(y);
