@@ -108,6 +108,8 @@ namespace Sumo.GUI.Charts.Timecharts.CustomCharts
             //name
 
             tl._name = _name;
+            tl.Name = Name;
+            tl.CurrentUnit = CurrentUnit;
             tl.Line = Line;
             tl.PRadius = PRadius;
             tl.FormattedName = FormattedName;
@@ -201,6 +203,7 @@ namespace Sumo.GUI.Charts.Timecharts.CustomCharts
             // -3 gives id 0 and mixer -3, which is outside pw2, so the result is false.
             try
             {
+                if (X < 0 || X >= width) return false;
                 int addr = X + Y * width;
                 int id = addr / 8;
                 int mixer = addr % 8;
@@ -215,6 +218,7 @@ namespace Sumo.GUI.Charts.Timecharts.CustomCharts
         {
             try
             {
+                if (X < 0 || X >= width) return;
                 int addr = X + Y * width;
                 int id = addr / 8;
                 int mixer = addr % 8;
@@ -358,6 +362,8 @@ namespace Sumo.GUI.Charts.Timecharts.CustomCharts
             {
                 // Both columns must hold doubles for these casts.
                 PointD pd = new PointD((double)dr.ItemArray[0], (double)dr.ItemArray[1]);
+                if (this.UnitConversion != null)
+                    pd.Y = this.UnitConversion.ConvertFromNative(pd.Y);
                 p.X = (float)(X0 + sX * (pd.X - tx));
                 p.Y = (float)(Y0 - sY * (pd.Y - ty));
 
