@@ -209,7 +209,15 @@ namespace Sumo.GUI.Charts.Timecharts
 
             foreach (TimeLine serie in this._chart.TimeLines)
             {
-                ret.AddSimulatedParameter(serie.Reference, serie.ArrayIndex);
+                if (serie.Reference != null)
+                {
+                    ret.AddSimulatedParameter(serie.Reference, serie.ArrayIndex);
+                }
+                else
+                {
+                    // A measured line has no reference; it is copied with its points.
+                    ret.AddMeasuredLine(serie.Clone(ret._chart));
+                }
             }
 
             return ret;
@@ -1276,8 +1284,16 @@ namespace Sumo.GUI.Charts.Timecharts
 
         protected override void Dispose(bool disposing)
         {
-            // Only the designer components are disposed here. The checkboxes are children in
-            // Controls and are disposed with the control.
+            // The designer components are disposed and the shared events are released here. The
+            // checkboxes are children in Controls and are disposed with the control.
+            if (disposing)
+            {
+                Sumo.Support.Undomanager.UndoManager.Instance.Executed -= new EventHandler<UndoableCommandEventArgs>(Instance_Executed);
+                Sumo.Support.Undomanager.UndoManager.Instance.Undone -= new EventHandler<UndoableCommandEventArgs>(Instance_Executed);
+                Sumo.Support.Undomanager.UndoManager.Instance.Redone -= new EventHandler<UndoableCommandEventArgs>(Instance_Executed);
+                Sumo.Support.Conversion.UnitConverter.MasterInstance.CurrentUnitSystemChanged -= MasterInstance_CurrentUnitSystemChanged;
+            }
+
             if (disposing && this.components != null)
             {
                 this.components.Dispose();
