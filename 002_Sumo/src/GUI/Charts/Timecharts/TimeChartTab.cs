@@ -38,8 +38,7 @@ namespace Sumo.GUI.Charts.Timecharts
         public TimeChartTab(BasicProject project, double stoptime)
             : base(project)
         {
-            // Only this constructor listens for unit deletion; tabs built by the other
-            // constructor, as clones or from file, do not remove lines when a unit is deleted.
+            // Listens for unit deletion so that lines of a deleted unit are removed.
             project.PlantSetup.Plant.UnitBeingDeleted += new EventHandler<ProcUnitArgs>(UnitDeleted);
             Init("Timechart", new TimeChart(project, stoptime));
             DoubleBuffered = true;
@@ -56,6 +55,7 @@ namespace Sumo.GUI.Charts.Timecharts
         public TimeChartTab(BasicProject project, string name, TimeChart chart, double stoptime)
             : base(project)
         {
+            project.PlantSetup.Plant.UnitBeingDeleted += new EventHandler<ProcUnitArgs>(UnitDeleted);
             if (chart != null)
                 Init(name, chart);
             else
@@ -101,6 +101,22 @@ namespace Sumo.GUI.Charts.Timecharts
 
             _chart.Dock = DockStyle.Fill;
             this.Controls.Add(chart);
+        }
+
+        /// <summary>
+        /// Detaches the undomanager and unit deletion listeners when the tab is disposed
+        /// </summary>
+        /// <param name="disposing"></param>
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                UndoManager.Instance.Executed -= new EventHandler<UndoableCommandEventArgs>(Instance_Executed);
+                UndoManager.Instance.Undone -= new EventHandler<UndoableCommandEventArgs>(Instance_Executed);
+                UndoManager.Instance.Redone -= new EventHandler<UndoableCommandEventArgs>(Instance_Executed);
+                _project.PlantSetup.Plant.UnitBeingDeleted -= new EventHandler<ProcUnitArgs>(UnitDeleted);
+            }
+            base.Dispose(disposing);
         }
 
         /// <summary>
