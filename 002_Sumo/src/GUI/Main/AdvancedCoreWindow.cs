@@ -215,6 +215,9 @@ namespace Sumo.GUI.Main {
         private void AdvancedCoreWindow_FormClosing(object sender, FormClosingEventArgs e) {
             // Closing only hides the window, so the form, its history and its buffered messages
             // survive until it is shown again.
+            if ( e.CloseReason != CloseReason.UserClosing ) {
+                return;
+            }
             e.Cancel    = true;
             this.Hide();
         }
@@ -249,7 +252,10 @@ namespace Sumo.GUI.Main {
         private void AdvancedCoreWindow_VisibleChanged(object sender, EventArgs e) {
             // Shows the messages that were buffered while the window was hidden.
             if ( this.Visible == true && string.IsNullOrEmpty(_storedmessages) == false ) {
-                rtb.Text += _storedmessages;
+                lock ( _storedmessages ) {
+                    rtb.Text += _storedmessages;
+                    _storedmessages = "";
+                }
                 rtb.SelectionLength = 0;
                 rtb.SelectionStart = rtb.Text.Length;
                 rtb.ScrollToCaret();
