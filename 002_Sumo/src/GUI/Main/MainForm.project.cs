@@ -165,6 +165,7 @@ namespace Sumo.GUI.Main
                 if (_currentProject == null)
                 {
                     SumoMessageBox.Show("Unable to open file:\n\n" + path, "Fatal Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    _basicDrawingBoard.DoNotRefresh = false;
                     _loadingFile = false;
                     return;
                 }
@@ -814,13 +815,13 @@ namespace Sumo.GUI.Main
                         if (dr == DialogResult.Cancel)
                             return false;
 
-                        // Saving returns its result directly, so the teardown below runs only when
-                        // nothing was modified or the user declined to save.
+                        // A Yes continues to the teardown only when the save succeeds.
                         if (dr == DialogResult.Yes)
                         {
                             try
                             {
-                                return save(true, false);
+                                if (!save(true, false))
+                                    return false;
                             }
                             catch (Exception ex)
                             {
@@ -846,12 +847,13 @@ namespace Sumo.GUI.Main
                     DialogResult d = SumoMessageBox.Show(LanguageSupport.Instance().Translate(text),
                 LanguageSupport.Instance().Translate("@TR_GUI_QUIT_TITLE"), MessageBoxButtons.YesNoCancel,
                         MessageBoxIcon.Warning);
-                    // As above, a Yes returns the save result without the teardown.
+                    // A Yes continues to the teardown only when the save succeeds.
                     if (DialogResult.Yes == d)
                     {
                         try
                         {
-                            return save(true, false);
+                            if (!save(true, false))
+                                return false;
                         }
                         catch (Exception ex)
                         {
