@@ -44,7 +44,7 @@ namespace Sumo.GUI.Main
                 // Calls from other threads are marshalled onto the UI thread that owns rtb.
                 if (this.InvokeRequired)
                 {
-                    Invoke(new MethodInvoker(() => { rtb.Text = text; }));
+                    BeginInvoke(new MethodInvoker(() => { rtb.Text = text; }));
                     return;
                 }
                 rtb.Text = text;
@@ -95,6 +95,10 @@ namespace Sumo.GUI.Main
         private void NoteForm_FormClosing(object sender, FormClosingEventArgs e)
         {
             // Hiding instead of closing keeps the form and its text for later use.
+            if (e.CloseReason != CloseReason.UserClosing)
+            {
+                return;
+            }
             e.Cancel = true;
             Hide();
         }
