@@ -104,6 +104,7 @@ namespace Sumo.GUI.Panels.ModelConfiguration
         /// </summary>
         private void ShowModel(Model model)
         {
+            _modelshown = model;
             int loadedindex = lb_partable.SelectedIndex;
             lb_partable.Items.Clear();
             foreach (ParameterTable px in model.Parameters.Tables)
@@ -121,7 +122,6 @@ namespace Sumo.GUI.Panels.ModelConfiguration
             lb_partable_SelectedIndexChanged(this, EventArgs.Empty);
             // The label always names the global model, whichever model is being shown.
             lb_global.Text = LanguageSupport.Instance().Translate("@TR_MODELSETUP_LABEL_GLOBAL", new string[] { this._table.GlobalModel.Name });
-            _modelshown = model;
             SelectUnitForWatching();
             SetListboxHeights();
         }
@@ -257,7 +257,9 @@ namespace Sumo.GUI.Panels.ModelConfiguration
                 // deselects the other.
                 lb_statevariables.SelectedIndex = -1; //deselect statevariables
                 lb_statevariables.Refresh();
-                ParameterTable pt = _modelshown.Parameters.Tables[lb_partable.SelectedIndex];
+                ParameterTable pt = _modelshown.Parameters.Tables
+                    .Where(t => ShowAdvancedParameters || !t.MarkedAdvanced)
+                    .ElementAt(lb_partable.SelectedIndex);
 
                 List<ITableViewParameter> ps = new List<ITableViewParameter>();
                 foreach (Parameter p in pt.Table.Values)
@@ -444,7 +446,7 @@ namespace Sumo.GUI.Panels.ModelConfiguration
         {
             if (_table == null) return;
             if (_modelshown == null) return;
-            foreach (Parameter p in _modelshown.Parameters.Tables[e.Index].Table.Values)
+            foreach (Parameter p in _modelshown.Parameters.Tables.Where(t => ShowAdvancedParameters || !t.MarkedAdvanced).ElementAt(e.Index).Table.Values)
             {
                 foreach (ProcUnit u in pn.PlantView.SelectedUnits)
                 {
