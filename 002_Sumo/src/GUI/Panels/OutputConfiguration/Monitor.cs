@@ -621,6 +621,15 @@ namespace Sumo.GUI.Panels.OutputConfiguration
         {
             if (!e.Success) return;
 
+            if (InvokeRequired)
+            {
+                Invoke((MethodInvoker)(() =>
+                {
+                    OnModelLoaded(sender, e);
+                }));
+                return;
+            }
+
             DisplayParameterTree tree1 = new DisplayParameterTree();
             tree1.FillInfo(_table, _table.Project.Environment.SystemCode);
             foreach (EquationTab page in _table.Project.Environment.PlantWide.GetEquationPages())
@@ -648,8 +657,8 @@ namespace Sumo.GUI.Panels.OutputConfiguration
             if (pn.PlantView.Selected != null)
                 vtree.OnQuickJump(pn.PlantView.Selected);
 
-            // Only the final UI updates are marshalled to the UI thread when the event is raised
-            // from another thread.
+            // When the event is raised from another thread, the whole method re-enters itself on
+            // the UI thread at the top, so these final UI updates run there too.
             _modelLoaded = true;
             if (InvokeRequired)
             {
