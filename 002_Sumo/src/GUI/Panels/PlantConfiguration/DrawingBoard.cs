@@ -430,7 +430,7 @@ namespace Sumo.GUI.Panels.PlantConfiguration
             {
                 if (((XmlNode)item).Name == "srtdefinition")
                 {
-                    _table.Project.Environment.PlantWide.FromXML(node);
+                    _table.Project.Environment.PlantWide.FromXML((XmlNode)item);
                 }
             }
         }
