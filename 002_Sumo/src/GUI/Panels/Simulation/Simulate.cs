@@ -1220,7 +1220,8 @@ namespace Sumo.GUI.Panels.Simulation
 		{
 			if (CheckIfIsCoreBusy())
 				return;
-			// Set before branching. It is cleared when the core reports pause or continue.
+			// Set before branching. It is cleared when the core reports pause or continue, or when
+			// the entered times are invalid.
 			_coreIsBusy = true;
 
 			// One button toggles between pausing a run and continuing a paused one.
@@ -1244,6 +1245,7 @@ namespace Sumo.GUI.Panels.Simulation
 					SumoMessageBox.Show(LanguageSupport.Instance().Translate("@ERROR_SIMULATE_INVALIDTIMES"),
 					                    LanguageSupport.Instance().Translate("@ERROR_GUI_TITLE"),
 					                    MessageBoxButtons.OK, MessageBoxIcon.Error);
+					_coreIsBusy = false;
 					return;
 				}
 
