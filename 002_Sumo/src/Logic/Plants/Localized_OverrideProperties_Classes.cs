@@ -766,6 +766,8 @@ namespace Sumo.Logic.Plants
                 foreach (KeyValuePair<String, Attribute<String>> pair in allHandlings[pu])
                 {
                     // compute the handling of this state variable in the given model
+                    if (!gm.StateVariables.SVFromSumoSymbol.ContainsKey(pair.Key))
+                        continue;
                     String handling = gm.StateVariables.SVFromSumoSymbol[pair.Key].CurrentHandling(table);
                     if (handling.ToLowerInvariant() != pair.Value.Value.ToLowerInvariant())
                     {
