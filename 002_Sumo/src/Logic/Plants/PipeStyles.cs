@@ -170,13 +170,16 @@ namespace Sumo.Logic.Plants
                     _pn.EndCap = System.Drawing.Drawing2D.LineCap.ArrowAnchor;
                     // Stretches the first segment by 2 * _zoom along its direction so the black
                     // arrow head extends past the white one drawn later and shows as an outline. A
-                    // zero-length first segment gives lent = 0 and non-finite coordinates.
+                    // zero-length first segment is left unstretched.
                     var p3 = new PointF(p2.X - p.Key.X, p2.Y - p.Key.Y);
                     var lent = (float)Math.Sqrt(p3.X * p3.X + p3.Y * p3.Y);
-                    p3.X *= 2 * _zoom / lent;
-                    p3.Y *= 2 * _zoom / lent;
-                    p2.X += p3.X;
-                    p2.Y += p3.Y;
+                    if (lent > 0)
+                    {
+                        p3.X *= 2 * _zoom / lent;
+                        p3.Y *= 2 * _zoom / lent;
+                        p2.X += p3.X;
+                        p2.Y += p3.Y;
+                    }
                 }
                 else _pn.EndCap = System.Drawing.Drawing2D.LineCap.Round;
 
