@@ -272,7 +272,7 @@ namespace Sumo.Logic.Plants
         {
             // Rebuilding through the constructor parses the priority again from Rule, so a copy's
             // Priority always follows its Rule text.
-            return new AttributeGroupEntry(Symbol, Name, Rule, MULanguagePrefix);
+            return new AttributeGroupEntry(Symbol, Name, Rule, MULanguagePrefix) { Used = Used };
         }
 
         /// <summary>
@@ -364,6 +364,8 @@ namespace Sumo.Logic.Plants
             {
                 Rule_Constant = Rule_Constant,
                 Rule_Inherit = Rule_Inherit,
+                Rule_Required = Rule_Required,
+                Rule_IfExists = Rule_IfExists,
                 Name = Name,
                 Symbol = Symbol,
                 Value = Value
