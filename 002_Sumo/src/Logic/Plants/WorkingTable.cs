@@ -688,7 +688,7 @@ namespace Sumo.Logic.Plants
 
                 sw.Write("MODEL_1" + sep);
 
-                foreach (string param in outSen)
+                foreach (string param in outSem)
                 {
                     if (pu.Attributes.CustomSVHandling.ContainsKey(param))
                     {
@@ -1080,7 +1080,7 @@ namespace Sumo.Logic.Plants
                     {
                         SumoLogger.LogException(argexc);
                     }
-                    string tsvcontents = new StreamReader(idt.SaveFilename).ReadToEnd();
+                    string tsvcontents = File.ReadAllText(idt.SaveFilename);
                     idt.PastedData(tsvcontents, true, null);
 
                     PlantDynamics.Add(idt);
