@@ -141,7 +141,7 @@ namespace Sumo.Logic.Projects {
         public string GetTabNameForString(string title) {
             char[] chars = title.ToCharArray();
             for (int c = 0; c < chars.Length; c++) {
-                if("\\/[]!?*".Contains(chars[c])) {
+                if("\\/[]!?*:".Contains(chars[c])) {
                     chars[c] = ' ';
                 }
             }
