@@ -165,7 +165,7 @@ namespace Sumo.Logic.SystemCodes
                     {
                         // Atoms that do not match are left out. An empty AND group, as far as
                         // LogicAnd goes, decides the result on its own.
-                        if (atom.ToLowerInvariant() == "modelSumoFileHandler.ph")
+                        if (atom.ToLowerInvariant() == "modelSumoFileHandler.ph".ToLowerInvariant())
                         {
                             land.Arguments.Add(new ModelOptionConditionPh());
                         }
