@@ -561,7 +561,7 @@ namespace Sumo.Plugins.PRITAVIK
                         // dimensions stay consistent after the change.
                         foreach (string dim in param.Parameter.Dimensionating)
                         {
-                            param.Parameter.Collection.ParameterBySymbol[dim].CreateArrayValues(false);
+                            param.Parameter.Collection.ParameterBySumoSymbol[dim].CreateArrayValues(false);
                         }
                     }
                     else
@@ -965,6 +965,7 @@ namespace Sumo.Plugins.PRITAVIK
                     {
                         param.Parameter.Value = param.OldValue;
                         param.Parameter.CreateArrayValues(true);
+                        _project.Engine.Core.CSumo_Command_Send(param.Parameter.GetCoreCommand(false));
                     }
                 }
                 else
@@ -974,11 +975,12 @@ namespace Sumo.Plugins.PRITAVIK
                     {
                         param.Parameter.ArrayValues[param.ArrayIndex] = param.OldValue;
                         param.Parameter.CreateArrayValues(false);
+                        _project.Engine.Core.CSumo_Command_Send(param.Parameter.GetCoreCommand(false));
                     }
                 }
                 foreach (string dim in param.Parameter.Dimensionating)
                 {
-                    param.Parameter.Collection.ParameterBySymbol[dim].CreateArrayValues(false);
+                    param.Parameter.Collection.ParameterBySumoSymbol[dim].CreateArrayValues(false);
                 }
             }
             foreach (KeyValuePair<TableTab, ColumnDescriptor> pair in _columnsaddedtotables)
@@ -1009,6 +1011,8 @@ namespace Sumo.Plugins.PRITAVIK
                 pair.Key.Chart.ForceCheckCheckboxes();
             }
             _linesaddedtocharts.Clear();
+            _columnsaddedtotables.Clear();
+            _columnsaddedtobarcharts.Clear();
             _dynamicoutputentries.Clear();
             _project.Environment.InputConstants.ForceRefreshTable();
             _project.Environment.InputSetup.ForceRefreshTable();
