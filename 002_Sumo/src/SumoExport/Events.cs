@@ -116,9 +116,9 @@ namespace Sumo.SumoExport
 
             HashSet<ILoadableSumoPlugin> toRemove = new HashSet<ILoadableSumoPlugin>();
 
-            foreach (var kvp in this._handlers)
+            foreach (var kvp in this._handlers.ToList())
             {
-                foreach (var action in kvp.Value)
+                foreach (var action in kvp.Value.ToList())
                 {
                     try
                     {
@@ -142,8 +142,7 @@ namespace Sumo.SumoExport
                     }
                 }
             }
-            // Removal is deferred until after the loop, because changing _handlers while
-            // enumerating it would throw.
+            // Removal is deferred until after all handlers have run.
             foreach (var p in toRemove)
             {
                 this._handlers.Remove(p);
