@@ -188,7 +188,8 @@ namespace SumoXMLDebugger
 			{
 				node.DependsOn.Clear();
 				queue.Clear();
-				node.Variable.Tag = tag;
+				// The start stays unseen in its own walk, so returning to it adds the self edge.
+				node.Variable.Tag = tag - 1;
 
 				foreach (SumoDependency sd in node.Variable.Dependent)
 					if (_sections[sd.Equation.Section].Checked && sd.DependsOn.Tag < tag)
@@ -308,11 +309,6 @@ namespace SumoXMLDebugger
 
 		private void tv_blocks_BeforeCheck(object sender, TreeViewCancelEventArgs e)
 		{
-			// Setting the children raises their own BeforeCheck, so the new state spreads through
-			// the whole subtree.
-			bool check = !e.Node.Checked;
-			foreach (TreeNode sn in e.Node.Nodes)
-				sn.Checked = check;
 		}
 
 		private void pb_Paint(object sender, PaintEventArgs e)
@@ -403,6 +399,11 @@ namespace SumoXMLDebugger
 
 		private void tv_blocks_AfterCheck(object sender, TreeViewEventArgs e)
 		{
+			// Setting the children raises their own AfterCheck, so the new state spreads through
+			// the whole subtree.
+			bool check = e.Node.Checked;
+			foreach (TreeNode sn in e.Node.Nodes)
+				sn.Checked = check;
 			UpdateNodes();
 		}
 
