@@ -534,8 +534,10 @@ namespace SumoXMLDebugger
             // These are cleared only after the XML loads, so a file that fails to parse leaves the
             // previous variables and blocks in place.
             _blocks.Clear();
+            _sections.Clear();
             _variables.Clear();
             _namespaces.Clear();
+            _root.Children.Clear();
             // <model> must be the document's last child node, after any declaration or comments.
             if (_xml.ChildNodes[_xml.ChildNodes.Count-1].Name != "model")
             {
