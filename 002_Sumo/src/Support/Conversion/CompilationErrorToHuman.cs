@@ -190,7 +190,7 @@ namespace Sumo.Support.Conversion
                 {
                     // This needs every error line to exist in the file. If the file ends first,
                     // the remaining errors are left out of the result.
-                    if (kvp.Value[ci].Line == curline)
+                    while (ci < kvp.Value.Count && kvp.Value[ci].Line == curline)
                     {
                         kvp.Value[ci].CPPEquation = line;
 
@@ -236,10 +236,11 @@ namespace Sumo.Support.Conversion
                         result.Add(kvp.Value[ci]);
 
                         ++ci;
-                        // Errors that share a line are sorted next to each other, but only the
-                        // first one matches before curline advances. The rest are not matched.
+                        // Errors that share a line are sorted next to each other, and all of them
+                        // are matched against the original line before curline advances.
                         if (ci >= kvp.Value.Count)
                             break;
+                        line = kvp.Value[ci - 1].CPPEquation;
                     }
                     ++curline;
                 }
