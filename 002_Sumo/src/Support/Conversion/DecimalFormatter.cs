@@ -56,9 +56,9 @@ namespace Sumo.Support.Conversion
 				}
 				else
 				{
-					// Log10 of a negative value is NaN, so negative numbers inside the limits
-					// reach this cast with an undefined result.
-					int divide = -(int)(Math.Floor(Math.Log10(value)) - 1);
+					// Log10 of a negative value is NaN, so the magnitude is used for negative
+					// numbers inside the limits.
+					int divide = -(int)(Math.Floor(Math.Log10(Math.Abs(value))) - 1);
 					if (divide < Decimals) divide = Decimals;
 					for (int i = 0; i < divide; ++i) format += "0";
 				}
