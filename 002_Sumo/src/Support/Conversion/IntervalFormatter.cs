@@ -62,7 +62,7 @@ namespace Sumo.Support.Conversion
 				else
 				{
 
-					int divide = -(int)(Math.Floor(Math.Log10(value)) - 1);
+					int divide = -(int)(Math.Floor(Math.Log10(Math.Abs(value))) - 1);
 					if (divide < _extradec + Decimals) divide = _extradec + Decimals;
 					for (int i = 0; i < divide; ++i) format += "0";
 				}
