@@ -263,6 +263,9 @@ namespace Sumo.Support.Conversion
             if (!this._byunit.ContainsKey(nativeunit))
             {
                 _byunit[nativeunit] = new Dictionary<string, Conversion>();
+            }
+            if (!this._bysystem.ContainsKey(nativeunit))
+            {
                 _bysystem[nativeunit] = new Dictionary<string, Conversion>();
             }
 
