@@ -316,13 +316,16 @@ namespace Sumo.Support.DataManipulation
         public static class FontFamilies
         {
             public static FontFamily FontAwesome { get; private set; }
+            // Kept alive for the process lifetime because FontAwesome depends on them.
+            private static PrivateFontCollection fonts;
+            private static IntPtr fontData;
             static FontFamilies()
             {
                 // Static constructor: if the resource fails to load, a TypeInitializationException
                 // is thrown on every later access to FontFamilies.
                 using (var stream = new MemoryStream(global::Sumo.Properties.Resources.fontawesome_webfont))
                 {
-                    PrivateFontCollection fonts = new PrivateFontCollection();
+                    fonts = new PrivateFontCollection();
                     // This may look scary but it is the recommended way of doing this
                     // beacuse we want to add a font from a custom location.
                     int length = (int)stream.Length;
@@ -334,7 +337,7 @@ namespace Sumo.Support.DataManipulation
                     Marshal.Copy(fontdata, 0, data, length);
                     // If a font in this collection has the same name as a font installed on the computer, the font in the collection is used.
                     fonts.AddMemoryFont(data, length);
-                    Marshal.FreeCoTaskMem(data);
+                    fontData = data;
                     // Assumes the resource holds at least one family; with none, Families[0]
                     // throws.
                     FontAwesome = fonts.Families[0];
