@@ -395,6 +395,8 @@ namespace Sumo.Support.DataManipulation
 			newPar.Rule = Rule;
 			newPar.Rule_Array.AddRange(Rule_Array);
 			newPar.Rule_Constant = Rule_Constant;
+			newPar.Rule_Manipulated_Port = Rule_Manipulated_Port;
+			newPar.Rule_Manipulated_Var = Rule_Manipulated_Var;
 			newPar.SumoName = "";
 			newPar.SumoSymbol = SumoSymbol;
 			newPar.Symbol = Symbol;
