@@ -48,7 +48,7 @@ namespace Sumo.Support.Reporting
                 bool created = false;
                 int trial = 0;
                 // When the plain name cannot be created, names "(1)", "(2)" and so on are tried
-                // until one succeeds; if every attempt fails, this loop never ends.
+                // until one succeeds; a missing folder or denied access ends the attempts with its exception.
                 while (!created)
                 {
                     try
@@ -58,7 +58,7 @@ namespace Sumo.Support.Reporting
                         SpreadsheetDocument = SpreadsheetDocument.Create(file, SpreadsheetDocumentType.Workbook);
                         created = true;
                     }
-                    catch (Exception)
+                    catch (Exception ex) when (!(ex is DirectoryNotFoundException || ex is UnauthorizedAccessException))
                     {
                     }
                 }
@@ -106,15 +106,18 @@ namespace Sumo.Support.Reporting
 
         /// <summary>
         /// Places a PNG at its pixel size, anchored to the top-left corner of the given zero-based
-        /// cell. Each call adds a separate drawings part.
+        /// cell. Images on the same sheet share one drawings part.
         /// </summary>
         public void AddImageToSheet(Sheet sheet, uint rowindex, uint columnindex, FillingImage image)
         {
 
             WorksheetPart wsp = GetWorksheetPart(sheet);
             SheetData sd = GetSheetData(wsp);
-            DrawingsPart dp = wsp.AddNewPart<DrawingsPart>();
-            ImagePart imagePart = dp.AddImagePart(ImagePartType.Png, wsp.GetIdOfPart(dp));
+            DrawingsPart dp = wsp.DrawingsPart;
+            bool newDrawing = dp == null;
+            if (newDrawing)
+                dp = wsp.AddNewPart<DrawingsPart>();
+            ImagePart imagePart = newDrawing ? dp.AddImagePart(ImagePartType.Png, wsp.GetIdOfPart(dp)) : dp.AddImagePart(ImagePartType.Png);
             using (FileStream fs = new FileStream(image.FileName, FileMode.Open))
             {
                 imagePart.FeedData(fs);
@@ -183,8 +186,13 @@ namespace Sumo.Support.Reporting
                 picture,
                 new ClientData());
 
-            WorksheetDrawing worksheetDrawing = new WorksheetDrawing();
+            WorksheetDrawing worksheetDrawing = newDrawing ? new WorksheetDrawing() : dp.WorksheetDrawing;
             worksheetDrawing.Append(anchor);
+            if (!newDrawing)
+            {
+                worksheetDrawing.Save();
+                return;
+            }
             DocumentFormat.OpenXml.Spreadsheet.Drawing drawing = new DocumentFormat.OpenXml.Spreadsheet.Drawing();
             drawing.Id = dp.GetIdOfPart(imagePart);
             
