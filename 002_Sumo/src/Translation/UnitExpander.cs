@@ -655,7 +655,7 @@ namespace Sumo.Translation
                     // must not fall below this.
                     int fixedSize = p.ArrayFixedElements + p.ArrayExpandFromBack;
 
-                    Parameter daddy = p.Dimensionating.Count > 0 ? ret.ParameterBySymbol[p.Dimensionating[0]] : null;
+                    Parameter daddy = ret.ParameterBySumoSymbol.ContainsKey(p.Rule_Array[0]) ? ret.ParameterBySumoSymbol[p.Rule_Array[0]] : null;
 
                     if (p.ArrayDefaults.Count < fixedSize)
                     {
