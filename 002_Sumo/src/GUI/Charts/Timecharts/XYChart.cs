@@ -66,7 +66,15 @@ namespace Sumo.GUI.Charts.Timecharts
 
             foreach (TimeLine serie in this._chart.TimeLines)
             {
-                ret.AddSimulatedParameter(serie.Reference, serie.ArrayIndex);
+                if (serie.Reference != null)
+                {
+                    ret.AddSimulatedParameter(serie.Reference, serie.ArrayIndex);
+                }
+                else
+                {
+                    // A measured line has no reference; it is copied with its points.
+                    ret.AddMeasuredLine(serie.Clone(ret.Chart));
+                }
             }
 
             return ret;
