@@ -39,6 +39,7 @@ namespace Sumo.GUI.Charts.Timecharts
         public XYChartTab(BasicProject project, string name, XYChart chart)
             : base(project)
         {
+            project.PlantSetup.Plant.UnitBeingDeleted += new EventHandler<ProcUnitArgs>(UnitDeleted);
             Init(name, chart);
         }
 
@@ -60,6 +61,22 @@ namespace Sumo.GUI.Charts.Timecharts
             chart.Identifier = this.Identifier;
             _chart.Dock = DockStyle.Fill;
             this.Controls.Add(chart);
+        }
+
+        /// <summary>
+        /// Detaches the undomanager and unit deletion listeners when the tab is disposed
+        /// </summary>
+        /// <param name="disposing"></param>
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                UndoManager.Instance.Executed -= new EventHandler<UndoableCommandEventArgs>(Instance_Executed);
+                UndoManager.Instance.Undone -= new EventHandler<UndoableCommandEventArgs>(Instance_Executed);
+                UndoManager.Instance.Redone -= new EventHandler<UndoableCommandEventArgs>(Instance_Executed);
+                _project.PlantSetup.Plant.UnitBeingDeleted -= new EventHandler<ProcUnitArgs>(UnitDeleted);
+            }
+            base.Dispose(disposing);
         }
 
         private void Instance_Executed(object sender, UndoableCommandEventArgs e)
