@@ -698,7 +698,7 @@ namespace Sumo.GUI.Panels.InputConfiguration.Commands
                 _param.CreateArrayValues(true);
             }
             foreach( string symbol in _param.Dimensionating ) {
-                _param.Collection.ParameterBySymbol[symbol].CreateArrayValues(false);
+                _param.Collection.ParameterBySumoSymbol[symbol].CreateArrayValues(false);
             }
         }
 
@@ -715,7 +715,7 @@ namespace Sumo.GUI.Panels.InputConfiguration.Commands
                 _param.CreateArrayValues(true);
             }
             foreach( string symbol in _param.Dimensionating ) {
-                _param.Collection.ParameterBySymbol[symbol].CreateArrayValues(false);
+                _param.Collection.ParameterBySumoSymbol[symbol].CreateArrayValues(false);
             }
             UpdateEngine();
         }
