@@ -58,6 +58,17 @@ namespace Sumo.Tests.Core
             Assert.False(converter.CanConvert("g/m3", "MGD"));
             Assert.Throws<System.FormatException>(() => converter.FromNative(1, "MGD", "g/m3"));
             Assert.Throws<System.InvalidOperationException>(() => converter.Add("g/m3", "US", "lb/MG", 9));
+
+            // the day, whose time conversions the converter holds from the start, may get a system unit too
+            converter.Add("d", "US", "h", 24);
+            Assert.Equal("h", converter.GetConversion("d", "!!SystemDefault!!").UnitName);
+        }
+
+        [Fact]
+        public void ValuesGetDecimalPlacesByTheirMagnitudeWhateverTheirSign()
+        {
+            Assert.Equal("0.0012", new DecimalFormatter().Format(0.0012));
+            Assert.Equal("-0.0012", new DecimalFormatter().Format(-0.0012));
         }
 
         [Fact]
