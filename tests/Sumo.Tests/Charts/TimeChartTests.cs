@@ -77,6 +77,26 @@ namespace Sumo.Tests.Charts
         }
 
         [Fact]
+        public void ACloneOfTheTabKeepsItsMeasuredLinesWithTheirPoints()
+        {
+            using (ChartProject cp = new ChartProject())
+            {
+                TimeChartTab tab = new TimeChartTab(cp.Project, 10);
+                tab.Chart.AddSimulatedParameter(cp.Variable("SRT"), -1);
+                TimeLine measured = new TimeLine { Name = "Measured SRT" };
+                tab.Chart.AddMeasuredLine(measured);
+                tab.Chart.Chart.AddDataPoint(measured, new PointD(1, 5));
+
+                TimeChartTab clone = (TimeChartTab)tab.Clone();
+
+                TimeLine copy = clone.Chart.Chart.TimeLines.Single(l => l.Reference == null);
+                Assert.Equal("Measured SRT", copy.Name);
+                Assert.Equal(5.0, copy.Points.end.value.Y);
+                Assert.Equal(2, clone.Chart.Chart.TimeLines.Count);
+            }
+        }
+
+        [Fact]
         public void WindowModeIsSavedAndZoomFixesTheXRange()
         {
             using (ChartProject cp = new ChartProject())
