@@ -185,6 +185,29 @@ namespace Sumo.Tests.Translator
         }
 
         [Fact]
+        public void AnAlgebraicLoopInsideAnIfBranchIsSolvedInItsOwnLoopSection()
+        {
+            var code = new[]
+            {
+                new object[] { "if block", "", "", "Recycle", "Codelocation(DataComm,1)" }, new object[] { "Operator", "Condition", "Symbol", "Name", "Expression", "Unit", "Rule" },
+                new object[] { "if", "Q > 0" },
+                new object[] { "", "", "a", "Loop start", "b+1", "-", "" },
+                new object[] { "", "", "b", "Loop end", "a/2", "-", "" },
+                new object[] { "else" },
+                new object[] { "", "", "a", "No flow", "0", "-", "" },
+                new object[] { "", "", "b", "No flow", "0", "-", "" }
+            }.Concat(new object[][] { null }).Concat(TankCode()).ToArray();
+
+            var model = TranslateTank(TankParameters, code);
+
+            var dataComm = Code(model, "DataComm", "1");
+            Assert.Contains("if(" + Tank + "Q>0){\n    call_AlgebraicLoop_1_ode();\n}\n", dataComm);
+            Assert.DoesNotContain(Tank + "b = " + Tank + "a/2;", dataComm);
+            var loop = Code(model, "AlgebraicLoop", "1");
+            Assert.Contains(Tank + "b = " + Tank + "a/2;\n" + Tank + "a_error = " + Tank + "a - (" + Tank + "b+1);", loop);
+        }
+
+        [Fact]
         public void UnitsAndPortsGetTheirNamespaces()
         {
             var model = TranslateTank(TankParameters, TankCode(
