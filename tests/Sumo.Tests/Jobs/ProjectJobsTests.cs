@@ -46,7 +46,7 @@ namespace Sumo.Tests.Jobs
         }
 
         [Fact]
-        public void ClosingAChangedProjectAsksFirstCancelKeepsItAndNoClosesIt()
+        public void ClosingAChangedProjectAsksFirstCancelKeepsItNoClosesItAndYesSavesAndClosesIt()
         {
             DrawTank();
             var old = _p.Project;
@@ -59,6 +59,16 @@ namespace Sumo.Tests.Jobs
             Assert.NotSame(old, _p.Project);
             Assert.Empty(_p.Project.PlantSetup.Plant.Units);
             Assert.False(Directory.Exists(old.ProjectDataPath));
+
+            // Yes saves the project where the user chooses, then closes it too.
+            DrawTank();
+            old = _p.Project;
+            string file = Path.Combine(_p.Folder, "closed.sumo");
+            _p.Answering(() => _p.Call("mi_closeProject_Click", _p.Form, EventArgs.Empty), ProgramHarness.Press("Yes"), ProgramHarness.Choose(file));
+            _p.WaitIdle();
+            Assert.True(File.Exists(file));
+            Assert.NotSame(old, _p.Project);
+            Assert.Empty(_p.Project.PlantSetup.Plant.Units);
         }
     }
 }
