@@ -1,20 +1,14 @@
 using System;
-using System.Drawing;
 
 namespace Sumo.GUI.Charts.Interfaces
 {
-    // Die von der Farb-/Stilverwaltung ausgegebene Farben-/Stils-Struktur
-    struct DataStyle {
-        /// <summary>
-        /// Being a struct, styles with the same Color are equal and count as one registration.
-        /// </summary>
-        public Color Color {
-            get;
-            set;
-        }
+    /// <summary>
+    /// Keeps data styles; ICloneable so it can be copied.
+    /// </summary>
+    interface IDataStyleMgr : ICloneable
+    {
+        void RegisterDataStyleStyle(DataStyle style);
+        DataStyle GetDataStyle();
     }
 
-    class AvailableStylesLimitReachedException : Exception {
-        public AvailableStylesLimitReachedException() {}
-    }
 }
