@@ -48,8 +48,8 @@ namespace Sumo.Logic.Plants.Commands
         protected override void doUndo()
         {
             _table.Pipes.Remove(_pipe.Identifier);
-            // Undo disposes of the pipe but does not remove it from its connectors' pipe lists.
-            // Redo then adds the same disposed pipe back.
+            // Undo disposes of the pipe, which also removes it from its connectors' pipe lists.
+            // Redo then adds the same pipe back to both.
             _pipe.Dispose();
         }
 
