@@ -7,6 +7,7 @@ using Sumo.GUI.Basic.CategoryViewers;
 using Sumo.GUI.Basic.Drawingboards;
 using Sumo.GUI.Basic.Drawingboards.Commands;
 using Sumo.GUI.Panels.PlantConfiguration;
+using Sumo.GUI.Panels.PlantConfiguration.Commands;
 using Sumo.Logic.Plants;
 using Sumo.Logic.Plants.Commands;
 using Sumo.SumoExport;
@@ -248,6 +249,29 @@ namespace Sumo.Tests.Jobs
                     Assert.Null(table.GetUnitByID(pastedTank.Identifier));
                     Assert.Equal(new[] { pipe1, pipe2 }, table.Pipes.Values.OrderBy(x => x.Identifier));
                 }
+            }
+        }
+
+        [Fact]
+        public void ChangingAUnitToAPrototypeWithoutOneOfItsPortsLeavesTheUnitItsPipesAndTheTable()
+        {
+            using (var p = new JobsProgram())
+            {
+                p.DrawPlant();
+                ProcUnit tank = p.Table.GetUnitByVisibleName("Tank1");
+                Pipe pipe2 = p.Table.Pipes.Values.Single(x => x.Name == "Pipe2");
+                // the command the board makes for a chosen unit (DrawingBoard.AttributeClicked_Manual); the effluent
+                // has no "out" port
+                var cmd = new ChangeProcessUnitCommand(p.Project, tank, UnitPalette.Instance().Units["Effluent"], false, null);
+
+                cmd.Execute();
+                Assert.True(cmd.WasIncompatible);
+                Assert.Same(tank, p.Table.GetUnitByID(tank.Identifier));
+                Assert.Same(tank, pipe2.Output.Owner);
+                cmd.Undo();
+                Assert.Equal("Tank1", tank.Name);
+                Assert.Equal(3, p.Table.Units.Count);
+                Assert.Contains(pipe2, tank.GetConnector("out").Pipes);
             }
         }
     }

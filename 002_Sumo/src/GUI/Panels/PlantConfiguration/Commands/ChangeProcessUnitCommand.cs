@@ -171,6 +171,18 @@ namespace Sumo.GUI.Panels.PlantConfiguration.Commands
                 //nothing to do
                 return;
             }
+            // All connectors are checked before anything changes. On a mismatch the method
+            // returns with the old unit, its pipes and the table as they were.
+            WasIncompatible = false;
+            foreach (Connector c in _oldprocunit.Connectors)
+            {
+                if(_newprocunit.GetConnector(c.OriginalName) == null)
+                {
+                    //new connector is missing.
+                    WasIncompatible = true;
+                    return;
+                }
+            }
 
             _newprocunit.Identifier = _oldprocunit.Identifier;
             _newprocunit.Name = _oldprocunit.Name;
@@ -190,18 +202,6 @@ namespace Sumo.GUI.Panels.PlantConfiguration.Commands
 
             //Connectors
             List<string> removalOfUnconnectedPorts = new List<string>();
-            // All connectors are checked before any pipe is moved. On a mismatch the method
-            // returns with the unit already placed in the table, but the pipes still on the old
-            // unit.
-            foreach (Connector c in _oldprocunit.Connectors)
-            {
-                if(_newprocunit.GetConnector(c.OriginalName) == null)
-                {
-                    //new connector is missing.
-                    WasIncompatible = true;
-                    return;
-                }
-            }
             foreach (Connector oldConnector in _oldprocunit.Connectors)
             {
                 Connector newConnector = _newprocunit.GetConnector(oldConnector.OriginalName);
@@ -277,7 +277,11 @@ namespace Sumo.GUI.Panels.PlantConfiguration.Commands
         {
             // Undo swaps the old and new units and runs execute with the old autochosen flag, so
             // the old unit is put back. The references are swapped back afterwards, so redo runs
-            // in the original direction again.
+            // in the original direction again. A swap that was refused has nothing to undo.
+            if (WasIncompatible)
+            {
+                return;
+            }
             ProcUnit swtch = _oldprocunit;
             _oldprocunit = _newprocunit;
             _newprocunit = swtch;
