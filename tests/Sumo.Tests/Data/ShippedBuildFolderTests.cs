@@ -69,7 +69,12 @@ namespace Sumo.Tests.Data
             InitReaderSettings();
             var processCode = Path.Combine(ProcessCodeTree.ShippedBuildFolder, "Process code");
 
-            UnitPalette.Instance().LoadPalette(new List<string> { Path.Combine(processCode, "Process units") });
+            // a second root holding a loose unit of the same name (without case) in another category: it is refused, and
+            // it joins no group
+            string other = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName(), "Other");
+            Directory.CreateDirectory(other);
+            File.Copy(Path.Combine(processCode, "Process units", "Bioreactors", "Tank.xlsx"), Path.Combine(other, "tank.xlsx"));
+            UnitPalette.Instance().LoadPalette(new List<string> { Path.Combine(processCode, "Process units"), Path.GetDirectoryName(other) });
             ModelPalette.Instance().LoadPalette(new List<string> { Path.Combine(processCode, "Model base") });
 
             // the toolbox lists the default prototype of every group but the open-port unit the translation hangs on an
@@ -79,6 +84,7 @@ namespace Sumo.Tests.Data
             Assert.True(UnitPalette.Instance().Units.ContainsKey("EmptyInput"));
             Assert.Equal(new[] { "Effluent", "Influent", "Tank" }, offered.Keys.OrderBy(k => k));
             Assert.Equal("Bioreactors", offered["Tank"].Shared.Category);
+            Assert.DoesNotContain(UnitPalette.Instance().MultiPUs[" Tank"].ProcessUnits, u => u.Shared.Category == "Other");
             Assert.Equal("Influent and effluent", offered["Influent"].Shared.Category);
             Assert.Equal(new[] { "out:Outp:L" }, offered["Influent"].Connectors.Select(c => c.OriginalName + ":" + c.CType + ":" + c.AType));
             Assert.Equal(new[] { "in:Inp:L", "out:Outp:L" }, offered["Tank"].Connectors.Select(c => c.OriginalName + ":" + c.CType + ":" + c.AType));

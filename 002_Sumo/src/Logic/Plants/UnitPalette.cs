@@ -266,8 +266,8 @@ namespace Sumo.Logic.Plants
             result.Shared.CompName = pathlist[pathlist.Length - 1].Replace(".xlsx", "");
             result.Shared.ExcelFile = path;
             // A unit outside any group folder is wrapped in its own one-member group and is that
-            // group's default.
-            if (parent == null)
+            // group's default, unless its name is taken: the kept unit's group stays as it is.
+            if (parent == null && !_units.ContainsKey(result.Shared.CompName))
             {
                 List<string> paths = new List<string>();
                 paths.Add(result.Shared.ExcelFile);
@@ -282,7 +282,7 @@ namespace Sumo.Logic.Plants
                 }
             }
             // Names are compared without case, so "pump.xlsx" in two categories counts as a
-            // duplicate. The group wrapper made above still stays in MultiPUs.
+            // duplicate.
             if (_units.ContainsKey(result.Shared.CompName))
             {
                 TextBroadcaster.Broadcast(this, new SumoMessage(SumoMessageCategory.Initialization,
