@@ -80,6 +80,9 @@ namespace Sumo.Tests.Jobs
                 });
 
                 _p.Answer(ProgramHarness.Press("No"), null, 240000);
+                // started again from the debug menu in the same session: the new report holds this run's entry alone
+                _p.Ui(() => Sumo.Plugins.PluginList.Testing.Execute());
+                _p.Answer(ProgramHarness.Press("No"), null, 240000);
             }
             finally
             {
@@ -89,9 +92,9 @@ namespace Sumo.Tests.Jobs
                 INIManager.Instance["Testing_OutputDirectory"] = before[1];
             }
 
-            Assert.Equal(new[] { false, true }, builds);
+            Assert.Equal(new[] { false, true, false, true }, builds);
             string report = File.ReadAllText(Path.Combine(output, "testresults.html"));
-            Assert.Contains("<td bgcolor=\"green\">OK</td>", report);
+            Assert.Single(System.Text.RegularExpressions.Regex.Matches(report, "<td bgcolor=\"green\">OK</td>").Cast<System.Text.RegularExpressions.Match>());
             Assert.Contains("<td bgcolor=\"red\">" + V + " failed</td>", report);
             Assert.Equal(V + "\t1000", string.Join("\t", File.ReadAllLines(Path.Combine(output, "case1", "Reactor_result_ph_off.tsv")).Select(l => l.Split('\t').Last())));
             Assert.DoesNotContain("Stop Time mismatch", report);

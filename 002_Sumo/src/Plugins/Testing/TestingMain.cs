@@ -224,6 +224,7 @@ namespace Sumo.Plugins.Testing
             _overThread.CurrentCulture = _overThread.CurrentUICulture = System.Globalization.CultureInfo.InvariantCulture;
 
             _sumofiles.Clear();
+            _testentries.Clear();
             _inputpath = INIManager.Instance.Value("Testing_InputDirectory");
             if (!Directory.Exists(_inputpath))
             {
