@@ -93,14 +93,14 @@ namespace Sumo.Translation
 
                     int lastPercentage = 0;
 
-                    // The byte arrays carry no terminating zero byte, so the native side receives
-                    // unterminated UTF-8 buffers; they stay pinned only for the duration of this
+                    // Each byte array ends in a zero byte, so the native side receives
+                    // terminated UTF-8 strings; they stay pinned only for the duration of this
                     // block, which covers the whole polling loop.
-                    fixed (byte* pInFile = this._encoding.GetBytes(_inFile),
-                        pOutFile = this._encoding.GetBytes(_outFile),
-                        pModelSourceDir = this._encoding.GetBytes(_srcPath),
-                        pBuildpath = this._encoding.GetBytes(_buildPath),
-                        pCompFlags = this._encoding.GetBytes("-O0"))
+                    fixed (byte* pInFile = this._encoding.GetBytes(_inFile + "\0"),
+                        pOutFile = this._encoding.GetBytes(_outFile + "\0"),
+                        pModelSourceDir = this._encoding.GetBytes(_srcPath + "\0"),
+                        pBuildpath = this._encoding.GetBytes(_buildPath + "\0"),
+                        pCompFlags = this._encoding.GetBytes("-O0\0"))
                     {
 
                         result = this.slcompile((IntPtr)pInFile,
