@@ -96,11 +96,25 @@ namespace Sumo.GUI.Charts.Barcharts
             _chart.Dock = DockStyle.Fill;
             this.Controls.Add(chart);
             // The same handler is used for execute, undo and redo, so a rename is reapplied
-            // whichever way the command moves. These subscriptions on the singleton keep this tab
-            // reachable for as long as the manager lives.
+            // whichever way the command moves. Dispose detaches these subscriptions.
             UndoManager.Instance.Executed += new EventHandler<UndoableCommandEventArgs>(Instance_Executed);
             UndoManager.Instance.Undone += new EventHandler<UndoableCommandEventArgs>(Instance_Executed);
             UndoManager.Instance.Redone += new EventHandler<UndoableCommandEventArgs>(Instance_Executed);
+        }
+
+        /// <summary>
+        /// Detaches the undomanager and unit deletion listeners when the tab is disposed
+        /// </summary>
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                _table.UnitBeingDeleted -= new EventHandler<ProcUnitArgs>(UnitDeleted);
+                UndoManager.Instance.Executed -= new EventHandler<UndoableCommandEventArgs>(Instance_Executed);
+                UndoManager.Instance.Undone -= new EventHandler<UndoableCommandEventArgs>(Instance_Executed);
+                UndoManager.Instance.Redone -= new EventHandler<UndoableCommandEventArgs>(Instance_Executed);
+            }
+            base.Dispose(disposing);
         }
 
         private void Instance_Executed(object sender, UndoableCommandEventArgs e)

@@ -46,8 +46,7 @@ namespace Sumo.GUI.Charts.Piecharts
 
         private void Init(string name, PieChartContainer chart)
         {
-            // Tab and chart subscribe to the plant and the global undo manager; nothing here
-            // unsubscribes.
+            // The tab subscribes to the plant and the global undo manager; Dispose unsubscribes.
             _project.PlantSetup.Plant.UnitBeingDeleted += UnitDeleted;
 
             Text = name;
@@ -58,6 +57,21 @@ namespace Sumo.GUI.Charts.Piecharts
             UndoManager.Instance.Executed += Instance_Executed;
             UndoManager.Instance.Undone += Instance_Executed;
             UndoManager.Instance.Redone += Instance_Executed;
+        }
+
+        /// <summary>
+        /// Detaches the undomanager and unit deletion listeners when the tab is disposed
+        /// </summary>
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                _project.PlantSetup.Plant.UnitBeingDeleted -= UnitDeleted;
+                UndoManager.Instance.Executed -= Instance_Executed;
+                UndoManager.Instance.Undone -= Instance_Executed;
+                UndoManager.Instance.Redone -= Instance_Executed;
+            }
+            base.Dispose(disposing);
         }
 
         /// <summary>

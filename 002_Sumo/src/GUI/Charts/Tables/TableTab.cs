@@ -62,8 +62,7 @@ namespace Sumo.GUI.Charts.Tables
 
         private void Init(WorkingTable table, string name, TableContainer chart)
         {
-            // These handlers are attached for the lifetime of the tab; nothing shown detaches
-            // them.
+            // These handlers are attached for the lifetime of the tab; Dispose detaches them.
             table.UnitBeingDeleted += new EventHandler<ProcUnitArgs>(UnitDeleted);
 
             UndoManager.Instance.Executed += new EventHandler<UndoableCommandEventArgs>(Instance_Executed);
@@ -77,6 +76,21 @@ namespace Sumo.GUI.Charts.Tables
             _chart = chart;
             _chart.Dock = DockStyle.Fill;
             this.Controls.Add(chart);
+        }
+
+        /// <summary>
+        /// Detaches the undomanager and unit deletion listeners when the tab is disposed
+        /// </summary>
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                _table.UnitBeingDeleted -= new EventHandler<ProcUnitArgs>(UnitDeleted);
+                UndoManager.Instance.Executed -= new EventHandler<UndoableCommandEventArgs>(Instance_Executed);
+                UndoManager.Instance.Undone -= new EventHandler<UndoableCommandEventArgs>(Instance_Executed);
+                UndoManager.Instance.Redone -= new EventHandler<UndoableCommandEventArgs>(Instance_Executed);
+            }
+            base.Dispose(disposing);
         }
 
         void Instance_Executed(object sender, UndoableCommandEventArgs e)
