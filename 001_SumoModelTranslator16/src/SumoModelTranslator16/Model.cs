@@ -95,7 +95,8 @@ namespace SumoModelTranslator16
                     var inst = plantNameSpace == null ? "" : plantNameSpace.GetNamespace();
                     // The namespace comes from the first process unit of the plant, not from this
                     // model's own unit; with no units it is empty and the name starts at CPPName.
-                    kseFnDef.Value.CPPSymbol = string.Format("{0}{1}{2}{3}", inst, CPPName, "..", kseFnDef.Value.FunctionName);
+                    // Its ".." separators become "__", as in every other C++ name.
+                    kseFnDef.Value.CPPSymbol = string.Format("{0}{1}{2}{3}", Common.StringToCPP(inst), CPPName, "__", kseFnDef.Value.FunctionName);
                 }
                 return _functionDefinitions;
             }
