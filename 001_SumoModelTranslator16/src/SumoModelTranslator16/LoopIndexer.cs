@@ -16,8 +16,8 @@ namespace SumoModelTranslator16
 
         public void ApplyRegTest(IList<LoopExpression> loopExpressions, string source)
         {
-            // With no loops, nothing is appended for this source, so its text is missing from the
-            // output.
+            // With no loops, nothing is appended for this source; an empty output tells the
+            // callers to keep their plain text.
             if (!loopExpressions.Any())
                 return;
 
